@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace RoomActions
+{
+    public class NormalRoomBonus : RActSpawnLoot
+    {
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class EndRoomAnimEvent : MonoBehaviour
+{
+    [Tooltip("")]public EndRoom RelEndRoom;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class EnemyHPBarAnimEvent : MonoBehaviour
+{
+
+    public void CloseEffect()
+    {
+        gameObject.SetActive(false);
+    }
+}

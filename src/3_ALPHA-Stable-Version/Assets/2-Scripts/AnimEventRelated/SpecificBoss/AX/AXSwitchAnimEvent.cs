@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class AXSwitchAnimEvent : MonoBehaviour
+{
+    public void PlayElecSE()
+    {
+        AudioManager.PlaySoundEffectWithOverride(AudioManager.AudioData.TerminalCharge);
+    }
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AbActBomberbot : AbActLaunchSinglePro
+{
+    protected override bool CheckSpecificExtraCond()
+    {
+        return base.CheckSpecificExtraCond();
+    }
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+using Pathfinding;
+using Pathfinding.RVO;
+using PathologicalGames;
+using Sirenix.OdinInspector;
+using Sirenix.Serialization;
+
+public class CoreLED : BasicCore
+{
+    [Header("核心相关")]
+    public BasicPassiveAbility LEDPre;
+    protected BasicPassiveAbility m_LED;
+    [Tooltip("对敌用眩晕buff")]
+    public Buff ShockBuff;
+    protected Buff m_ShockeBuff;
+    [Tooltip("眩晕持续时长")]
+    public float ShockWorkTime;
+    [Tooltip("技能CD")]
+    public float CDTime;
+    [Tooltip("技能效果范围")]
+    public float EffectRange;
+
+    public override void SpecialInitAction()
+    {
+        base.SpecialInitAction();
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using Pathfinding;
+using UnityEngine.Rendering.Universal;
+using DG.Tweening;
+using UnityEngine.Events;
+using Rewired;
+using PublicDataCarrier;
+
+public class RobDogTypeH1 : Enemy
+{
+
+ 
+    
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SDTalentBoxUI : BasicTalentPAbBoxUI
+{
+    public override void InstallMyPAbToPlayer()
+    {
+        base.InstallMyPAbToPlayer();
+    }
+
+
+}

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class BasicPureInfoBoxUI : BasicUI
+{
+    [Tooltip("文本list")]
+    public List<UnityEngine.UI.Text> TextBoxList;
+
+    /// <summary>
+    /// 填填存在的文本框数
+    /// </summary>
+    /// <param name="strList"></param>
+    public virtual void AssignTextBoxValue(List<string> strList)
+    {
+        for (int i = 0; i < strList.Count; i++)
+        {
+            TextBoxList[i].text = strList[i];
+        }
+    }
+}

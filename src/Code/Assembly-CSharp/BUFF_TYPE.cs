@@ -1,0 +1,12 @@
+public enum BUFF_TYPE
+{
+    NULL,
+    GEN_ATK_DMG,
+    GEN_ATK_SPD,
+    GEN_MOVE_SPD,
+    GEN_INVI,
+    GEN_SHUT_DOWN,
+    GEN_UNSTOP,
+    GEN_DMG_AVOID,
+    GEN_MOVE_SPD_DEBUFF
+}

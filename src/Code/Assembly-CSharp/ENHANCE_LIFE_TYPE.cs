@@ -1,0 +1,5 @@
+public enum ENHANCE_LIFE_TYPE
+{
+    FULL_TURN,
+    COUNT_BY_COMBAT
+}

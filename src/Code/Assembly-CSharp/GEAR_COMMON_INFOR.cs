@@ -1,0 +1,7 @@
+public enum GEAR_COMMON_INFOR 
+{ 
+    NAME, 
+    DESCRIPT, 
+    MASS, 
+    QUALITY 
+}

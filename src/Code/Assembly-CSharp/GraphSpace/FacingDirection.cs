@@ -1,0 +1,11 @@
+namespace GraphSpace
+{
+    public enum FacingDirection
+    {
+        Up,
+        Down,
+        Left,
+        Right,
+        FacingPerson
+    }
+}

@@ -1,0 +1,4 @@
+public interface IEnhanceCountModifier
+{
+    float ModifierProperty(float _baseValue);
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace UnityEngine.Tilemaps
+{
+    [System.Serializable]
+    public struct WeightedSprite
+    {
+        public Sprite Sprite;
+        public int Weight;
+    }
+}

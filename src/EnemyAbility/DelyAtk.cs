@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace EnemyAbility
+{
+    public class DelyAtk : EnemyNormalAtk //延迟攻击
+    {
+    }
+}

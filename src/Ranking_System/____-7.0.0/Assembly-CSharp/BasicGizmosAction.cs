@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class BasicGizmosAction : MonoBehaviour
+{
+    public BasicGizmos RelativeGizmos;
+
+    public virtual void InitGizAction(BasicGizmos giz)
+    {
+        RelativeGizmos = giz;
+    }
+}

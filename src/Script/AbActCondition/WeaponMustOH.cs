@@ -1,0 +1,18 @@
+using UnityEngine;
+using Weapon;
+
+namespace AbActCondt
+{
+    public class WeaponMustOH : AbActCondition
+    {
+        public override void CheckCondition()
+        {
+            base.CheckCondition();
+            if (MyAbAct.MyPlayer && MyAbAct.MyPlayer.CurrentWeapon 
+                                 && MyAbAct.MyPlayer.CurrentWeapon.HeatState == BasicWeapon.StateOfHeat.OverHeat)
+            {
+                IfPassCond = true;
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using PathologicalGames;
+using UnityEngine;
+
+
+public class LocPrePAbAddBuff : LocalPrefabTPAb
+{
+}
+
+
+public class LocPrePAbLaunchPro : LocalPrefabTPAb
+{
+}

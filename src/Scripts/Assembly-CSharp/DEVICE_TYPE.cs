@@ -1,0 +1,5 @@
+public enum DEVICE_TYPE
+{
+    XBOX,
+    NS,
+}

@@ -1,0 +1,5 @@
+public enum EXTRA_VALUE_EFFECT_TYPE
+{
+    PLUS,
+    MUL,
+}

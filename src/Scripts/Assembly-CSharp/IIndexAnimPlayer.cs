@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IIndexAnimPlayer
+{
+    void PlayTargetAnim(int controllerIndex, string clipName);
+
+    AnimatorStateInfo GetCurrentAnimatorStateInfo(int index, int layerIndex);
+}

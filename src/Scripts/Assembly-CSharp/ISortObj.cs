@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface ISortObj
+{
+    Transform GetBasePoint();
+
+    void UpdateSort(int sortOrder);
+}

@@ -1,0 +1,4 @@
+namespace Projectile
+{
+    public delegate void OnToggleJudgeHandle(bool toggle);
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum STATE
+{
+    OFF,
+    TYPING,
+    PAUSED
+}

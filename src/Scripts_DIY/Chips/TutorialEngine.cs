@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class TutorialEngine : BasicEngine
+{
+
+    public override void OnBeEquiped(TypeOfEquipInstall actType)
+    {
+        base.OnBeEquiped(actType);
+    }
+
+}

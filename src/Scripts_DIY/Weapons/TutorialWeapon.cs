@@ -1,0 +1,23 @@
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Rendering;
+using Spine;
+
+using Pathfinding;
+using PathologicalGames;
+using Sirenix.OdinInspector;
+
+public class TutorialWeapon : Weapon.BasicWeapon
+{
+    protected override void FuncOnEnterOverHeat()
+    {
+        base.FuncOnEnterOverHeat();
+    }
+
+
+    public override void ExitOpenAnimation()
+    {
+        base.ExitOpenAnimation();
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using static UnderRoomPortal;
+
+public class URPortal_Down : UnderRoomPortal
+{
+
+}
