@@ -196,7 +196,7 @@ public class AbActJumpMove : BasicAbAction
             m_MoveCoro = null;
         }
 
-        if (m_SpawnedInviBuff && MyEnemy && MyEnemy.AvatarTotalState == BasicAvatar.AvatarState.CommonStatePack)
+        if (m_SpawnedInviBuff && MyEnemy && MyEnemy.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive)
         {
             MyEnemy.RemoveBuffByIns(m_SpawnedInviBuff, Buff.TypeOfEnding.NaturalEnding);
             m_SpawnedInviBuff = null;

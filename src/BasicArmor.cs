@@ -1,20 +1,5 @@
 using UnityEngine;
 
-public struct ArmorDataForUI
-{
-    public string Name;
-    public float Mass;
-    public float VoidDamageRate;
-    public int MaxSieldValue;
-    public int MaxStructValue;
-    public int CurrentStructValue;
-    public string Description;
-    public string AbilityDescription;
-    public string AbilityDescriptionUp1;
-    public string AbilityDescriptionUp2;
-    public string PerPointAbUpDesc;
-}
-
 public class BasicArmor : BodyEquipment
 {
     //防弹衣相关
@@ -185,7 +170,7 @@ public class BasicArmor : BodyEquipment
         RelativePlayer.CalculateMoveSpeedPunishment();
         TotalState = EquipmentState.Active;
         
-        if (MainLevelScene.Instance.GameState != MainLevelScene.TypeOfGameState.GamePrepare)
+        if (MainLevelScene.Instance.GameState != MainLevelScene.GameTotalState.Initialization)
         {
             SpecialInitAction();
             StartCoroutine(SyncIdleStateWithAnotherBE());

@@ -83,7 +83,7 @@ namespace BodyEqAAb
         public bool AllFvHasReleased;
         protected void OnAllFvSpawned()
         {
-            if(SkillReleaseState == StateOfSkillRelease.WaitReleaseEnd) { return; }
+            if(SkillReleaseState == StateOfSkillRelease.InReleasing) { return; }
 
             if(MyActivedFVList.Count > 0)
             {

@@ -1,4 +1,3 @@
-using PlayText;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Pathfinding;
 using TrapAbility;
-using Lowpoly.Icubes;
 using Random = UnityEngine.Random;
 using System;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Pathfinding;
 public class Cliff : BasicTrap
 {
     [Header("悬崖相关")]

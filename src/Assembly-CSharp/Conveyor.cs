@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using Pathfinding;
-using BehaviorDesigner.Runtime.Tasks.Unity.UnityCharacterController;
-using nel;
 
 public class Conveyor : BasicTrap
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TalentPAbSpace;
 using UnityEngine;
 using UnityEngine.UI;
 

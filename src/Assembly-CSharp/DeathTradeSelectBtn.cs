@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TalentPAbSpace;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

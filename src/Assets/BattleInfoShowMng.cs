@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using PathologicalGames;
-using DungeonGenerate;
 using Pixeye.Unity;
 
 public class BattleInfoShowMng : MonoBehaviour

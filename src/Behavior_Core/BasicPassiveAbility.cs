@@ -866,10 +866,7 @@ public class BasicPassiveAbility : BasicAbility
             Projectile.BasicProjectile thePro = sourceObj as Projectile.BasicProjectile;
             switch (thePro.OwnerType)
             {
-                case Projectile.BasicProjectile.TypeOfOwner.Player:
-                case Projectile.BasicProjectile.TypeOfOwner.Enemy:
-                case Projectile.BasicProjectile.TypeOfOwner.System:
-                case Projectile.BasicProjectile.TypeOfOwner.Automata:
+                case Projectile.BasicProjectile.TypeOfOwner.Avatar:
                     AvaWhoAtkOwner = thePro.RelativeAvatar;
                     break;
                 case Projectile.BasicProjectile.TypeOfOwner.Trap:

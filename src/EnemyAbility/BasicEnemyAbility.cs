@@ -56,7 +56,7 @@ namespace EnemyAbility
         [Tooltip("技能过程中 是否无敌")] public bool InvincibleDuringAb = false; //boss技能执行时拥有无敌
         protected Buff m_InvincibleBuff; //执行无敌的buff对象
 
-        public event Action OnAbEndEvent;
+        public event System.Action OnAbEndEvent;
 
         [Tooltip("技能是否按固定时间结束")] public bool IfEndByFixedTime;
         [Tooltip("技能维持时间")] public float DurationTime = 1f;
@@ -224,12 +224,12 @@ namespace EnemyAbility
 
             if (TargetBodyAnimStateName != "")
             {
-                MyEnemyOwner.PlayBodyTargetAnimState(TargetBodyAnimStateName);
+                MyEnemyOwner.PlayBodyTargetAnimState(TargetBodyAnimStateName, 0f);
             }
 
             if (TargetIndiWeaponAnimStateName != "")
             {
-                MyEnemyOwner.PlayIndieWeaponTargetAnimState(TargetIndiWeaponAnimStateName);
+                MyEnemyOwner.PlayIndieWeaponTargetAnimState(TargetIndiWeaponAnimStateName, 0f);
             }
 
             if (IfForceFaceToTarget)
@@ -280,7 +280,7 @@ namespace EnemyAbility
                 }
             }
 
-            if (MyEnemyOwner.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Normal)
+            if (MyEnemyOwner.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive)
             {
                 if (MyEnemyOwner.IsShutDown)
                 {
@@ -309,12 +309,12 @@ namespace EnemyAbility
                     {
                         if (NewBodyAnimStateOnEnd != "")
                         {
-                            MyEnemyOwner.PlayBodyTargetAnimState(NewBodyAnimStateOnEnd);
+                            MyEnemyOwner.PlayBodyTargetAnimState(NewBodyAnimStateOnEnd, 0f);
                         }
 
                         if (NewIndieWAnimStateOnEnd != "")
                         {
-                            MyEnemyOwner.PlayIndieWeaponTargetAnimState(NewIndieWAnimStateOnEnd);
+                            MyEnemyOwner.PlayIndieWeaponTargetAnimState(NewIndieWAnimStateOnEnd, 0f);
                         }
                     }
 
@@ -328,13 +328,13 @@ namespace EnemyAbility
 
             if (m_UnstoppableBuff)
             {
-                MyEnemyOwner.RemoveBuffByIns(m_UnstoppableBuff);
+                MyEnemyOwner.RemoveBuffByIns(m_UnstoppableBuff, Buff.TypeOfEnding.NaturalEnding);
                 m_UnstoppableBuff = null;
             }
 
             if (m_InvincibleBuff)
             {
-                MyEnemyOwner.RemoveBuffByIns(m_InvincibleBuff);
+                MyEnemyOwner.RemoveBuffByIns(m_InvincibleBuff, Buff.TypeOfEnding.NaturalEnding);
                 m_InvincibleBuff = null;
             }
 
@@ -363,17 +363,17 @@ namespace EnemyAbility
             BeFailedFlag = true;
             if (m_UnstoppableBuff)
             {
-                MyEnemyOwner.RemoveBuffByIns(m_UnstoppableBuff);
+                MyEnemyOwner.RemoveBuffByIns(m_UnstoppableBuff, Buff.TypeOfEnding.NaturalEnding);
                 m_UnstoppableBuff = null;
             }
 
             if (m_InvincibleBuff)
             {
-                MyEnemyOwner.RemoveBuffByIns(m_InvincibleBuff);
+                MyEnemyOwner.RemoveBuffByIns(m_InvincibleBuff, Buff.TypeOfEnding.NaturalEnding);
                 m_InvincibleBuff = null;
             }
 
-            if (MyEnemyOwner.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Normal)
+            if (MyEnemyOwner.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive)
             {
                 if (MyEnemyOwner.IsShutDown)
                 {

@@ -16,7 +16,7 @@ namespace EnemyAbility
         protected override void ExeAbilityFunc()
         {
             base.ExeAbilityFunc();
-            if (MyEnemyOwner.BodyStruct == Enemy.StructTypeOfEnemyBody.Indie)
+            if (MyEnemyOwner.BodyStruct == BasicAvatar.StructOfBody.WithIndieWeapon)
             {
                 MyEnemyOwner.IndieWeaponObj.OnNormalAtkStart();
             }
@@ -24,7 +24,7 @@ namespace EnemyAbility
 
         public override void EndAbility()
         {
-            if (MyEnemyOwner.BodyStruct == Enemy.StructTypeOfEnemyBody.Indie)
+            if (MyEnemyOwner.BodyStruct == BasicAvatar.StructOfBody.WithIndieWeapon)
             {
                 MyEnemyOwner.IndieWeaponObj.OnNormalAtkEnd();
             }
@@ -35,7 +35,7 @@ namespace EnemyAbility
         public override void SuspendAbility()
         {
             base.SuspendAbility();
-            if (MyEnemyOwner.BodyStruct == Enemy.StructTypeOfEnemyBody.Indie)
+            if (MyEnemyOwner.BodyStruct == BasicAvatar.StructOfBody.WithIndieWeapon)
             {
                 MyEnemyOwner.IndieWeaponObj.OnNormalAtkEnd();
             }

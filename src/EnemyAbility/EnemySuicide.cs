@@ -38,7 +38,7 @@ namespace EnemyAbility
 
             if (m_UnstoppableBuff)
             {
-                MyEnemyOwner.RemoveBuffByIns(m_UnstoppableBuff);
+                MyEnemyOwner.RemoveBuffByIns(m_UnstoppableBuff, Buff.TypeOfEnding.NaturalEnding);
                 m_UnstoppableBuff = null;
             }
 

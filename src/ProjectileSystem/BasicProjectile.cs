@@ -946,7 +946,7 @@ namespace Projectile
                     {
 
                         IBreakableObj bka = ci[i].GetComponent<IBreakableObj>();
-                        if (bka != null && (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.ForAll || 
+                        if (bka != null && (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.Unlim || 
                             (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.OnlyEnemy && ProjectileCamp == CampOfProjectile.EnemyPro)
                             || (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.OnlyPlayer && ProjectileCamp == CampOfProjectile.PlayerPro)))
                         {
@@ -2757,7 +2757,7 @@ namespace Projectile
                         else if (FinalHitThroughGoList[i].layer == 20)
                         {
                             IBreakableObj bka = FinalHitThroughGoList[i].GetComponent<IBreakableObj>();
-                            if (bka != null && (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.ForAll
+                            if (bka != null && (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.Unlim
                                 || (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.OnlyEnemy && ProjectileCamp == CampOfProjectile.EnemyPro)
                                 || (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.OnlyPlayer && ProjectileCamp == CampOfProjectile.PlayerPro)))
                             {
@@ -2794,7 +2794,7 @@ namespace Projectile
                         else if (FinalHitThroughGoList[i].layer == 20)
                         {
                             IBreakableObj bka = FinalHitThroughGoList[i].GetComponent<IBreakableObj>();
-                            if (bka != null && (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.ForAll
+                            if (bka != null && (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.Unlim
                                 || (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.OnlyEnemy && ProjectileCamp == CampOfProjectile.EnemyPro)
                                 || (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.OnlyPlayer && ProjectileCamp == CampOfProjectile.PlayerPro)))
                             {
@@ -3180,7 +3180,7 @@ namespace Projectile
                 IBreakableObj bka = other.gameObject.GetComponent<IBreakableObj>();
                 if (bka != null && bka.CurGizmosTotalType == BasicGizmos.TotalTypeOfGiz.BreakableObstacle)
                 {
-                    if (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.ForAll || (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.OnlyEnemy && ProjectileCamp == CampOfProjectile.EnemyPro)
+                    if (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.Unlim || (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.OnlyEnemy && ProjectileCamp == CampOfProjectile.EnemyPro)
                         || (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.OnlyPlayer && ProjectileCamp == CampOfProjectile.PlayerPro))
                     {
                         TriggerActionByHitBunker(bka, other.ClosestPoint(transform.position), MySpriteRenderer ? MySpriteRenderer.sortingOrder : 300);
@@ -3201,7 +3201,7 @@ namespace Projectile
             {
                 IBreakableObj bka = other.gameObject.GetComponent<IBreakableObj>();
                 if (bka != null && bka.CurGizmosTotalType == BasicGizmos.TotalTypeOfGiz.BreakableVirtual 
-                    && (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.ForAll || (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.OnlyEnemy&&ProjectileCamp == CampOfProjectile.EnemyPro)
+                    && (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.Unlim || (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.OnlyEnemy&&ProjectileCamp == CampOfProjectile.EnemyPro)
                     || (bka.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.OnlyPlayer && ProjectileCamp == CampOfProjectile.PlayerPro)))
                 {
                     bka.TakeDamage(CurProDmg);

@@ -135,11 +135,11 @@ public class BasicTrap : BasicObj
     protected virtual bool CheckTartgetCanBeEffect(BasicAvatar ba)
     {
         bool finalRes=true;
-        if (ba.AvatarTotalState != BasicAvatar.TypeOfTotalState.Alive)
+        if (ba.AvatarTotalState != BasicAvatar.TotalStateOfAvatar.Alive)
         {
             finalRes = false;
         }
-        if (ba.ClassType == BasicAvatar.TypeOfClass.Enemy&& ba.GetComponent<Enemy>().BehavAvaWorkState ==Enemy.TypeOfAvaBehaveWorkState.Buried)
+        if (ba.ClassType == BasicAvatar.TypeOfClass.Enemy&& ba.GetComponent<Enemy>().BehavAvaWorkState ==BehavAvatar.WorkStateOfBehavAva.Inactive)
         {
             finalRes = false;
         }

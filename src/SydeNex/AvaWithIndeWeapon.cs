@@ -572,7 +572,7 @@ public class AvaWithIndeWeapon : BasicAvatar
         #region  Ava数值变化逻辑
         public override void EffectOnPerHitDamage()
         {
-            if (ClassType == AvaClass.SinglePeople)
+            if (ClassType == TypeOfClass.Player)
             {
                 CurrentWeapon.UpdatePerHitDamage();
             }
@@ -583,7 +583,7 @@ public class AvaWithIndeWeapon : BasicAvatar
         }
         public override void EffectOnAtkSpeed()
         {
-            if (BodyStruct == AvaBodyStruct.OnlyOneObject)
+            if (BodyStruct == StructOfBody.Whole)
             {
                 CurrentWeapon.UpdateAtkSpeed();
             }
@@ -594,7 +594,7 @@ public class AvaWithIndeWeapon : BasicAvatar
         }
         public override void EffectOnProSpeed()
         {
-            if (ClassType == AvaClass.SinglePeople)
+            if (ClassType == TypeOfClass.Player)
             {
                 CurrentWeapon.UpdateProSpeed();
             }
@@ -605,7 +605,7 @@ public class AvaWithIndeWeapon : BasicAvatar
         }
         public override void EffectOnCritChance()
         {
-            if (ClassType == AvaClass.SinglePeople&& CurrentWeapon)
+            if (ClassType == TypeOfClass.Player&& CurrentWeapon)
             {
                 CurrentWeapon.UpdateCritChance();
             }
@@ -620,7 +620,7 @@ public class AvaWithIndeWeapon : BasicAvatar
         }
         public override void EffectOnAccuracy()
         {
-            if (ClassType == AvaClass.SinglePeople&& CurrentWeapon)
+            if (ClassType == TypeOfClass.Player&& CurrentWeapon)
             {
                 CurrentWeapon.UpdateAccuracy();
             }
@@ -632,7 +632,7 @@ public class AvaWithIndeWeapon : BasicAvatar
         
         public override void EffectOnHitForce()
         {
-            if (ClassType == AvaClass.SinglePeople)
+            if (ClassType == TypeOfClass.Player)
             {
                 CurrentWeapon.UpdateHitForce();
             }
@@ -644,7 +644,7 @@ public class AvaWithIndeWeapon : BasicAvatar
 
         public override void EffectOnHitTime()
         {
-            if (ClassType == AvaClass.SinglePeople)
+            if (ClassType == TypeOfClass.Player)
             {
                 CurrentWeapon.UpdateHitTime();
             }

@@ -1,8 +1,6 @@
 using System;
 using DG.Tweening;
 using Sirenix.OdinInspector;
-using Sirenix.Utilities;
-using ExcelDataReader.Log;
 using MMMobile;
 using UnityEngine;
 using Random = UnityEngine.Random;

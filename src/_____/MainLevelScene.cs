@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Cinemachine;
 using DG.Tweening;
 using PathologicalGames;
 using Rewired;
@@ -11,7 +10,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Video;
 using UnityEngine.UI;
 using System.Linq;
-using MapEditor.Dungeon;
 using static MainLevelScene;
 
 
@@ -1587,7 +1585,7 @@ public class MainLevelScene : MonoBehaviour
 
                 yield return new WaitForSeconds(0.5f);
                 MainCamControl.ResetCamPos(targetTPM.TransportTrans.position);
-                MapEditor.Dungeon.DungeonRoom thisroom = targetTPM.RelativeDungRoom? targetTPM.RelativeDungRoom :null  ;
+                DungeonRoom thisroom = targetTPM.RelativeDungRoom? targetTPM.RelativeDungRoom :null  ;
                 //从重生点进入
                 MMDungeonGenerator.MMDGIns.AssignTransferAsArrived(targetTPM.RelativeDungRoom.SortIndex);
                 

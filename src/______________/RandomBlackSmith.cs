@@ -107,7 +107,7 @@ public class RandomBlackSmith : BasicNPC
   {
     base.Start();
     this.OnLangChange();
-    UITextManager.Instance.OnLangChangeEvent += new Action(this.OnLangChange);
+    UITextManager.Instance.OnLangChangeEvent += new System.Action(this.OnLangChange);
   }
 
   protected void OnLangChange()

@@ -1,4 +1,3 @@
-using Sirenix.Serialization.Utilities;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;
@@ -431,7 +430,7 @@ public class EnhanceModulePanel : MonoBehaviour, IUIModuleSwitcher
     {
         switch (InputManager.Ins.InputEquipmentType)
         {
-            case InputManager.TypeOfInputEquipment.KeyboardNMouse:
+            case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
                 ChangeToKnMMod(true);
                 break;
             case InputManager.TypeOfInputEquipment.Controller:
@@ -617,7 +616,7 @@ public class EnhanceModulePanel : MonoBehaviour, IUIModuleSwitcher
         ClearSelectState();
         switch (InputManager.Ins.InputEquipmentType)
         {
-            case InputManager.TypeOfInputEquipment.KeyboardNMouse:
+            case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
                 ChangeToKnMMod(true);
                 break;
             case InputManager.TypeOfInputEquipment.Controller:

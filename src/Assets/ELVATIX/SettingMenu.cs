@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DarkTonic.MasterAudio;
 public class SettingMenu : MonoBehaviour
 {
     public enum CUR_PAGE
@@ -330,7 +329,7 @@ public class SettingMenu : MonoBehaviour
             TitleInterfaceMng.TitleInfMngIns.CurTitleInterfaceModule = TitleInterfaceMng.ModuleOfTitleInterface.Option;
         switch (InputManager.Ins.InputEquipmentType)
         {
-            case InputManager.TypeOfInputEquipment.Mouse:
+            case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
                 VirtualCursorManager.ToggleCursorVisible(true);
                 break;
             case InputManager.TypeOfInputEquipment.Controller:
@@ -371,7 +370,7 @@ public class SettingMenu : MonoBehaviour
         Btn_Back.gameObject.SetActive(false);
         switch (InputManager.Ins.InputEquipmentType)
         {
-            case InputManager.TypeOfInputEquipment.Mouse:
+            case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
                 VirtualCursorManager.ToggleCursorVisible(true);
                 break;
             case InputManager.TypeOfInputEquipment.Controller:

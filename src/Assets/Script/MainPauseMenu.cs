@@ -9,7 +9,6 @@ using System.Linq;
 using UnityEngine.Events;
 using System.Collections;
 using System;
-using Cinemachine;
 #endregion
 
 public class MainPauseMenu : MonoBehaviour, IUIModuleSwitcher
@@ -141,7 +140,7 @@ public class MainPauseMenu : MonoBehaviour, IUIModuleSwitcher
         InsMenu.Btn_Resume.gameObject.SetActive(true);
         InsMenu.Btn_Setting.gameObject.SetActive(true);
         InsMenu.Btn_Help.gameObject.SetActive(MainLevelScene.Instance.GamePart != MainLevelScene.PartOfGame.InTutorial);//教程内不激活
-        InsMenu.Btn_Giveup.gameObject.SetActive(MainLevelScene.Instance.GamePart != MainLevelScene.PartOfGame.InHall);//据点内不激活
+        InsMenu.Btn_Giveup.gameObject.SetActive(MainLevelScene.Instance.GamePart != MainLevelScene.PartOfGame.AtBornPlace);//据点内不激活
         InsMenu.Btn_SaveAndQuit.gameObject.SetActive(true);//>退出游戏
 
         if (UIManager.AbleToSaveWhenQuit())
@@ -171,7 +170,7 @@ public class MainPauseMenu : MonoBehaviour, IUIModuleSwitcher
             InsMenu._btnNav.selectOnUp = InsMenu.Btn_Giveup;
             InsMenu.Btn_SaveAndQuit.navigation = InsMenu._btnNav;
         }
-        else if (MainLevelScene.Instance.GamePart == MainLevelScene.PartOfGame.InHall)
+        else if (MainLevelScene.Instance.GamePart == MainLevelScene.PartOfGame.AtBornPlace)
         {
             InsMenu._btnNav = InsMenu.Btn_Setting.navigation;
             InsMenu._btnNav.selectOnDown = InsMenu.Btn_Help;
@@ -287,7 +286,7 @@ public class MainPauseMenu : MonoBehaviour, IUIModuleSwitcher
 
             InsMenu.m_CamEnableInLastCallout = true;
 
-            if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.Keyboard_Mouse)
+            if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.KeyboardAndMouse)
                 VirtualCursorManager.ToggleCursorVisible(true);
 
             TotalMMManager.WorkingEventSystem.SetSelectedGameObject(null);
@@ -445,7 +444,7 @@ public class MainPauseMenu : MonoBehaviour, IUIModuleSwitcher
             MidwaySaveManager.Instance.Save(true);
             MainLevelScene.Instance.PlayerDeadThisTime = true;
             MainLevelScene.Instance.IfPlayerDeadThisTime(true, false, false);
-            if (MainLevelScene.Instance.GamePart != MainLevelScene.PartOfGame.InHall)
+            if (MainLevelScene.Instance.GamePart != MainLevelScene.PartOfGame.AtBornPlace)
             {
                 MainLevelScene.Instance.AbleToContinue = false;
             }

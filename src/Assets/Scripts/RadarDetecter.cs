@@ -414,7 +414,7 @@ public class RadarDetecter : MonoBehaviour
                     BasicAvatar tempAva = FinalTargetObjList[a].GetComponent<BasicAvatar>();
                     if(tempAva)
                     {
-                        if(tempAva.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Living)
+                        if(tempAva.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive)
                         {
                             if(tempAva.IsInvisible)
                             {
@@ -431,7 +431,7 @@ public class RadarDetecter : MonoBehaviour
                     BasicAvatar tempAva = FinalTargetObjList[a].GetComponent<BasicAvatar>();
                     if (tempAva)
                     {
-                        if (tempAva.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Living)
+                        if (tempAva.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive)
                         {
                             if (tempAva.Invincible)
                             {
@@ -625,7 +625,7 @@ public class RadarDetecter : MonoBehaviour
             if (other.gameObject.layer == 10)
             {
                 BasicAvatar tempAva = other.gameObject.GetComponent<AvaSelfCollDetecter>().RelativeAva;
-                if (tempAva.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Living)
+                if (tempAva.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive)
                 {
                     DiscoveredObjList.Add(tempAva.gameObject);
                 }
@@ -639,7 +639,7 @@ public class RadarDetecter : MonoBehaviour
                 }
                 if (tempEnemy.BehavAvaWorkState == BehavAvatar.WorkStateOfBehavAva.Working)
                 {
-                    if (tempEnemy.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Living)
+                    if (tempEnemy.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive)
                     {
                         if (!DiscoveredObjList.Contains(tempEnemy.gameObject))
                         {
@@ -657,7 +657,7 @@ public class RadarDetecter : MonoBehaviour
                 }
                 if (tempEnemy.BehavAvaWorkState == BehavAvatar.WorkStateOfBehavAva.Working)
                 {
-                    if (tempEnemy.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Living)
+                    if (tempEnemy.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive)
                     {
                         if (!DiscoveredObjList.Contains(tempEnemy.gameObject))
                         {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -945,7 +944,7 @@ public class EquippedGearPanel : MonoBehaviour, IUIModuleSwitcher, IMidwaySaveab
     public void OnEquipComplete(Equipment e, Equipment.TypeOfEquipInstall actType)
     {
         if (MainLevelScene.Instance.GameState != MainLevelScene.GameTotalState.Ongoing) return;
-        if (actType == Equipment.TypeOfEquipInstall.Equip && !GearData.IsOriginEquipment(e.EquipmentID))
+        if (actType == Equipment.TypeOfEquipInstall.Normal && !GearData.IsOriginEquipment(e.EquipmentID))
         {
             RemoveEBoxFromInventory(RecordedSelectedEBox);
         }
@@ -955,11 +954,11 @@ public class EquippedGearPanel : MonoBehaviour, IUIModuleSwitcher, IMidwaySaveab
         {
             case Equipment.EquipmentType.Armor:
                 EquippedArBox.AssignEquipment(e);
-                if (actType == Equipment.TypeOfEquipInstall.Equip) UpdateInventoryPage(Equipment.EquipmentType.Armor);
+                if (actType == Equipment.TypeOfEquipInstall.Normal) UpdateInventoryPage(Equipment.EquipmentType.Armor);
                 break;
             case Equipment.EquipmentType.Engine:
                 EquippedEngBox.AssignEquipment(e);
-                if (actType == Equipment.TypeOfEquipInstall.Equip) UpdateInventoryPage(Equipment.EquipmentType.Engine);
+                if (actType == Equipment.TypeOfEquipInstall.Normal) UpdateInventoryPage(Equipment.EquipmentType.Engine);
                 break;
             case Equipment.EquipmentType.Weapon:
                 if (SelectedWSort == 1)
@@ -975,7 +974,7 @@ public class EquippedGearPanel : MonoBehaviour, IUIModuleSwitcher, IMidwaySaveab
                 break;
             case Equipment.EquipmentType.Core:
                 EquippedCoreBox.AssignEquipment(e);
-                if (actType == Equipment.TypeOfEquipInstall.Equip) UpdateInventoryPage(Equipment.EquipmentType.Core);
+                if (actType == Equipment.TypeOfEquipInstall.Normal) UpdateInventoryPage(Equipment.EquipmentType.Core);
                 break;
         }
         RemoveGearFromInventory(e);
@@ -1001,7 +1000,7 @@ public class EquippedGearPanel : MonoBehaviour, IUIModuleSwitcher, IMidwaySaveab
                 m_TempBox = EquippedArBox;
                 EquippedArBox.Select();
             }
-            if (actType == Equipment.TypeOfEquipInstall.Equip) OnSelectEquippedEBox(m_TempBox, m_ShowEquipDetailPanel);
+            if (actType == Equipment.TypeOfEquipInstall.Normal) OnSelectEquippedEBox(m_TempBox, m_ShowEquipDetailPanel);
         }
         if (MainLevelScene.PlayerSc.TotalMass > MainLevelScene.PlayerSc.CurMaxCarryWeight)
             UIManager.UIMInstance.ShowOverWeightTip();
@@ -1015,7 +1014,7 @@ public class EquippedGearPanel : MonoBehaviour, IUIModuleSwitcher, IMidwaySaveab
         EquippedGearDetailPanel.CleanDetailPanel();
         EquippedGearDetailPanel.gameObject.SetActive(false);
         AddRecycledEquipment(e, false);
-        if(actType == Equipment.TypeOfEquipInstall.Equip)
+        if(actType == Equipment.TypeOfEquipInstall.Normal)
         {
             switch (e.TypeOfEquipment)
             {
@@ -1202,7 +1201,7 @@ public class EquippedGearPanel : MonoBehaviour, IUIModuleSwitcher, IMidwaySaveab
         UIManager.UIMInstance.AssignCurUITotalModule(UIManager.TotalModuleOfUI.MachineLab);
         switch (InputManager.Ins.InputEquipmentType)
         {
-            case InputManager.TypeOfInputEquipment.KeyboardNMouse:
+            case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
                 TotalMMManager.WorkingEventSystem.SetSelectedGameObject(null);
                 OnLostFocusOnEquippedBox();
                 ToggleTips(false);

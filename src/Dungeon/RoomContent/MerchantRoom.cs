@@ -1,4 +1,5 @@
-using DrameTia;
+using MMMobile;
+using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MPUIKIT;
 
 /*
  *功能：一般的地牢房间

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using DrameTia;
+using MMMobile;
 
 
 /*
@@ -16,7 +16,7 @@ public class UnderRoom : DungeonRoom, IMidwaySaveable {
         public int[] LinkedRoomCoord = new int[2];
         public int LinkedId;
         public StateOfQuest State;
-        public List<DrameTia.SaveDataContainer> NpcSaveDataContainers;
+        public List<SaveDataContainer> NpcSaveDataContainers;
 
         public UnderRoomSaveData(UnderRoom _room) : base(_room) {
             if (_room == null) {

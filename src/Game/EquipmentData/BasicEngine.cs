@@ -231,7 +231,7 @@ public class BasicEngine : BodyEquipment
 
         // 默认Start()的阶段，游戏状态是 MainLevelScene.GameTotalState.Init ，所以只有在进入战斗后，且记录添加引擎时，才会调用下面的方法
         // 关于Awake()/Start()与安装引擎/应用引擎的猫腻：opened.
-        if (MainLevelScene.Instance.GameState != MainLevelScene.GameTotalState.Init)      // 若是先进入战斗，再调用绑定逻辑，则需要将载体的跨场景初始化更新代码放在引擎脚本
+        if (MainLevelScene.Instance.GameState != MainLevelScene.GameTotalState.Initialization)      // 若是先进入战斗，再调用绑定逻辑，则需要将载体的跨场景初始化更新代码放在引擎脚本
         {
             SpecialInitAction();
 
@@ -340,7 +340,7 @@ public class BasicEngine : BodyEquipment
         base.Update();
 
         // 引擎的激活状态控制执行代码的开关
-        if (TotalState == Equipment.EquipmentState.DeActive)
+        if (TotalState == Equipment.EquipmentState.InActive)
         {
             return;
         }
@@ -353,7 +353,7 @@ public class BasicEngine : BodyEquipment
 
 
         // UI系统是否处于非开启状态（例如开启插件模式必须所有的UI都未开启）
-        if (UIManager.UIMInstance.CurUITotalModule != UIManager.ModuleOfUI.NotHave)
+        if (UIManager.UIMInstance.CurUITotalModule != UIManager.TotalModuleOfUI.Null)
         {
             return;
         }

@@ -1086,7 +1086,7 @@ public class BehavAvatar : BasicAvatar
 
         if (ClassType == TypeOfClass.Enemy)
         {
-            BattleInfoShowMng.BIMInstance.ShowBattleInfoText(ifCritThisTime ? BattleInfoShowMng.TypeOfDmgInfo.CritDmg : BattleInfoShowMng.TypeOfDmgInfo.NormalDmg,
+            BattleInfoShowMng.BIMInstance.ShowBattleInfoText(ifCritThisTime ? BattleInfoShowMng.TypeOfDmgInfo.CriticDamage : BattleInfoShowMng.TypeOfDmgInfo.NormalDamage,
                 finalDamage, transform.position, true);
         }
     }

@@ -1,4 +1,3 @@
-using Dungeon;
 
 namespace AbActCondt
 {

@@ -40,7 +40,7 @@ namespace AbActCondt
 
                 if (tempActAb)
                 {
-                    IfPassCond = tempActAb.SwitchAnimState == BasicKineticModeComponent.TypeOfKinetic.Origin;
+                    IfPassCond = tempActAb.SwitchAnimState == BasicBEActiveAb.StateOfSwitchAnim.Origin;
                 }
                 else
                 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PathologicalGames;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 public class LTWPropByCountLayers : LTWPropertyPAb
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using BehaviorDesigner.Runtime;
-using BehaviorDesigner;
 using BehaviorDesigner.Runtime.Tasks;
 
 

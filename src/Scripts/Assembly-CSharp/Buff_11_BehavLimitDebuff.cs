@@ -70,11 +70,10 @@ public class BehavLimitDebuff : Buff
                 Enemy.TotalClassOfEnemy tce = TargetAvatar.GetComponent<Enemy>().EnemyTotalClass;
                 switch (tce)
                 {
-                    case Enemy.TotalClassOfEnemy.Normal:
+                    case Enemy.TotalClassOfEnemy.General:
                         LimitBehaviour();
                         break;
-                    case Enemy.TotalClassOfEnemy.BossBattlePart:
-                    case Enemy.TotalClassOfEnemy.Summonee:
+                    case Enemy.TotalClassOfEnemy.BossPartEnemy:
                         if(DurationType == TypeOfDuration.Forever)
                         {
                             LimitBehaviour();

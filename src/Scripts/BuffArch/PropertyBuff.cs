@@ -260,7 +260,7 @@ public class PropertyBuff : Buff
     {
         base.StartTheBuff();
         UpdateTargetAvaProperty();
-        if (SelfIcon && TargetAvatar.ClassType == AvatarClassType.PLAYER && BuffIcon)
+        if (SelfIcon && TargetAvatar.ClassType == BasicAvatar.TypeOfClass.Player && BuffIcon)
         {
             var parentTrans = UIManager.UIMInstance.PlayerBuffStateRoot;
 
@@ -329,7 +329,7 @@ public class PropertyBuff : Buff
                 break;
             case TypeOfProperty.WRotSpeed:
                 CalculateActualValueByMulti();
-                if (TargetAvatar.ClassType == AvatarClassType.PLAYER)
+                if (TargetAvatar.ClassType == BasicAvatar.TypeOfClass.Player)
                 {
                     TargetAvaWiw.GlobalWRotateSpeedRate *= ActualEffectValue;
                     TargetAvaWiw.EffectOnWRotSpeed();
@@ -468,7 +468,7 @@ public class PropertyBuff : Buff
         if (m_ExValue == "") return;
         switch (m_ExValueEffectType)
         {
-            case EXTRA_VALUE_EFFECT_TYPE.ADD:
+            case EXTRA_VALUE_EFFECT_TYPE.PLUS:
                 ActualEffectValue += PlayerExtraData.GetValueNode<float>(m_ExValue).NodeValue;
                 break;
             case EXTRA_VALUE_EFFECT_TYPE.MUL:
@@ -551,7 +551,7 @@ public class PropertyBuff : Buff
     protected override void Update()
     {
         base.Update();
-        if (DurationType == BuffDurationType.WithDuration && m_SpawnedBuffStateNode)
+        if (DurationType == TypeOfDuration.ByTime && m_SpawnedBuffStateNode)
             m_SpawnedBuffStateNode.ChangeIconFillAmount(
                 (FinishTime - Time.time) / DurationTime);
     }
@@ -592,7 +592,7 @@ public class PropertyBuff : Buff
                 TargetAvatar.EffectOnAtkSpeed();
                 break;
             case TypeOfProperty.WRotSpeed:
-                if (TargetAvatar.ClassType == AvatarClassType.PLAYER)
+                if (TargetAvatar.ClassType == BasicAvatar.TypeOfClass.Player)
                 {
                     TargetAvaWiw.GlobalWRotateSpeedRate /= ActualEffectValue;
                     TargetAvaWiw.EffectOnWRotSpeed();
@@ -735,7 +735,7 @@ public class PropertyBuff : Buff
 
         RecoverTargetAvaProperty();
         UpdateTargetAvaProperty();
-        if (TargetAvatar.ClassType == AvatarClassType.PLAYER)
+        if (TargetAvatar.ClassType == BasicAvatar.TypeOfClass.Player)
         {
             TargetPlayer.UpdateAllPropertyByEffect();
         }

@@ -2,13 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Rewired.ComponentControls.Effects;
-using Rewired.Components;
 using Projectile;
 using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 using DG.Tweening;
-using Extension;
 
 public class BodyEquipment : Equipment
 {
@@ -279,7 +275,7 @@ public class BodyEquipment : Equipment
         
         switch (TotalState)
         {
-            case EquipState.BeUnloaded:
+            case EquipmentState.InActive:
                 return;
         }
 
@@ -290,7 +286,7 @@ public class BodyEquipment : Equipment
         }
 
         if (UIManager.UIMInstance.CurUITotalModule !=
-            UIManager.TypeOfUITotalModule.BattleHUD)
+            UIManager.TotalModuleOfUI.Null)
         {
             return;
         }
@@ -304,7 +300,7 @@ public class BodyEquipment : Equipment
         if (MyActiveAbility || ExtraAbility)
         {
             //当角色的行动允许状态为None时，响应技能输入指令
-            if (RelativePlayer.PlayerTotalActPermitState == BasicPlayerController.TotalActionPermitState.None)
+            if (RelativePlayer.PlayerTotalActPermitState == Player.PlayerTotalActPermit.Free)
             {
                 //当玩家按下了技能键
                 KeyAction_PressSkillKey();

@@ -1,4 +1,3 @@
-using Rewired.Integration.UnityUI;
 using PathologicalGames;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,7 +7,6 @@ using UnityEngine.AddressableAssets;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using DataUnits;
 
 public class BasicTalentPAbBoxUI : CustomButton, ICancelHandler
 {

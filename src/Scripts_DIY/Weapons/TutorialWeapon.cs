@@ -1,10 +1,6 @@
-using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Rendering;
-using Spine;
 
-using Pathfinding;
 using PathologicalGames;
 using Sirenix.OdinInspector;
 

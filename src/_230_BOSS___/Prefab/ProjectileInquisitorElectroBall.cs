@@ -68,7 +68,7 @@ namespace Projectile
                     return;
                 }
 
-                if (relativePro.ProjectileCamp != this.ProjectileCamp && relativePro.ProjectileType == TypeOfProjectile.Normal)
+                if (relativePro.ProjectileCamp != this.ProjectileCamp && relativePro.ProjectileType == TypeOfProjectile.Bullet)
                 {
                     SplitProjectile(transform.right, relativePro);
                     RecycleByHit();

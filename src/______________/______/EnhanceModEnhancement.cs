@@ -1,4 +1,3 @@
-using ECM.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

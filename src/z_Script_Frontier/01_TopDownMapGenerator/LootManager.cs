@@ -5,7 +5,6 @@ using UnityEngine;
 using DG.Tweening;
 using MMMobile;
 using PathologicalGames;
-using Sirenix.Serialization;
 
 public class LootManager : MonoBehaviour, IMidwaySaveable {    
     public static LootManager LootMngIns;

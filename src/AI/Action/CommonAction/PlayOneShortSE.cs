@@ -21,8 +21,7 @@ public class PlayOneShortSE : Action
     {
         if (enemyAudio)
         {
-            AudioManager.AudioMngIns.PlayOneShortSE(AudioClip.Value, AudioManager.AudioMngIns.SFXVolume, 
-                transform.position);
+            enemyAudio.PlayOneShot(AudioClip.Value, AudioManager.AudioMngIns.FinalSEVol);
 
             return TaskStatus.Success;
         }

@@ -241,7 +241,7 @@ namespace AutomataAbility
                 }
             }
 
-            if (MyAutomataOwner.AvatarTotalState == AvatarTotalStateOfAm.Active && !MyAutomataOwner.IsShutDown)
+            if (MyAutomataOwner.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive && !MyAutomataOwner.IsShutDown)
             {
                 if (!IfAssignNewAnimStateOnEnd)
                 {
@@ -318,7 +318,7 @@ namespace AutomataAbility
                 MyAutomataOwner.RecoverRotWByGo(gameObject);
             }
             
-            if (MyAutomataOwner.AvatarTotalState == AvatarTotalStateOfAm.Active && !MyAutomataOwner.IsShutDown)
+            if (MyAutomataOwner.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive && !MyAutomataOwner.IsShutDown)
             {
                 if (TargetBodyAnimStateName != "")
                 {

@@ -61,7 +61,7 @@ public class BodyEAbBoxManager : MonoBehaviour
             //按键表打开，根据当前输入设备开启技能提示图
             switch (InputManager.Ins.InputEquipmentType)
             {
-                case InputManager.TypeOfInputEquipment.KnM:
+                case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
                     ArmorKeyTip_JS.SetActive(false);
                     EngineKeyTip_JS.SetActive(false);
 

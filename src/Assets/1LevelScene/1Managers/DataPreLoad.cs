@@ -2,9 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using BehaviorDesigner.Runtime;
-using Newtonsoft.Json;
-using Sirenix.Serialization;
-using UnityEngine.ResourceManagement.ResourceLocations;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.AddressableAssets;
 
@@ -822,19 +819,19 @@ public class DataPreLoad : MonoBehaviour
 		switch (doorDir)
 		{
 			case DOOR_POSITION.UP:
-				return doorType == Door.TypeOfDoor.normal
+				return doorType == Door.TypeOfDoor.NormalDoor
 					? NormalDoorGroup[(int) DOOR_POSITION.UP].gameObject
 					: BossRoomPortal[(int) DOOR_POSITION.UP].gameObject;
 			case DOOR_POSITION.DOWN:
-				return doorType == Door.TypeOfDoor.normal
+				return doorType == Door.TypeOfDoor.NormalDoor
 					? NormalDoorGroup[(int) DOOR_POSITION.DOWN].gameObject
 					: BossRoomPortal[(int) DOOR_POSITION.DOWN].gameObject;
 			case DOOR_POSITION.LEFT:
-				return doorType == Door.TypeOfDoor.normal
+				return doorType == Door.TypeOfDoor.NormalDoor
 					? NormalDoorGroup[(int) DOOR_POSITION.LEFT].gameObject
 					: BossRoomPortal[(int) DOOR_POSITION.LEFT].gameObject;
 			case DOOR_POSITION.RIGHT:
-				return doorType == Door.TypeOfDoor.normal
+				return doorType == Door.TypeOfDoor.NormalDoor
 					? NormalDoorGroup[(int) DOOR_POSITION.RIGHT].gameObject
 					: BossRoomPortal[(int) DOOR_POSITION.RIGHT].gameObject;
 			default:

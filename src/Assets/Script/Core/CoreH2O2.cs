@@ -1,10 +1,7 @@
 using UnityEngine;
 
-using Pathfinding;
-using Pathfinding.RVO;
 using PathologicalGames;
 using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 
 public class CoreH2O2 : BasicCore
 {

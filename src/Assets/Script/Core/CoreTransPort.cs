@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Pathfinding;
-using Pathfinding.RVO;
 using PathologicalGames;
 using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 
 public class CoreTransPort : BasicCore
 {

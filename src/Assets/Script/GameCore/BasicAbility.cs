@@ -3,10 +3,8 @@ using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
 
 using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 using PathologicalGames;
 using DG.Tweening;
-using Spine;
 
 public class BasicAbility : MonoBehaviour
 {

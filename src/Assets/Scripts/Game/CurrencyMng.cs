@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DrameTia;
-using DrameTiaUI;
+using MMMobile;
 using PathologicalGames;
 using TMPro;
 using UnityEngine;

@@ -237,7 +237,7 @@ public class TalentUnlockPanel : MonoBehaviour,IUIModuleSwitcher
 
 			StartCoroutine(DelySelect());
 		}
-		else if (equimentType == InputManager.TypeOfInputEquipment.KeyboardNMouse)
+		else if (equimentType == InputManager.TypeOfInputEquipment.KeyboardAndMouse)
 		{
 			ToggleControllerTips(false);
 			ToggleKNMTipsList(true);

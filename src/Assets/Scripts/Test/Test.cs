@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Sirenix.Serialization;
 using PathologicalGames;
 using BehaviorDesigner.Runtime;
 using DG.Tweening;

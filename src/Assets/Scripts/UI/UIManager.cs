@@ -5,10 +5,8 @@ using System.Collections.Generic;
 using PathologicalGames;
 using System;
 using Rewired;
-using Cinemachine;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
-using DialogueSys;
 using UnityEngine.Events;
 using Pixeye.Unity;
 using static MachineLabUI;
@@ -824,7 +822,7 @@ public class UIManager : MonoBehaviour
 
     public void ShowTutorialBookInMLab()
     {
-        if (MainLevelScene.Instance.GamePart == MainLevelScene.PartOfGame.InTutorial && TutorBookMng.TutoBookMode == TutorialBookMng.ModeOfTutoBook.CommandMode)
+        if (MainLevelScene.Instance.GamePart == MainLevelScene.PartOfGame.InTutorial && TutorBookMng.TutoBookMode == TutorialBookMng.ModeOfTutoBook.TempMode)
         {
             TutorBookMng.TemporarilyToggleBookPanel(true);
         }
@@ -1264,8 +1262,7 @@ public class UIManager : MonoBehaviour
     public void ActiveMachineLab()
     {
         InputManager.AbleToChangeInputGearType = false;
-        if (MainLevelScene.PlayerSc.PlayerMoveState == Player.StateOfPlayerMove.Run 
-            || MainLevelScene.PlayerSc.PlayerMoveState == Player.StateOfPlayerMove.Walk)
+        if (MainLevelScene.PlayerSc.PlayerMoveState == Player.StateOfPlayerMove.Walk)
         {
             MainLevelScene.PlayerSc.StopMovingSE();
         }

@@ -51,7 +51,7 @@ public class AutoQuitTip : MonoBehaviour
 
         switch (InputManager.Ins.InputEquipmentType)
         {
-            case InputManager.TypeOfInputEquipment.KeyMouse:
+            case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
                 m_JSConfirmTip.SetActive(false);
                 break;
             case InputManager.TypeOfInputEquipment.Controller:

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using PathologicalGames;
-using DialogueEditor;
 
 public class EGoodsButton : ELootButton
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using DialogueEditor;
 using TMPro;
 using UnityEngine.UI;
 

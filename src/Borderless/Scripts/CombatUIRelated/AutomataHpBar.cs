@@ -1,5 +1,4 @@
 using DG.Tweening;
-using RTGame;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using RTGame;
 
 /// <summary>
 /// 伤害浮动信息

@@ -592,7 +592,7 @@ public class AbActAmLaunchPro : BasicAbAction
 
             //具体设置射线长度，射线图片位置和大小
             //需注意：" imapct.EndPosition = rayStartPos; impact.NextJumpOrient = towardVec; impact.LastImpactCenter = new Vector3(-1000, -1000, 0.0f);" 右上的设置是最初始射线需要提前设置的三个值
-            clonePro.SetRaySizeProperty(RayMaxDistance,RayWidth,RayImageWidth);
+            clonePro.SetRaySizeProperty(RayMaxDistance,RayWidth,RayImageWidth, 1f);
             LaserRayPros[CurBounceIndex].RayWidth = RayWidth;
 
 
@@ -780,7 +780,7 @@ public class AbActAmLaunchPro : BasicAbAction
             for (int i = 0; i < SpawnedProList.Count; i++)
             {
                 tempPro = SpawnedProList[i];
-                if (tempPro.ProjectileType == Projectile.BasicProjectile.TheProType.GeneralPro)//集合内只有可能有一种类型的pro
+                if (tempPro.ProjectileType == Projectile.BasicProjectile.TypeOfProjectile.Bullet)//集合内只有可能有一种类型的pro
                 {
                     tempPro.SetAsSpawnInObs();
                 }
@@ -795,7 +795,7 @@ public class AbActAmLaunchPro : BasicAbAction
             for (int i = 0; i < SpawnedProList.Count; i++)
             {
                 tempPro = SpawnedProList[i];
-                if (tempPro.ProjectileType == Projectile.BasicProjectile.TheProType.GeneralPro)
+                if (tempPro.ProjectileType == Projectile.BasicProjectile.TypeOfProjectile.Bullet)
                 {
                     tempPro.SetAsNotSpawnInObs();
                 }

@@ -362,7 +362,7 @@ public class TalentPAbPoolManager : MonoBehaviour, IUIModuleSwitcher, IMidwaySav
 
         switch (InputManager.Ins.InputEquipmentType)
         {
-            case InputManager.TypeOfInputEquipment.KeyboardNMouse:
+            case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
                 ToggleTips(false, ControllerTipsList);
                 ToggleTips(true,  KnMTipsList);
                 VirtualCursorManager.ToggleCursorVisible(true);
@@ -1656,7 +1656,7 @@ public class TalentPAbPoolManager : MonoBehaviour, IUIModuleSwitcher, IMidwaySav
 
     public void CheckAndTryToShowPAbDeatilPanel(bool targetBool)
     {
-        if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.KeyboardNMouse)
+        if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.KeyboardAndMouse)
         {
             if (CurPEnterPAbBox == null || !CurPEnterPAbBox.gameObject.activeInHierarchy)
             {

@@ -249,10 +249,10 @@ public class EquipmentUnlockPanel : MonoBehaviour, IUnlockFunction, IUIModuleSwi
 
         MainLevelScene.PlayerSc.TogglePlayerActionPermit(true, gameObject);
         UIManager.UIMInstance.AssignCurUITotalModule(UIManager.TotalModuleOfUI.Null);
-        Btn_Armor.ChangeButtonActionState(CustomButton.TARGET_STATE.ON_ENTER, false);
-        Btn_Engine.ChangeButtonActionState(CustomButton.TARGET_STATE.ON_ENTER, false);
-        Btn_Core.ChangeButtonActionState(CustomButton.TARGET_STATE.ON_ENTER, false);
-        Btn_Weapon.ChangeButtonActionState(CustomButton.TARGET_STATE.ON_ENTER, false);
+        Btn_Armor.ChangeButtonActionState(1, false);
+        Btn_Engine.ChangeButtonActionState(1, false);
+        Btn_Core.ChangeButtonActionState(1, false);
+        Btn_Weapon.ChangeButtonActionState(1, false);
 
         gameObject.SetActive(false);
         EDetailPanel.gameObject.SetActive(false);
@@ -314,7 +314,7 @@ public class EquipmentUnlockPanel : MonoBehaviour, IUnlockFunction, IUIModuleSwi
                     return;
 
 
-                m_LastChosenBtn.ChangeButtonActionState(CustomButton.TARGET_STATE.ON_CHOOSEN, false);
+                m_LastChosenBtn.ChangeButtonActionState(2, false);
                 m_LastChosenBtn = Btn_Armor;
                 SpawnAndDisplayEqList(m_ArmorIDList);
                 break;
@@ -324,7 +324,7 @@ public class EquipmentUnlockPanel : MonoBehaviour, IUnlockFunction, IUIModuleSwi
                 if (m_LastChosenBtn == Btn_Engine)
                     return;
 
-                m_LastChosenBtn.ChangeButtonActionState(CustomButton.TARGET_STATE.ON_CHOOSEN, false);
+                m_LastChosenBtn.ChangeButtonActionState(2, false);
                 SpawnAndDisplayEqList(m_EngineIDList);
                 m_LastChosenBtn = Btn_Engine;
                 break;
@@ -334,7 +334,7 @@ public class EquipmentUnlockPanel : MonoBehaviour, IUnlockFunction, IUIModuleSwi
                 if (m_LastChosenBtn == Btn_Core)
                     return;
 
-                m_LastChosenBtn.ChangeButtonActionState(CustomButton.TARGET_STATE.ON_CHOOSEN, false);
+                m_LastChosenBtn.ChangeButtonActionState(2, false);
                 SpawnAndDisplayEqList(m_CoreIDList);
                 m_LastChosenBtn = Btn_Core;
                 break;
@@ -344,13 +344,13 @@ public class EquipmentUnlockPanel : MonoBehaviour, IUnlockFunction, IUIModuleSwi
                 if (m_LastChosenBtn == Btn_Weapon)
                     return;
 
-                m_LastChosenBtn.ChangeButtonActionState(CustomButton.TARGET_STATE.ON_CHOOSEN, false);
+                m_LastChosenBtn.ChangeButtonActionState(2, false);
                 SpawnAndDisplayEqList(m_WeaponIDList);
                 m_LastChosenBtn = Btn_Weapon;
                 break;
         }
 
-        m_LastChosenBtn.ChangeButtonActionState(CustomButton.TARGET_STATE.ON_CHOOSEN, true);
+        m_LastChosenBtn.ChangeButtonActionState(2, true);
     }
 
     protected void SpawnAndDisplayEqList(List<int> IDList)
@@ -546,7 +546,7 @@ public class EquipmentUnlockPanel : MonoBehaviour, IUnlockFunction, IUIModuleSwi
 
         switch (InputManager.Ins.InputEquipmentType)
         {
-            case TypeOfInputEquipment.KeyBoradNMouse:
+            case TypeOfInputEquipment.KeyboardAndMouse:
                 ChangeToKeyboradNMouseMode(true);
 
                 break;

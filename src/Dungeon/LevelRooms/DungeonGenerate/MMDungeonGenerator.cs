@@ -2307,7 +2307,7 @@ public class MMDungeonGenerator : MonoBehaviour,IMidwaySaveable
                 break;
         }
 
-        if (job == Enemy.JobOfEnemy.Random)
+        if (job == Enemy.JobOfEnemy.Null)
         {
             switch (Random.Range(1, 8))
             {

@@ -1,4 +1,3 @@
-using DungeonMap;
 using MMMobile;
 using System.Collections;
 using System.Collections.Generic;

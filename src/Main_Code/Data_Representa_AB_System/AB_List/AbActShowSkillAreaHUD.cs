@@ -91,7 +91,7 @@ public class AbActShowSkillAreaHUD : AbActSpawnEffectObj
 
         switch (WarnAreaType)
         {
-            case SkillAreaEffect.TypeOfSkillArea.Rectangle:
+            case SkillAreaEffect.TypeOfSkillArea.Rect:
                 CursorEffectFollowPos = CursorWorldPos;
                 break;
             case SkillAreaEffect.TypeOfSkillArea.Circle:

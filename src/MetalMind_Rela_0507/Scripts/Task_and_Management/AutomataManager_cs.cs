@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using PathologicalGames;
 using AutomataAbility;
-using TotalMMManager;
 
 
 public class AutomataManager : MonoBehaviour 

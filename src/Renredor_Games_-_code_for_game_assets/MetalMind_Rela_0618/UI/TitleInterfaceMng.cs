@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using System.Collections;
 using Rewired;
 using PathologicalGames;
-using TotalMMManager;
+using static TotalMMManager;
 using DG.Tweening;
 
 
@@ -289,7 +289,7 @@ public class TitleInterfaceMng : MonoBehaviour
 	//continue game
 	public void ContinueGame()
 	{
-		TotalMMMng.StartByContinue = true;
+		TotalMMManager.StartByContinue = true;
 		StartGame();
 	}
 
@@ -301,26 +301,26 @@ public class TitleInterfaceMng : MonoBehaviour
 			ProcessLostPanel.transform.localScale = Vector3.one;
 			if(InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.Controller)
 			{
-				TotalMMMng.WorkingEventSystem.SetSelectedGameObject(Btn_ConfirmLostProcess.gameObject);
+				TotalMMManager.WorkingEventSystem.SetSelectedGameObject(Btn_ConfirmLostProcess.gameObject);
 			}
 		}
 		else
 		{
-			TotalMMMng.StartByContinue = false;
+			TotalMMManager.StartByContinue = false;
 			StartGame();
 		}
 	}
 
 	public void BtnFunc_ConfirmLostProcess()
 	{
-		TotalMMMng.StartByContinue = false;
+		TotalMMManager.StartByContinue = false;
 		StartGame();
 	}
 
 	public void BtnFunc_CancelLostProcess()
 	{
 		ProcessLostPanel.transform.localScale = Vector3.zero;
-		TotalMMMng.WorkingEventSystem.SetSelectedGameObject(Btn_Continue.gameObject);
+		TotalMMManager.WorkingEventSystem.SetSelectedGameObject(Btn_Continue.gameObject);
 	}
 
 	protected void StartGame()
@@ -342,7 +342,7 @@ public class TitleInterfaceMng : MonoBehaviour
 	//打开设置界面
 	public void OpenOption()
 	{
-		TotalMMMng.WorkingEventSystem.SetSelectedGameObject(null);
+		TotalMMManager.WorkingEventSystem.SetSelectedGameObject(null);
 		OptionInterface.BeOpenedAsTitlePageOption();
 		CurTitleInterfaceModule = ModuleOfTitleInterface.Option;
 	}
@@ -354,7 +354,7 @@ public class TitleInterfaceMng : MonoBehaviour
 
 	public void OpenCredit()
 	{
-		TotalMMMng.WorkingEventSystem.SetSelectedGameObject(null);
+		TotalMMManager.WorkingEventSystem.SetSelectedGameObject(null);
 		Cont_Credit.SetActive(true);
 		if(m_CoroCreditInputCheck == null)
 		{
@@ -369,12 +369,12 @@ public class TitleInterfaceMng : MonoBehaviour
 		{
 			if(_showContinue)
 			{
-				TotalMMMng.WorkingEventSystem.SetSelectedGameObject(Btn_Continue.gameObject);
+				TotalMMManager.WorkingEventSystem.SetSelectedGameObject(Btn_Continue.gameObject);
 				Btn_Continue.Select();
 			}
 			else
 			{
-				TotalMMMng.WorkingEventSystem.SetSelectedGameObject(Btn_Start.gameObject);
+				TotalMMManager.WorkingEventSystem.SetSelectedGameObject(Btn_Start.gameObject);
 			}
 		}
 		m_CoroCreditInputCheck = null;

@@ -31,9 +31,6 @@ public class AbActBodyEqLaunchPro : BodyEqAbAction
                         triggerSourcePro = AvaOwnerAtked.ProHurtMeThisTime;
                         break;
 
-                    case BasicPassiveAbility.TypeOfTriggerAction.OnProDmgRes:
-                    case BasicPassiveAbility.TypeOfTriggerAction.OnProOnHitDmgRes:
-                    case BasicPassiveAbility.TypeOfTriggerAction.OnProOnTimeoutDmgRes:
                     case BasicPassiveAbility.TypeOfTriggerAction.OnProRecycle:
                         triggerSourcePro = ProWhichHitTarget;
                         break;

@@ -355,7 +355,7 @@ public class TutorialBookMng : TagButtonManager, IUIModuleSwitcher
                 m_CurDetailScrollRect = DetailScrollRectList[i];
                 switch (InputManager.Ins.InputEquipmentType)
                 {
-                    case InputManager.TypeOfInputEquipment.MouseAndKeyBoard:
+                    case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
                         ToggleTips(false, ControllerTipsList);
                         ToggleTips(true, KnMTipList);
                         break;

@@ -2,13 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using PathologicalGames;
 using PlayTextSupport;
-using Rewired.ComponentControls.Effects;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Serialization;
 using GraphSpace;
-using Newtonsoft.Json.Linq;
-using Sirenix.Utilities;
 using TMPro;
 
 public class TutorialManager : MonoBehaviour

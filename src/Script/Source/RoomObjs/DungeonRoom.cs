@@ -269,7 +269,7 @@ public class DungeonRoom: MonoBehaviour, IMidwaySaveable
             SpawnNewEnemyPermission = false;
             KillAllAliveEnemy();
             OpenRoomAllDoors();
-            if (URPortal && URPortal.PortalOwnerType == UnderRoomPortal.PortalOwner.EnemyRoom && URPortal.IfSetInUse)
+            if (URPortal && URPortal.PortalOwnerType == UnderRoomPortal.OwnerOfPortal.NormalRoom && URPortal.IfSetInUse)
             {
                 if (URPortal.LinkedRoom)
                 {
@@ -1097,7 +1097,7 @@ public class DungeonRoom: MonoBehaviour, IMidwaySaveable
             {
                 OpenRoomAllDoors();
             }
-            if (URPortal && URPortal.PortalOwnerType == UnderRoomPortal.PortalOwner.EnemyRoom && URPortal.IfSetInUse)
+            if (URPortal && URPortal.PortalOwnerType == UnderRoomPortal.OwnerOfPortal.NormalRoom && URPortal.IfSetInUse)
             {
                 if (URPortal.LinkedRoom)
                 {
@@ -1498,7 +1498,7 @@ public class DungeonRoom: MonoBehaviour, IMidwaySaveable
             BuffPrefabBase.Instance.m_SpawnedOutBattleSpdBuff = ThePlayer.SpawnAndAssignBuff<Player>(OutBattleSpdBuffPre, ThePlayer, OutBattleSpdBuffV);
             ThePlayer.CheckBuffAndAdd(BuffPrefabBase.Instance.m_SpawnedOutBattleSpdBuff);
         }
-        if (URPortal && URPortal.PortalOwnerType == UnderRoomPortal.PortalOwner.EnemyRoom && URPortal.IfSetInUse)
+        if (URPortal && URPortal.PortalOwnerType == UnderRoomPortal.OwnerOfPortal.NormalRoom && URPortal.IfSetInUse)
         {
             if (URPortal.LinkedRoom)
             {
@@ -1756,8 +1756,7 @@ public class DungeonRoom: MonoBehaviour, IMidwaySaveable
         UnderRoomPortal TheURPortal;
         switch (theUR.UnderRoomType)
         {
-            case UnderRoom.UNDER_ROOM_TYPE.EVENT_UP:
-            case UnderRoom.UNDER_ROOM_TYPE.EVENT_DOWN:
+            case UnderRoom.UNDER_ROOM_TYPE.EVENT:
             default:
                 TheURPortal = MMDungeonGenerator.MMDGIns.RoomComponentPool.Spawn(DataPreLoad.UnderRoomPortal_Event_Up).GetComponent<UnderRoomPortal>();
                 break;

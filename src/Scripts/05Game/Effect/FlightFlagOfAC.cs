@@ -150,7 +150,7 @@ public class FlightFlagOfAC : MonoBehaviour
 
                             if (CurrentTargetObj)
                             {
-                                if (CurTargetAva.AvatarTotalState == BasicAvatar.BasicTypeOfTotalState.Vigor)
+                                if (CurTargetAva.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive)
                                 {
                                     transform.position = CurrentTargetObj.transform.position;
                                 }

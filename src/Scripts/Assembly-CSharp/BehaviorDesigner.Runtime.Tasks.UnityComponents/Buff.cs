@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using DrameTia;
+using MMMobile;
 using PathologicalGames;
 using Pixeye.Unity;
 
@@ -473,7 +473,7 @@ public class Buff : MonoBehaviour,IMidwaySaveable
     public virtual void InitBuff(BasicAvatar targetAva)
     {
         TargetAvatar = targetAva;
-        if (TargetAvatar.BodyStruct == BasicAvatar.ClassOfStruct.AvaPlusWeapon)
+        if (TargetAvatar.BodyStruct == BasicAvatar.StructOfBody.WithIndieWeapon)
         {
             TargetAvaWiw = TargetAvatar.GetComponent<AvaWithIndeWeapon>();
         }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using GraphSpace;
-using DrameTia;
+using MMMobile;
 using System.Collections;
 using System.Collections.Generic;
 using PlayTextSupport;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using GraphSpace;
-using DrameTia;
+using MMMobile;
 
 using PlayTextSupport;
 /// <summary>

@@ -139,7 +139,7 @@ namespace BehaviorDesigner.Runtime.Tasks
             }
 
             // 玩家生命体数量为0时
-            if (MyAutomata && MyAutomata.AmTotalClass == AutomataTotalClass.Other)
+            if (MyAutomata && MyAutomata.AmTotalClass == Automata.TotalClassOfAutomata.Virtual)
             {
                 return TaskStatus.Failure;
             }

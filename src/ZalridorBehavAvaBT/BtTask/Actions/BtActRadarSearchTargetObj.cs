@@ -165,7 +165,7 @@ namespace BehaviorDesigner.Runtime.Tasks
                 return TaskStatus.Success;
             }
 
-            if (AvaTaskResult != BehavAvatar.BtTaskResult.Untouched)
+            if (AvaTaskResult != BehavAvatar.BtTaskResult.None)
             {
                 if (AvaTaskResult == BehavAvatar.BtTaskResult.Running)
                 {

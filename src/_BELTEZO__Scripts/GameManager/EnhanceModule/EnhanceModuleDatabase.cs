@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Experimental.Rendering;
 
 [CreateAssetMenu(menuName = "CustomObject/EnhanceModuleData/EnhanceModuleDatabase")]
 public class EnhanceModuleDatabase : ScriptableObject

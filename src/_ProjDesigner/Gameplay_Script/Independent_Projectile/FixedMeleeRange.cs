@@ -165,7 +165,7 @@ public class FixedMeleeRange : NonSpritePro
 			other.GetComponent<BasicProjectile>()){
 			var EnermyPro = other.GetComponent<BasicProjectile>();
 			if(EnermyPro.ProjectileCamp != ProjectileCamp &&
-				EnermyPro.ProjectileType == TypeOfProjectile.Straight){ // 避免近战攻击弹道
+				EnermyPro.ProjectileType == TypeOfProjectile.Bullet){ // 避免近战攻击弹道
 				// 近战会作用于子弹，进行[现假散灭]的操作
 				EnermyPro.BeEliminated();
 			}

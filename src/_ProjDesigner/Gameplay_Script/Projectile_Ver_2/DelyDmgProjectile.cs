@@ -4,8 +4,6 @@ using UnityEngine;
 using DG.Tweening;
 using Sirenix.OdinInspector;
 using System;
-using UnityEngine.Rendering.Universal;
-using UnityEngine.Rendering;
 
 namespace Projectile
 {

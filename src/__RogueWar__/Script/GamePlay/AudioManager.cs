@@ -359,7 +359,7 @@ public class AudioManager : MonoBehaviour
 
 	public void CreatePoolForTitleScene()
 	{
-		if (TotalMMManager.TotalMMMng.CurBaseScene == TotalMMManager.GameBaseScene.Title)
+		if (TotalMMManager.TotalMMMng.CurBaseScene == TotalMMManager.GameBaseScene.TitleScene)
 		{
 			SEPool_TitleScene = PoolManager.Pools.Create("SEPool_TitleScene");
 			SEPool_TitleScene.dontReparent = false;
@@ -388,7 +388,7 @@ public class AudioManager : MonoBehaviour
 	{
 		DestroyPoolForTitleScene();
 		TotalMMManager.GameBaseScene curBaseScene = TotalMMManager.TotalMMMng.CurBaseScene;
-		if (TotalMMManager.GameBaseScene.Title == curBaseScene || curBaseScene != TotalMMManager.GameBaseScene.MainLevel)
+		if (TotalMMManager.GameBaseScene.TitleScene == curBaseScene || curBaseScene != TotalMMManager.GameBaseScene.MainLevel)
 		{
 			return;
 		}
@@ -409,7 +409,7 @@ public class AudioManager : MonoBehaviour
 	private void Update()
 	{
 		TotalMMManager.GameBaseScene curBaseScene = TotalMMManager.TotalMMMng.CurBaseScene;
-		if (TotalMMManager.GameBaseScene.Title == curBaseScene || curBaseScene != TotalMMManager.GameBaseScene.MainLevel)
+		if (TotalMMManager.GameBaseScene.TitleScene == curBaseScene || curBaseScene != TotalMMManager.GameBaseScene.MainLevel)
 		{
 			return;
 		}

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using TMPro;
-using Sirenix;
 
 
 public class EnhanceModuleLevelPanel : MonoBehaviour

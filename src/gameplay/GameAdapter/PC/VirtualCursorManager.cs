@@ -252,7 +252,7 @@ public class VirtualCursorManager : MonoBehaviour
     {
         //场景没初始化的不展开移动检测，主场景加载完成之前操作鼠标，此时还妹有动作对象，需要如此处理
         if(!MainLevelScene.Instance || MainLevelScene.Instance.GameState == MainLevelScene.GameTotalState.Generating
-                                    || MainLevelScene.Instance.GameState == MainLevelScene.GameTotalState.Null){
+                                    || MainLevelScene.Instance.GameState == MainLevelScene.GameTotalState.Initialization){
             return;
         }
         

@@ -1,4 +1,3 @@
-using Pathfinding;
 using UnityEngine;
 
 public class Am_SpiderMine : Automata

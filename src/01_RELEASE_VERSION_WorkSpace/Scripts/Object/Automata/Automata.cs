@@ -1,4 +1,3 @@
-using Pathfinding;
 using Pixeye.Unity;
 using Sirenix.OdinInspector;
 using System.Collections;

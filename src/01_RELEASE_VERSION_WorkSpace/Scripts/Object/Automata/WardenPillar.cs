@@ -1,4 +1,3 @@
-using Pathfinding;
 using Projectile;
 using Sirenix.OdinInspector;
 using UnityEngine;

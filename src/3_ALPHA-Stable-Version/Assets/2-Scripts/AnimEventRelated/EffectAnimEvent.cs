@@ -1,6 +1,5 @@
 using Pixeye.Unity;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 public class EffectAnimEvent : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using EnemyAbility;
 using Pixeye.Unity;
 using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -53,7 +52,7 @@ public class EnemyAnimEvent : MonoBehaviour
             return;
         }
         Owner = e;
-        if (Owner.BodyStruct == Enemy.TypeOfBodyStruct.Single&&Owner.IndieWeaponObj)
+        if (Owner.BodyStruct == BasicAvatar.StructOfBody.WithIndieWeapon&&Owner.IndieWeaponObj)
         {
             WeaponAnim = Owner.IndieWeaponObj.MyAnimator;
         }
@@ -119,7 +118,7 @@ public class EnemyAnimEvent : MonoBehaviour
         Owner.OnEnterDeath();
         if (OnEnterDeathEffectPre)
         {
-            OnEnterDeathEffect=Owner.SpawnEffectAtSpecificPos(OnEnterDeathEffectPre, Owner.transform.position);
+            OnEnterDeathEffect=Owner.SpawnEffectAtSpecificPos(OnEnterDeathEffectPre, Owner.transform.position, BasicAvatar.TypeOfEffectRenderSort.CoverOwner);
             OnEnterDeathEffect.SyncRenderSortWithAnObj(Owner,EffectAnimObj.TypeOfSyncWithObjSort.CoverTarget);
         }
 
@@ -134,7 +133,7 @@ public class EnemyAnimEvent : MonoBehaviour
         }
         if (OnEndDeathEffectPre)
         {
-            OnEndDeathEffect=Owner.SpawnEffectAtSpecificPos(OnEndDeathEffectPre, Owner.transform.position);
+            OnEndDeathEffect=Owner.SpawnEffectAtSpecificPos(OnEndDeathEffectPre, Owner.transform.position, BasicAvatar.TypeOfEffectRenderSort.CoverOwner);
             OnEndDeathEffect.SyncRenderSortWithAnObj(Owner, EffectAnimObj.TypeOfSyncWithObjSort.CoverTarget);
         }
 
@@ -207,7 +206,7 @@ public class EnemyAnimEvent : MonoBehaviour
                 return;
         }
        
-        Owner.SpawnEffectAtSpecificPos(relEffectPre, transform.position);
+        Owner.SpawnEffectAtSpecificPos(relEffectPre, transform.position, BasicAvatar.TypeOfEffectRenderSort.CoverOwner);
     }
 
     private void RandomSelectDeadBodyByProperty(int targetNum,int sizeIndex)

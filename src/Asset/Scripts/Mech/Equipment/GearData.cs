@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using CSV;
 public class GearData 
 {
     public static GearData _gearData;

@@ -389,7 +389,7 @@ public class AbActWeaponLaunchPro : BasicAbAction
             }
 
             //5.assign property and set ray pos
-            spawnedPro.SetRaySizeProperty(RayMaxDistance, RayWidth, RayImageWidth);
+            spawnedPro.SetRaySizeProperty(RayMaxDistance, RayWidth, RayImageWidth, 1f);
             //5.1.handle bounce
             returnList[tempIndex].RayWidth = RayWidth;
             ifKeepToSet = returnList[tempIndex].SetRay(
@@ -609,7 +609,7 @@ public class AbActWeaponLaunchPro : BasicAbAction
             {
                 var tempPro = SpawnedProListThisFire[i];
                 //general pro
-                if (tempPro.ProjectileType == Projectile.BasicProjectile.TypeOfProjectile.GeneralPro)
+                if (tempPro.ProjectileType == Projectile.BasicProjectile.TypeOfProjectile.Bullet)
                 {
                     tempPro.SetAsSpawnInObs();
                 }
@@ -626,7 +626,7 @@ public class AbActWeaponLaunchPro : BasicAbAction
             for (int i = 0; i < SpawnedProListThisFire.Count; i++)
             {
                 var tempPro = SpawnedProListThisFire[i];
-                if (tempPro.ProjectileType == Projectile.BasicProjectile.TypeOfProjectile.GeneralPro)
+                if (tempPro.ProjectileType == Projectile.BasicProjectile.TypeOfProjectile.Bullet)
                 {
                     tempPro.SetAsNotSpawnInObs();
                 }

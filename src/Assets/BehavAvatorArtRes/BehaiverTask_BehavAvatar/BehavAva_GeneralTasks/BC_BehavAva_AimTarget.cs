@@ -1,4 +1,4 @@
-using BehavAvatar;
+using static BehavAvatar;
 using UnityEngine;
 
 #pragma warning disable 1591

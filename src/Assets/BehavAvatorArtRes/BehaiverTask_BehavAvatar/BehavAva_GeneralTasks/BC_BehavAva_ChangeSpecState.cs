@@ -1,6 +1,7 @@
 #pragma warning disable 1591
 
-using BehavAvatar;
+using static BehavAvatar;
+using UnityEngine;
 
 namespace BehaviorDesigner.Runtime.Tasks
 {

@@ -379,7 +379,7 @@ public class Equipment : BasicObj
             return null;
         }
 
-        if(thePAb.PassiveTotalType == BasicPassiveAbility.TotalTypeOfPassive.TriggerOnce)
+        if(thePAb.PassiveTotalType == BasicPassiveAbility.TotalTypeOfPassive.TriggerType)
         {
             if(thePAb.TriggerArea == BasicPassiveAbility.AreaOfTrigger.GlobalTrigger)
             {
@@ -405,7 +405,7 @@ public class Equipment : BasicObj
 
         BasicPassiveAbility.AreaOfTrigger Area = abIns.TriggerArea;
         if (Area == BasicPassiveAbility.AreaOfTrigger.GlobalTrigger || 
-            Area == BasicPassiveAbility.AreaOfTrigger.Empty)
+            Area == BasicPassiveAbility.AreaOfTrigger.Null)
         {
             AllGlobalLTWPAbList.Add(abIns);
         }
@@ -665,9 +665,9 @@ public class Equipment : BasicObj
 
         switch (pab.PassiveTotalType)
         {
-            case BasicPassiveAbility.TotalTypeOfPassive.TriggerOnce:
+            case BasicPassiveAbility.TotalTypeOfPassive.TriggerType:
                 if(pab.TriggerArea == BasicPassiveAbility.AreaOfTrigger.GlobalTrigger || 
-                    pab.TriggerArea == BasicPassiveAbility.AreaOfTrigger.Empty)
+                    pab.TriggerArea == BasicPassiveAbility.AreaOfTrigger.Null)
                 {
                     AllMyGlobalPAbList.Add(pab);
                     pab.AddToOwnerGlobalPAbList();
@@ -681,7 +681,7 @@ public class Equipment : BasicObj
                 break;
 
             case BasicPassiveAbility.TotalTypeOfPassive.LongTermWork:
-                if (pab.TriggerArea == BasicPassiveAbility.AreaOfTrigger.GlobalTrigger || pab.TriggerArea == BasicPassiveAbility.AreaOfTrigger.Empty)
+                if (pab.TriggerArea == BasicPassiveAbility.AreaOfTrigger.GlobalTrigger || pab.TriggerArea == BasicPassiveAbility.AreaOfTrigger.Null)
                 {
                     AllGlobalLTWPAbList.Add(pab);
                 }

@@ -17,7 +17,7 @@ public class Bunker : BreakAbleGizmos
         {
             m_GainedDmg += 1;
             var pro = other.GetComponent<Projectile.BasicProjectile>();
-            if (pro.gameObject.activeInHierarchy && pro.ProjectileType == Projectile.BasicProjectile.TypeOfPro.Normal && !pro.CanThrough && !pro.ThroughPermitByOutside) //用两个标识位，一个标识当前的情况不允（可能是角色本身禁穿透），一个用于外部调用
+            if (pro.gameObject.activeInHierarchy && pro.ProjectileType == Projectile.BasicProjectile.TypeOfProjectile.Bullet && !pro.CanThrough && !pro.ThroughPermitByOutside) //用两个标识位，一个标识当前的情况不允（可能是角色本身禁穿透），一个用于外部调用
                 pro.EnterTheEndOfPro(Projectile.BasicProjectile.TypeOfProEndLife.Naturally);
         }
     }

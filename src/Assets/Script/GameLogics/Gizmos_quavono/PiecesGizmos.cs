@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
+using Pixeye.Unity;
 
 /// <summary>
 /// 全功能的碎片型gizmos，其他碎片型gizmos请继承此类

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Runtime.CompilerServices;
-using Cinemachine;
 using DG.Tweening;
 using Rewired;
 using UnityEngine.SceneManagement;

@@ -551,7 +551,7 @@ public class Inquisitor : BasicBoss, IIndexAnimPlayer
     {
         for(int i = 0; i < _drill.Count; i++) {
             for(int k = 0; k < _drill[i].Count; k++) {
-                if(_drill[i][k] && _drill[i][k].AvatarTotalState == TypeOfAvatarToalState.BOSS_ROOM_FIRST_SPAWN) {
+                if(_drill[i][k] && _drill[i][k].AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive) {
                     _drill[i][k].DestroyByWaveEnd();
                 }
             }

@@ -19,7 +19,7 @@ public class LocalPrefabTPAb : BasicPassiveAbility
     public virtual void InitLocalPreTPAb(BasicAvatar ownerAva)
     {
         AssignRelativeObj(ownerAva);
-        if(PassiveTotalType == TotalTypeOfPassive.TriggerWork)
+        if(PassiveTotalType == TotalTypeOfPassive.TriggerType)
         {
             //CD初始化
             OriCDTime = TriggerCDTimeValue;

@@ -132,7 +132,7 @@ public class UnlockBox : CustomButton, ICancelHandler
 
     void ICancelHandler.OnCancel(BaseEventData eventData)
     {
-        if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.MouseAndKeyboard) {
+        if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.KeyboardAndMouse) {
             return;
         }
         if (m_CancelHoldCoro == null)
@@ -156,7 +156,7 @@ public class UnlockBox : CustomButton, ICancelHandler
 
     public override void Select()
     {
-        if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.MouseAndKeyboard) {
+        if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.KeyboardAndMouse) {
             return;
         }
         base.Select();
@@ -165,7 +165,7 @@ public class UnlockBox : CustomButton, ICancelHandler
 
     public override void OnSelect(BaseEventData eventData)
     {
-        if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.MouseAndKeyboard) {
+        if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.KeyboardAndMouse) {
             return;
         }
         base.OnSelect(eventData);
@@ -174,7 +174,7 @@ public class UnlockBox : CustomButton, ICancelHandler
 
     public override void OnDeselect(BaseEventData eventData)
     {
-        if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.MouseAndKeyboard) {
+        if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.KeyboardAndMouse) {
             return;
         }
         base.OnDeselect(eventData);

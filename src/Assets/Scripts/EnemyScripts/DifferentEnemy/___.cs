@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using PublicDataCarrier;
 
 public class AWCGhost : Enemy
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using BehaviorDesigner.Runtime;
-using PublicDataCarrier;
 
 /// <summary>
 /// 火系狗子类型敌人，拥有远程和自爆两种状态

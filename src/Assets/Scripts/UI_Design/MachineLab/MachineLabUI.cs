@@ -1246,7 +1246,7 @@ public class MachineLabUI : MonoBehaviour, IUIModuleSwitcher
 			}
 			UIManager.UIMInstance.LeaveCurUIModule();
 		}
-		else if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.KeyBoardNMouse)
+		else if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.KeyboardAndMouse)
 		{
 			if (m_IsLabOnWorking)
 			{
@@ -1267,7 +1267,7 @@ public class MachineLabUI : MonoBehaviour, IUIModuleSwitcher
     {
 	    switch (InputManager.Ins.InputEquipmentType)
 	    {
-		    case InputManager.TypeOfInputEquipment.KeyBoardNMouse:
+		    case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
 			    ToggleTips(KnMTipsList, true);
 			    ToggleTips(ControllerTipsList, false);
 			    VirtualCursorManager.ToggleCursorVisible(true);

@@ -77,7 +77,7 @@ public class AbActAmP2PDmgOrHeal : BasicAbAction
         if (this.MyAutomata && this.MyAutomata.TargetAvatar)
         {
             TargetAva = MyAutomata.TargetAvatar;
-            if (TargetAva.AvatarTotalState == global::BasicAvatar.TotalStateOfAvatar.Normal) // 目标活着
+            if (TargetAva.AvatarTotalState == global::BasicAvatar.TotalStateOfAvatar.Alive) // 目标活着
             {
                 this.CurDisBtwTarget = Vector3.Distance(this.MyAutomata.transform.position,
                     this.TargetAva.transform.position); // isolated distance check
@@ -156,7 +156,7 @@ public class AbActAmP2PDmgOrHeal : BasicAbAction
                 CheckDmgPropertyWithOwnerEffect();
                 TargetAva.GetHittedJudgement<Automata>(MyAutomata, ValueType, FinalDealValue,
                     TargetAva.transform.position);
-                if (HitBackLv != Projectile.BasicProjectile.LevelOfHitBehavLim.NoLimit) // 发起击退
+                if (HitBackLv != Projectile.BasicProjectile.LevelOfHitBehavLim.None) // 发起击退
                 {
                     switch (HitBackLv) // 击退
                     {
@@ -240,7 +240,7 @@ public class AbActAmP2PDmgOrHeal : BasicAbAction
     {
         if (this.AtkEffectPreOnAm && this.AtkEffectTrans) // 激光的炮口火花
         {
-            this.SpawnEffectAtSpecPos(this.AtkEffectPreOnAm, this.AtkEffectTrans.position);
+            this.SpawnEffectAtSpecPos(this.AtkEffectPreOnAm, this.AtkEffectTrans.position, TypeOfEffectRenderSort.CoverOwner);
         }
 
         if (this.RayEffectPreToTarget && this.AtkEffectTrans) // 红色线状特效照向目标
@@ -248,7 +248,7 @@ public class AbActAmP2PDmgOrHeal : BasicAbAction
             var dir = (TargetAva.transform.position - this.MyAutomata.transform.position)
                 .normalized; // direction
             SpawnedAtkRayEffect =
-                this.SpawnEffectAtSpecPos(this.RayEffectPreToTarget, this.AtkEffectTrans.position);
+                this.SpawnEffectAtSpecPos(this.RayEffectPreToTarget, this.AtkEffectTrans.position, TypeOfEffectRenderSort.CoverOwner);
             SpawnedAtkRayEffect.SetEffectToward(dir); // 调整方向
             var dis = Vector3.Distance(this.TargetAva.transform.position, this.MyAutomata.transform.position);
             SpawnedAtkRayEffect.MySprite.size =

@@ -1,5 +1,3 @@
-using Cinemachine;
-using Tools;
 using UnityEngine;
 
 public class AbActPlayerReborn : BasicAbAction

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using Rewired;
-using Rewired.Integration.UnityUI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -75,7 +74,7 @@ public class KeyBindMenu : BasicSettingPage
 
     protected Coroutine _coroDelyHide;
 
-    private Player player => ReInput.players.GetPlayer(0);
+    private Rewired.Player player => ReInput.players.GetPlayer(0);
 
     public class Row
     {

@@ -86,7 +86,7 @@ public class AbActEnterByLand : BasicAbAction
             if (MyEnemy.IfHasMyHPBar
                 && MyEnemy.MyHPBar
                 && MyEnemy.MyHPBar.FollowAvaType
-                == HPBarObj.TypeOfFollowAva.OnlyVisibleInFollowAvaState)
+                == BehavAvaHPBar.TypeOfFollowAva.FollowAvaHeadHpBarPos)
             {
                 MyEnemy.MyHPBar.SetHPBarInvisible();
             }
@@ -370,7 +370,7 @@ public class AbActEnterByLand : BasicAbAction
         if (MyEnemy.IfHasMyHPBar
             && MyEnemy.MyHPBar
             && MyEnemy.MyHPBar.FollowAvaType
-            == HPBarObj.TypeOfFollowAva.OnlyVisibleInFollowAvaState)
+            == BehavAvaHPBar.TypeOfFollowAva.FollowAvaHeadHpBarPos)
         {
             MyEnemy.MyHPBar.SetHPBarVisible();
         }

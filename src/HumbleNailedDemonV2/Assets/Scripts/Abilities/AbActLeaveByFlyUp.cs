@@ -237,7 +237,7 @@ public class AbActLeaveByFlyUp : BasicAbAction
         if (NeedHideHPBar && MyEnemy.IfHasMyHPBar
                           && MyEnemy.MyHPBar
                           && MyEnemy.MyHPBar.FollowAvaType
-                          == HPBarObj.TypeOfFollowAva.OnlyVisibleInFollowAvaState)
+                          == BehavAvaHPBar.TypeOfFollowAva.FollowAvaHeadHpBarPos)
         {
             MyEnemy.MyHPBar.SetHPBarInvisible();
         }

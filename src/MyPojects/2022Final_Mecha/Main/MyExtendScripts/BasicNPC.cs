@@ -1,7 +1,6 @@
 using GraphSpace;
 using MMMobile;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 
 public class BasicNPC : InteractiveObj,IMidwaySaveable
@@ -139,7 +138,7 @@ public class BasicNPC : InteractiveObj,IMidwaySaveable
     #region 交互接口实现
     public override void ActualInteractFunc()
     {
-        if (!UIManager.UIMInstance||UIManager.UIMInstance.CurUITotalModule!=UIManager.TotalModuleOfUI.NeutralModule)return;
+        if (!UIManager.UIMInstance||UIManager.UIMInstance.CurUITotalModule!=UIManager.TotalModuleOfUI.Null)return;
         base.ActualInteractFunc();
         StartMyDialogue();
         if(CommonInterSEWhenInter)AudioManager.PlaySoundEffectWithOverride(AudioManager.AudioData.CommonNPCInteractive);

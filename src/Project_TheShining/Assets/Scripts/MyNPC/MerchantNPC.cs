@@ -191,7 +191,7 @@ public class MerchantNPC : BasicNPC
     }
     public virtual void DecideTheLoot(LootManager.LimitTypeOfGearDrop limitType, bool isFresh)
     {
-        if (LootDecisionType == RActSpawnLoot.TypeOfLootDecision.Random)
+        if (LootDecisionType == RActSpawnLoot.TypeOfLootDecision.ByLootMngRule)
         {
             LootManager.LootMngIns.PrepareWorkBeforeDropLoot(LootManager.DROP_QUALITY_TYPE.MERCHANT, true);
             List<int> newEIDList = new List<int>();

@@ -65,7 +65,7 @@ public class ContinueMenu : MonoBehaviour,IUIModuleSwitcher {
         MainLevelScene.Instance.ToggleCameraFollow(false, Ins.gameObject);
         switch(InputManager.Ins.InputEquipmentType)
         {
-            case InputManager.TypeOfInputEquipment.KeyboradNMouse:
+            case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
                 SelectAsKM();
                 break;
             case InputManager.TypeOfInputEquipment.Controller:

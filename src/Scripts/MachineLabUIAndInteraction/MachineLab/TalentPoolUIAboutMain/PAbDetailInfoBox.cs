@@ -239,7 +239,7 @@ public class PAbDetailInfoBox : BasicPureInfoBoxUI
     {
         switch (InputManager.Ins.InputEquipmentType)
         {
-            case InputManager.TypeOfInputEquipment.KeyboardNMouse:
+            case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
                 ToggleTips(true, KnMTipsList);
                 ToggleTips(false, ControllerTipsList);
                 break;

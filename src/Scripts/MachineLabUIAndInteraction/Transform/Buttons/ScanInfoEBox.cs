@@ -13,10 +13,10 @@ public class ScanInfoEBox : BasicSingleButton
     [Header("总览信息界面的装备框体")]
     public Equipment.EquipmentType EType;
     protected int EID;
-    protected ArmorDataForUI tempAData = null;
-    protected CoreDataForUI tempCData = null;
-    protected EngineDataForUI tempEData = null;
-    protected WeaponDataForUI tempWData = null;
+    protected ArmorDataForUI tempAData;
+    protected CoreDataForUI tempCData;
+    protected EngineDataForUI tempEData;
+    protected WeaponDataForUI tempWData;
     protected const string ICONRootPath = "Test/";
     protected string m_ICONPath = ICONRootPath;
     /// <summary>

@@ -4,7 +4,6 @@ using Pixeye.Unity;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using static BasicAbAction;
-using static LoadingScene.AllAddressablePrefabMgr;
 
 public class BasicWeaponFireAb : BasicAbility
 {
@@ -257,7 +256,7 @@ public class BasicWeaponFireAb : BasicAbility
     protected override bool CheckUpdateFuncCondition()
     {
         bool enable = false;
-        if (base.CheckUpdateFuncCondition() && MyWeaponOwner && MyWeaponOwner.TotalState != WeaponHandler.WeaponTotalState.Store)
+        if (base.CheckUpdateFuncCondition() && MyWeaponOwner && MyWeaponOwner.TotalState != Equipment.EquipmentState.InActive)
         {
             enable = true;
         }

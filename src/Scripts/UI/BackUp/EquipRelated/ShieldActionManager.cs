@@ -99,7 +99,7 @@ public class ShieldActionManager : MonoBehaviour, IUIModuleSwitcher
             InputManager.TypeOfInputEquipment curIEType = InputManager.Ins.InputEquipmentType;
             switch (curIEType)
             {
-                case InputManager.TypeOfInputEquipment.Keyboard:
+                case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
                     {
                         ToggleTips(false, ControllerTipsList);
                         VirtualCursorManager.ToggleCursorVisible(true);

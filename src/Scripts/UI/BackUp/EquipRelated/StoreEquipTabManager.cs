@@ -65,8 +65,8 @@ public class StoreEquipTabManager : MonoBehaviour
         }
 
         //as selected visual sign
-        RelativeButtonList[m_CurrentSelectedBtnIndex].ChangeButtonActionState(BasicSingleButton.BUTTON_ACTION_STATE.ON_DISABLED, false);
+        RelativeButtonList[m_CurrentSelectedBtnIndex].ChangeButtonActionState(2, false);
         m_CurrentSelectedBtnIndex = index;
-        RelativeButtonList[m_CurrentSelectedBtnIndex].ChangeButtonActionState(BasicSingleButton.BUTTON_ACTION_STATE.ON_DISABLED, true);
+        RelativeButtonList[m_CurrentSelectedBtnIndex].ChangeButtonActionState(2, true);
     }
 }

@@ -1,4 +1,3 @@
-using Cinemachine.Utility;
 using System.Collections;
 using UnityEngine;
 using static StepOnTrap;

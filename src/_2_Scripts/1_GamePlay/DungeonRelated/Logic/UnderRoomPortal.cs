@@ -2,7 +2,6 @@ using BehaviorDesigner.Runtime.Tasks;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.TextCore;
 
 public class UnderRoomPortal : InteractiveObj
 { 

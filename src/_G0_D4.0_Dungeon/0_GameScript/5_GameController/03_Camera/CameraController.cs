@@ -342,7 +342,7 @@ public class CameraController : MonoBehaviour {
         {
             return;
         }
-        if (MainLevelScene.Instance.GameState == MainLevelScene.GameTotalState.None 
+        if (MainLevelScene.Instance.GameState == MainLevelScene.GameTotalState.Initialization 
             || MainLevelScene.Instance.GameState == MainLevelScene.GameTotalState.Generating)
         {
             return;
@@ -362,7 +362,7 @@ public class CameraController : MonoBehaviour {
                     break;
             }
         }
-        else if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.KeyboardMouse) {
+        else if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.KeyboardAndMouse) {
             RootTrans.position = FollowTarget.position + PosOffsetParam;
             transform.position = Vector3.SmoothDamp(transform.position, FollowMouseAnchor.position, ref velocity, RootFollowTime);
         }
@@ -373,18 +373,18 @@ public class CameraController : MonoBehaviour {
         {
             return;
         }
-        if (MainLevelScene.Instance.GameState == MainLevelScene.GameTotalState.None
+        if (MainLevelScene.Instance.GameState == MainLevelScene.GameTotalState.Initialization
             || MainLevelScene.Instance.GameState == MainLevelScene.GameTotalState.Generating)
         {
             return;
         }
-        if (UIManager.UIMInstance.CurUITotalModule != UIUtility.UI_TOTAL_MODULE.None)
+        if (UIManager.UIMInstance.CurUITotalModule != UIManager.TotalModuleOfUI.Null)
         {
             return;
         }
         switch (InputManager.Ins.InputEquipmentType)
         {
-            case InputManager.TypeOfInputEquipment.KeyboardMouse:
+            case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
                 float mousePosX = Input.mousePosition.x / ScreenW;
                 float mousePosY = Input.mousePosition.y / ScreenH;
 
@@ -482,7 +482,7 @@ public class CameraController : MonoBehaviour {
         {
             return;
         }
-        if (UIManager.UIMInstance.CurUITotalModule != UIUtility.UI_TOTAL_MODULE.None)
+        if (UIManager.UIMInstance.CurUITotalModule != UIManager.TotalModuleOfUI.Null)
         {
             return;
         }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System;
 using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 using Random = UnityEngine.Random;
 
 public class BasicBoss : Enemy
@@ -330,7 +329,7 @@ public class BasicBoss : Enemy
         
         StopMoving();
         
-        PlayBodyTargetAnimState(EnterHitDownAnimSName);
+        PlayBodyTargetAnimState(EnterHitDownAnimSName, 0f);
 
         //赋予boss被无法行动状态
         if (HitDownBehavLimitBuff == null)
@@ -360,7 +359,7 @@ public class BasicBoss : Enemy
         if (MyBossHPBar) MyBossHPBar.UpdateHitDownBar(0f, 0.65f);
         StopHitDownTimer();
         StopHitDownSFX();
-        PlayBodyTargetAnimState(ExitHitDownAnimSName);
+        PlayBodyTargetAnimState(ExitHitDownAnimSName, 0f);
     }
 
     /// <summary>Boss硬直计时器 —— THIS IS VITAL !</summary>

@@ -185,7 +185,7 @@ public class BossBodyPartEnemy : Enemy
         ToggleExeBTMainPartPermission(false, gameObject);
         
         //动画播放
-        PlayBodyTargetAnimState(EnterSleepModeAnimSName);
+        PlayBodyTargetAnimState(EnterSleepModeAnimSName, 0f);
         
         //开始一个计时器
         SleepModeTimerCoro = StartCoroutine(SleepModeTimer(SleepModeLastTime));
@@ -218,7 +218,7 @@ public class BossBodyPartEnemy : Enemy
         AdjustCurStructV(structV);
         AdjustCurShieldV(shieldV);
         
-        PlayBodyTargetAnimState(ExitSleepModeAnimSName);
+        PlayBodyTargetAnimState(ExitSleepModeAnimSName, 0f);
 
         RemoveSleepModeEffect();
     }

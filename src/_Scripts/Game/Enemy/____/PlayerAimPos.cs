@@ -3,8 +3,6 @@ using System.Linq;
 using UnityEngine;
 using DG.Tweening;
 using Pixeye.Unity;
-using Play;
-using DG;
 
 public class PlayerAimPos : MonoBehaviour
 {

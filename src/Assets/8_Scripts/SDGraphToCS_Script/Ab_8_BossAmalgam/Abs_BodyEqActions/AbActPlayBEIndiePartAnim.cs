@@ -1,7 +1,5 @@
-using DungeonSchema;
 using ExcelDataReader;
 using UnityEngine;
-using Unity.Profiling;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 

@@ -1,8 +1,6 @@
-using DungeonSchema;
 using ExcelDataReader;
 using UnityEngine;
 using UnityEngine.AI;
-using Unity.Profiling;
 using System;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;

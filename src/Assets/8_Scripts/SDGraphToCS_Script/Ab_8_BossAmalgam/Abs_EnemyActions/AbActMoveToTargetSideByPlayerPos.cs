@@ -1,7 +1,5 @@
-using DungeonSchema;
 using ExcelDataReader;
 using UnityEngine;
-using Unity.Profiling;
 using System.Collections;
 using System.Collections.Generic;
 using BehaviorDesigner.Runtime;

@@ -1,7 +1,5 @@
-using DungeonSchema;
 using ExcelDataReader;
 using UnityEngine;
-using Unity.Profiling;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 
@@ -37,7 +35,7 @@ public class AbActToggleEneIndieWeapon : BasicAbAction
     {
         bool res = false;
 
-        if(MyEnemy && MyEnemy.BodyStruct == BehavAvatarEnemy.BodyTypeOfEnemy.Humanoid_Sgl_AllArmed && MyEnemy.IndieWeaponObj)
+        if(MyEnemy && MyEnemy.BodyStruct == BasicAvatar.StructOfBody.WithIndieWeapon && MyEnemy.IndieWeaponObj)
         {
             res = true;
         }

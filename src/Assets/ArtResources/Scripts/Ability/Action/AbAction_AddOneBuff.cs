@@ -1,4 +1,3 @@
-using RenvaRioStd;
 using Pixeye.Unity;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
@@ -202,7 +201,7 @@ public class AbActAddOneBuff : BasicAbAction
 
             m_ActuBuffPre = BuffPrefabBase.GetBuffPre(RelativeBuffPre.AssetGUID).Asset as GameObject;
             RelativeBuffSc = m_ActuBuffPre.GetComponent<Buff>();
-            if (!RelativeBuffSc || !TargetAva || TargetAva.AvatarTotalState != BasicAvatar.TotalState.Normal)
+            if (!RelativeBuffSc || !TargetAva || TargetAva.AvatarTotalState != BasicAvatar.TotalStateOfAvatar.Alive)
             {
                 _return = false;
             }

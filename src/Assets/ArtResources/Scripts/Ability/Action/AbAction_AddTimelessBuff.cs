@@ -157,7 +157,7 @@ public class AbActAddTimelessBuff : BasicAbAction
         if (m_ActuBuffPre != null)
         {
             RelativeBuffSc = m_ActuBuffPre.GetComponent<Buff>();
-            if (RelativeBuffSc && TargetAva  && TargetAva.AvatarTotalState == BasicAvatar.TotalState.Normal)
+            if (RelativeBuffSc && TargetAva  && TargetAva.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive)
             {
                 switch (RelativeBuffSc.BuffTotalType)
                 {

@@ -17,9 +17,9 @@ public class AbActBuffValueByContiTime : AbActAddOneBuffByCurveValue
         bool _IfHasPAb = false;
         switch (RelativePAb.WorkStyleType)
         {
-            case BasicPassiveAbility.TypeOfWorkStyle.OnAndOff:
-            case BasicPassiveAbility.TypeOfWorkStyle.Charge:
-            case BasicPassiveAbility.TypeOfWorkStyle.Multi_Condition_Off:
+            case BasicPassiveAbility.TypeOfWorkStyle.PositiveToggleWork:
+            case BasicPassiveAbility.TypeOfWorkStyle.BreakWork:
+            case BasicPassiveAbility.TypeOfWorkStyle.NegativeToggleWork:
                 _IfHasPAb = true;
                 break;
 

@@ -1,4 +1,3 @@
-using RenvaRioStd;
 using UnityEngine;
 
 public class AbActSpreadDotToRoundEnemy : BasicAbAction

@@ -18,7 +18,7 @@ public class AutomataAnimEvent : MonoBehaviour
     {
         RelativeAm = am;
 
-        if (RelativeAm.BodyStruct == Automata.AutomataBodyStruct.FullyConnected && RelativeAm.IndieWeaponObj)
+        if (RelativeAm.BodyStruct == BasicAvatar.StructOfBody.WithIndieWeapon && RelativeAm.IndieWeaponObj)
         {
             IndieWeaponAnim = RelativeAm.IndieWeaponObj.MyAnimator;
         }

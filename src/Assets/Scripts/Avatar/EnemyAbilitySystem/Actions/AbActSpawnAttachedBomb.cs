@@ -39,7 +39,7 @@ public class AbActSpawnAttachedBomb : AbActSpawnGizmos
         bool Flag = false;
 
         if (SpawnPosForPAb == SpawnPosByPAb.AtHittedAvaPos 
-            && SpawnType == SpawnTypeByPAb.OnceWhenActed
+            && SpawnType == TypeOfSpawn.AllAtSameTime
             && RelativePAb.TriggerActionType == BasicPassiveAbility.TypeOfTriggerAction.OnOwnerProHitAva
             )
         {

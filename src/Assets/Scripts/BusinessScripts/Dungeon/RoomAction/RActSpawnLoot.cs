@@ -122,7 +122,7 @@ public class RActSpawnLoot : RoomActions.BasicRoomAction
 	public override void InitRoomAction(DungeonRoom room)
 	{
 		base.InitRoomAction(room);
-		if (OriginLootClass == LootManager.ClassOfLoot.Non)
+		if (OriginLootClass == LootManager.ClassOfLoot.Null)
 		{
 			OriginLootClass = LootManager.ClassOfLoot.Currency;
 		}

@@ -130,7 +130,7 @@ public class InquisitorHand : BossBodyPartEnemy, IIndexAnimPlayer
         {
             tempCrit = tempProj.IsCritThisTime;
         }
-        BattleInfoShowMng.BIMInstance.ShowBattleInfoText(tempCrit ? BattleInfoShowMng.TypeOfDmgInfo.Cri : BattleInfoShowMng.TypeOfDmgInfo.Normal, damage, transform.position, true);
+        BattleInfoShowMng.BIMInstance.ShowBattleInfoText(tempCrit ? BattleInfoShowMng.TypeOfDmgInfo.CriticDamage : BattleInfoShowMng.TypeOfDmgInfo.NormalDamage, damage, transform.position, true);
 
         ColorFlashOnHited();
         m_RelInquisitor.HurtArms(damage);

@@ -221,7 +221,7 @@ public class InquisitorHand_Punch : InquisitorHand
         {
             tempCrit = tempProj.IsCritThisTime;
         }
-        BattleInfoShowMng.BIMInstance.ShowBattleInfoText(tempCrit ? BattleInfoShowMng.TypeOfDmgInfo.Cri : BattleInfoShowMng.TypeOfDmgInfo.Normal, damage, dmgTipPos, true);
+        BattleInfoShowMng.BIMInstance.ShowBattleInfoText(tempCrit ? BattleInfoShowMng.TypeOfDmgInfo.CriticDamage : BattleInfoShowMng.TypeOfDmgInfo.NormalDamage, damage, dmgTipPos, true);
 
         Hurt(sourceObj, dmgVType, damage, causeDmgPos, ifTriggerPAb);
 
@@ -249,7 +249,7 @@ public class InquisitorHand_Punch : InquisitorHand
             {
                 tempCrit = tempProj.IsCritThisTime;
             }
-            BattleInfoShowMng.BIMInstance.ShowBattleInfoText(tempCrit ? BattleInfoShowMng.TypeOfDmgInfo.Cri : BattleInfoShowMng.TypeOfDmgInfo.Normal, damage, transform.position, true);
+            BattleInfoShowMng.BIMInstance.ShowBattleInfoText(tempCrit ? BattleInfoShowMng.TypeOfDmgInfo.CriticDamage : BattleInfoShowMng.TypeOfDmgInfo.NormalDamage, damage, transform.position, true);
         }
 
         ColorFlashOnHited();
@@ -269,7 +269,7 @@ public class InquisitorHand_Punch : InquisitorHand
     public override void Death()
     {
         base.Death();
-        if (RelHand.AvatarTotalState == AVATAR_STATE.LIVE)
+        if (RelHand.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive)
         {
             RelHand.Death();
         }

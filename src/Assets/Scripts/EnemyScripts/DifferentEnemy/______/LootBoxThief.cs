@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using Pathfinding;
-using PublicDataCarrier;
 
 /// <summary>
 /// 箱子开锁侦查员

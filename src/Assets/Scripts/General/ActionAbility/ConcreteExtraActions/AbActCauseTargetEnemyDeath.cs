@@ -20,7 +20,7 @@ public class AbActCauseTargetEnemyDeath : BasicAbAction
                 {
                     TargetEnemy = AvaOwnerAtked.GetComponent<Enemy>();
                     if (TargetEnemy 
-                        && TargetEnemy.EnemyTotalClass==Enemy.TotalClassOfEnemy.Normal
+                        && TargetEnemy.EnemyTotalClass==Enemy.TotalClassOfEnemy.General
                         && !TargetEnemy.Invincible)
                     {
                         isMeet = true;

@@ -133,10 +133,9 @@ public class AbActSpawnEffectToDmg : BasicAbAction
         {
             switch ((TheTaretAva as Enemy).EnemyTotalClass)
             {
-                case Enemy.TotalClassOfEnemy.Normal:
+                case Enemy.TotalClassOfEnemy.General:
                     FinalHpRateV = RateAboutDmg;
                     break;
-                case Enemy.TotalClassOfEnemy.Elite:
                 case Enemy.TotalClassOfEnemy.Boss:
                     FinalHpRateV = SpecialToBossType ? HPRateToBoss : RateAboutDmg;
                     break;

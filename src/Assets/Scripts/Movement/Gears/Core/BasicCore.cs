@@ -47,7 +47,7 @@ public class BasicCore : Equipment
 
         TotalState = EquipmentState.Active;
 
-        if (MainLevelScene.Instance.GameState != MainLevelScene.LevelState.FirstInit)
+        if (MainLevelScene.Instance.GameState != MainLevelScene.GameTotalState.Initialization)
         {
             SpecialInitAction();
         }

@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using Pixeye.Unity;
 using Sirenix.OdinInspector;
 using System.Collections.Generic;
@@ -400,7 +399,7 @@ public class AbActLaunchProjectile : BasicAbAction
         }
         if(ProSourceType == TypeOfProSource.TheHitPro)
         {
-            if(!ProWhichHitTarget || ProWhichHitTarget.OwnerType != TypeOfProOwner.Player)
+            if(!ProWhichHitTarget || ProWhichHitTarget.OwnerType != TypeOfOwner.Weapon)
             {
                 canLaunchAction = false;
             }
@@ -481,7 +480,7 @@ public class AbActLaunchProjectile : BasicAbAction
                 }
                 break;
             case TypeOfProSource.TheHitPro:
-                if (ProWhichHitTarget && ProWhichHitTarget.OwnerType == TypeOfProOwner.Player)
+                if (ProWhichHitTarget && ProWhichHitTarget.OwnerType == TypeOfOwner.Weapon)
                 {
                     TheProPre = ProWhichHitTarget.gameObject;
                     m_theWeaponToGetPro = ProWhichHitTarget.RelativeWeapon;
@@ -629,7 +628,7 @@ public class AbActLaunchProjectile : BasicAbAction
                 SpawnedPro.CanBounce = true;
                 SpawnedPro.AssginBounceEffect(MaxBounceTimes);
             }
-            ray.SetRaySizeProperty(RayMaxDistance, RayWidth, RayImageWidth);
+            ray.SetRaySizeProperty(RayMaxDistance, RayWidth, RayImageWidth, 1f);
             rayPros[Index].RayWidth = RayWidth;
 
             ifKeepBounce = rayPros[Index].SetRay(m_impactInfor.EndPosition, m_impactInfor.NextJumpOrient, m_impactInfor.LastImpactCenter);

@@ -1,7 +1,6 @@
 using Pixeye.Unity;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 public class BasicAudioObj : MonoBehaviour
 {

@@ -39,7 +39,7 @@ public class UR_QuartetCage : UnderRoom
     protected override void QuestStartFunc()
     {
         base.QuestStartFunc();
-        m_CurProcessBar = BattleInfoShowMng.BIMInstance.ShowProcessBar(ProcessBarUI.ProcessbarType.LeftToRight);
+        m_CurProcessBar = BattleInfoShowMng.BIMInstance.ShowProcessBar(ProcessBarUI.ProcessbarType.LeftToRight, 0, -1, false);
         StartCoroutine(OpenDoorAndCallEnemy());
         MainLevelScene.PlayerSc.TriggerOnStartEventRoomBattle();
     }

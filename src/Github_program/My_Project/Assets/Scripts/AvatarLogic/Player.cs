@@ -2,10 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using DG.Tweening;
-using JetBrains.Annotations;
 using MMMobile;
 using Pixeye.Unity;
-using TargetPair;
 using UnityEngine;
 
 public class Player : AvaWithIndeWeapon, IMidwaySaveable
@@ -1129,7 +1127,7 @@ public class Player : AvaWithIndeWeapon, IMidwaySaveable
             return;
         }
         // 如果不在主要界面，则不允许进行相关操作
-        if (UIManager.UIMInstance.CurUITotalModule != UIManager.UITotalModule.None)
+        if (UIManager.UIMInstance.CurUITotalModule != UIManager.TotalModuleOfUI.Null)
         {
             return;
         }
@@ -2965,7 +2963,7 @@ public class Player : AvaWithIndeWeapon, IMidwaySaveable
         switch (payloadBuff.BuffTotalType)
         {
             case Buff.TotalTypeOfBuff.PropertyBuff:
-                if (payloadBuff.ValueType == Buff.ValueTypeOfBuff.Plus)
+                if (payloadBuff.ValueType == PropertyBuff.TypeOfValue.Positive)
                 {
                     effectValue += 1;
                     lastEffectValue += 1;
@@ -2980,7 +2978,7 @@ public class Player : AvaWithIndeWeapon, IMidwaySaveable
                 }
                 break;
             case Buff.TotalTypeOfBuff.PropertyDebuff:
-                if (payloadBuff.ValueType == Buff.ValueTypeOfBuff.Plus)
+                if (payloadBuff.ValueType == PropertyBuff.TypeOfValue.Positive)
                 {
                     effectValue = 1 - effectValue;
                     effectValue = effectValue > 0 ? effectValue : 0;

@@ -3,7 +3,6 @@ using Pixeye.Unity;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 //Enemy专用
 //发射势力飞行物的元素集合
@@ -579,7 +578,7 @@ public class AbActEnemyLaunchPro : BasicAbAction
                 SpawnedPro.SyncRenderSortWithTargetObj(MyAvaOwner, SyncWithObjSortType);
             }
 
-            tempLaser.SetRaySizeProperty(RayMaxDistance, RayWidth, RayImageWidth);
+            tempLaser.SetRaySizeProperty(RayMaxDistance, RayWidth, RayImageWidth, 1f);
             rayList[i].RayWidth = RayWidth;  //新的pro根据射线当前宽度获取射线判定宽度
             ifSpawnInObs = rayList[i].SetRay(m_impactInfor.EndPosition, m_impactInfor.NextJumpOrient, m_impactInfor.LastImpactCenter);
             m_impactInfor = rayList[i].CurrentImpactInfor;
@@ -788,7 +787,7 @@ public class AbActEnemyLaunchPro : BasicAbAction
             for (int i = 0; i < SpawnedProList.Count; i++)
             {
                 tempPro = SpawnedProList[i];
-                if (tempPro.ProjectileType == BasicProjectile.TypeOfProjectile.GeneralPro && CheckInObsAsNormalPro)
+                if (tempPro.ProjectileType == BasicProjectile.TypeOfProjectile.Bullet && CheckInObsAsNormalPro)
                 {
                     tempPro.SetAsSpawnInObs();
                 }
@@ -806,7 +805,7 @@ public class AbActEnemyLaunchPro : BasicAbAction
             for (int i = 0; i < SpawnedProList.Count; i++)
             {
                 tempPro = SpawnedProList[i];
-                if (tempPro.ProjectileType == BasicProjectile.TypeOfProjectile.GeneralPro)
+                if (tempPro.ProjectileType == BasicProjectile.TypeOfProjectile.Bullet)
                 {
                     tempPro.SetAsNotSpawnInObs();
                 }

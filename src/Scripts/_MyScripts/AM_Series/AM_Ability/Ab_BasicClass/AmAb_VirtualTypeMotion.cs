@@ -68,7 +68,7 @@ namespace AutomataAbility
         {
             IfPassExeCondt = false;
             
-            if (MyAutomataOwner.RelativePlayer && MyAutomataOwner.AmManager && MyAutomataOwner.AvatarTotalState == AvatarTotalStateOfAm.Active)
+            if (MyAutomataOwner.RelativePlayer && MyAutomataOwner.AmManager && MyAutomataOwner.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive)
             {
                 IfPassExeCondt = true;
             }

@@ -3,10 +3,8 @@ using UnityEngine;
 using DG.Tweening;
 using System.Collections;
 using BehaviorDesigner.Runtime;
-using HotFix_DLL.Enemies;
 
 #if UNITY_EDITOR
-using PlayerProj3.Code.Editor.TempSelectTool;
 #endif
 
 public class Boss_Spider : BasicBoss, IIndexAnimPlayer

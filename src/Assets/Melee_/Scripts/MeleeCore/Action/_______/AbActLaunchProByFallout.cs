@@ -118,7 +118,7 @@ public class AbActLaunchProByFallout : AbActLaunchProjectile
     {
         base.LaunchProjectile(launchPos, towardVec);
 
-        if (LaunchProType == TypeOfLaunchProjectile.UsingProObjectPool)
+        if (LaunchProType == ProTypeOfLaunch.GeneralPro)
         {
             var offsetDis = StartPOffsetBaseDis;
             switch (StartPointOffset)

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using CaltaTix;
-using MyBox;
 using UnityEngine;
 
 public class BornPlace : MonoBehaviour

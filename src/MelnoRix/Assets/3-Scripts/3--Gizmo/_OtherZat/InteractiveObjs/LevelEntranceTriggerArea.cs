@@ -37,7 +37,7 @@ public class LevelEntranceTriggerArea : InteractiveObj {
 
         switch (TargetEnterLevel) {
             case TargetLevelOfEnter.Dungeon:
-                if(MainLevelScene.Instance.GamePart == MainLevelScene.PartOfGame.InLevel) {
+                if(MainLevelScene.Instance.GamePart == MainLevelScene.PartOfGame.AtBornPlace) {
                     BornPlaceManager.BornPlaceMIns.TheBornPlace.LaunchRocketAndEnterDungeon();
                 }
                 break;

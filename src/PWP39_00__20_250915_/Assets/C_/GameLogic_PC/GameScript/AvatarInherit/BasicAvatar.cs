@@ -4,8 +4,6 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using DG.Tweening;
 using MMMobile;
-using MoreMountains.Feedbacks;
-using Newtonsoft.Json.Linq;
 using PathologicalGames;
 using Pixeye.Unity;
 using Rewired;
@@ -1399,7 +1397,7 @@ public class BasicAvatar:BasicObj, IMidwaySaveable
                 debuffRes *= AvaHurtMeThisTime.CurDmgRateToShutDownObj; 
             }
             if (this is Player referPlayer &&
-                    referPlayer.CurrentWeapon.HeatState != Weapon.TypeOfWeaponHeat.Normal) 
+                    referPlayer.CurrentWeapon.HeatState != Weapon.BasicWeapon.StateOfHeat.Normal) 
             { 
                 debuffRes *= AvaHurtMeThisTime.CurDmgRateToOHPlayer; 
             }
@@ -2828,9 +2826,6 @@ public class BasicAvatar:BasicObj, IMidwaySaveable
     public virtual void CheckIcon(IconManager.IconForBehavAva iconType, float actionIndex, bool needCheckTargetUIElement)
     {
     }
-    public virtual void CheckIcon(IconManager.IconForPlayer iconType, float actionIndex)
-    {
-    }
     #endregion
     #endregion
     #region 自身的角色根基被动技能相关 =》采用ActionObj模式，不再采用PAb模式
@@ -3096,8 +3091,7 @@ public class BasicAvatar:BasicObj, IMidwaySaveable
         bool willCreateCircleTrigger = false;
         for (int i = 0; i < AllTPAbList.Count; ++i)
         {
-            if (action.TriggerTypeActWillDirectCause == BasicPassiveAbility.TypeOfTriggerAction.Passive ||
-                action.TriggerTypeActWillDirectCause == BasicPassiveAbility.TypeOfTriggerAction.OnEquiped)
+            if (action.TriggerTypeActWillDirectCause == BasicPassiveAbility.TypeOfTriggerAction.OnEquiped)
             {
                 break;
             }

@@ -354,7 +354,7 @@ public class AXTerminal : BasicBoss
 
         LeftEyeEffect.PlayTargetStateAnim(EyeSyncAnimSName);
         RightEyeEffect.PlayTargetStateAnim(EyeSyncAnimSName);
-        PlayBodyTargetAnimState(SyncModeAnimSName);
+        PlayBodyTargetAnimState(SyncModeAnimSName, 0f);
 
         LimitAXSwitchInSituation();
 

@@ -130,7 +130,7 @@ public class AXTerminal_Battery : BossBodyPartEnemy
         SuspendAllBehaviour();
 
         ToggleExeBTMainPartPermission(false, gameObject);
-        PlayBodyTargetAnimState(InactiveIdleAnimSName);
+        PlayBodyTargetAnimState(InactiveIdleAnimSName, 0f);
 
         MyAXTerminal.OnMyBatteryTurnOnOrOff(this, false);
 

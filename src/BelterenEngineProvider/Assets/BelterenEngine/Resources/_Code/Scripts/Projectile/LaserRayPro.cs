@@ -190,10 +190,6 @@ namespace Projectile
         {
             base.SetTowardVec(assignVec);
 
-            if(ProSpawnState == StateOfProSpawn.OutTransform)
-            {
-                return;
-            }
 
 
             //生成前向射线逻辑
@@ -491,7 +487,7 @@ namespace Projectile
                             BasicAvatar tempAvatar = allHitResults[J][I].collider.gameObject.GetComponent<AvaSelfCollDetecter>().RelativeAva;
                             if (!effectDamageTargetList.Contains(tempAvatar) && //物体没有受到持续伤害
                                 IgnoredAva != tempAvatar && //不被忽略
-                                tempAvatar.AvatarTotalState == BasicAvatar.TypeOfAvaState.ALive &&
+                                tempAvatar.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive &&
                                 effectDamageTargetList.Count == 0)
                             {
                                 //受击本体存储
@@ -908,7 +904,7 @@ namespace Projectile
                 if (IgnoredAva == tempAva)
                     return;
 
-                if (tempAva.AvatarTotalState == BasicAvatar.TypeOfAvaState.ALive &&
+                if (tempAva.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive &&
                     tempAva != IgnoredAva &&
                     !m_ImpactChar.Contains(tempAva) && CanJudgeTrigger)
                 {
@@ -933,7 +929,7 @@ namespace Projectile
 
                 if (tempBreakObj != null && tempBreakObj != IgnoreBunker)
                 {
-                    if (tempBreakObj.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.BothSides ||
+                    if (tempBreakObj.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.Unlim ||
                         (tempBreakObj.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.OnlyEnemy && ProjectileCamp == CampOfProjectile.EnemyPro) ||
                         (tempBreakObj.CurDmgSourceLim == BreakAbleGizmos.TypeOfDmgSourceLim.OnlyPlayer && ProjectileCamp == CampOfProjectile.PlayerPro))
                     {

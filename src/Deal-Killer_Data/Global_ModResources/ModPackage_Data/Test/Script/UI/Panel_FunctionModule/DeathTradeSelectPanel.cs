@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Cinemachine;
-using CaltaTix;
 using Rewired;
-using Rewired.UI.ControlMapper;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -277,7 +274,7 @@ public class DeathTradeSelectPanel : MonoBehaviour, IUIModuleSwitcher
             Instance.m_PAbInforPanel.ShowPAbIcon(_icon);
             Instance.m_PAbInforPanel.AssignTextBoxValue(_description);
             Instance.m_LastEnterBtn = _enterBtn;
-            Instance.m_PAbInforPanel.gameObject.SetActive(InputManager.Ins.InputEquipmentType==InputManager.TypeOfInputEquipment.KeyboardMouse||Instance.m_OpenInforPanel);
+            Instance.m_PAbInforPanel.gameObject.SetActive(InputManager.Ins.InputEquipmentType==InputManager.TypeOfInputEquipment.KeyboardAndMouse||Instance.m_OpenInforPanel);
       }
 
       public static void OnExitPAbBtn(DeathTradeSelectBtn _enterBtn)
@@ -360,7 +357,7 @@ public class DeathTradeSelectPanel : MonoBehaviour, IUIModuleSwitcher
             m_CoroCheckInput = this.StartCoroutine(InputCheck());
             switch (InputManager.Ins.InputEquipmentType)
             {
-                  case InputManager.TypeOfInputEquipment.KeyboardMouse:
+                  case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
                         ChangeToKeyboradNMouseMode(false);
                         break;
                   case InputManager.TypeOfInputEquipment.Controller:
