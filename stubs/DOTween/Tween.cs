@@ -82,7 +82,7 @@ namespace DG.Tweening
             if (!Guard(Render))
                 return;
             Call(onUpdate);
-            if (done)
+            if (done && active)
             {
                 playing = false;
                 Call(onComplete);
@@ -216,6 +216,12 @@ namespace DG.Tweening
         {
             if (t != null)
                 t.playing = false;
+        }
+
+        public static void Play(this Tween t)
+        {
+            if (t != null && t.active)
+                t.playing = true;
         }
 
         public static void PlayBackwards(this Tween t)

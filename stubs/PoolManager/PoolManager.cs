@@ -16,7 +16,7 @@ namespace PathologicalGames
         public SpawnPool Create(string poolName)
         {
             var go = new GameObject(poolName + "Pool");
-            var pool = go.GetComponent<SpawnPool>() ?? go.AddComponent<SpawnPool>();
+            var pool = go.AddComponent<SpawnPool>();
             pool.poolName = poolName;
             Add(pool);
             return pool;

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.Canvas, Font, TextAnchor and RectTransformUtility: not Unity's code; only the members the game calls.
 namespace UnityEngine
 {
+    [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
         public int sortingOrder { get; set; }

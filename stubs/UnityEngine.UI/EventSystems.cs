@@ -381,7 +381,7 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    // Reads the stand-in Input: "Horizontal"/"Vertical" axes move the selection, "Submit"/"Cancel" buttons, "Fire1" and Input.mousePosition drive the pointer.
+    // Reads the stand-in Input: "Horizontal"/"Vertical" axes move the selection, "Submit"/"Cancel" buttons, the left mouse button and Input.mousePosition drive the pointer.
     public class StandaloneInputModule : PointerInputModule
     {
         Vector2 m_LastMove;
@@ -474,7 +474,7 @@ namespace UnityEngine.EventSystems
             m_RaycastResultCache.Clear();
             var go = pd.pointerCurrentRaycast.gameObject;
             ProcessMove(pd);
-            bool down = Input.GetButton("Fire1");
+            bool down = Input.GetMouseButton(0);
             if (down && !m_Pressed)
             {
                 pd.eligibleForClick = true;

@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         static readonly List<Graphic> s_Active = new List<Graphic>();
@@ -83,6 +84,7 @@ namespace UnityEngine.UI
         public float scaleFactor { get; set; } = 1f;
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public abstract class LayoutGroup : UIBehaviour
     {
         public TextAnchor childAlignment { get; set; }
@@ -92,6 +94,7 @@ namespace UnityEngine.UI
     {
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class ContentSizeFitter : UIBehaviour
     {
     }

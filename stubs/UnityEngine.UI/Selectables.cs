@@ -228,6 +228,7 @@ namespace UnityEngine.UI
 
     // Normalized positions are kept as state; when the content is larger than the view, the content is moved to match
     // (content anchored at the view's top left: 1 = top, 0 = bottom; 0 = left, 1 = right).
+    [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }

@@ -40,33 +40,39 @@ namespace UnityEngine
         public static void RunFrame()
         {
             s_InFrame = true;
-            RunStarts();
-            RunAsyncOps();
-            if (Time.timeScale > 0f)
+            try
             {
-                Broadcast("FixedUpdate");
-                RunHooks(FixedUpdateHooks);
-                StepCoroutines(Phase.Fixed);
+                RunStarts();
+                RunAsyncOps();
+                if (Time.timeScale > 0f)
+                {
+                    Broadcast("FixedUpdate");
+                    RunHooks(FixedUpdateHooks);
+                    StepCoroutines(Phase.Fixed);
+                }
+                RunHooks(EarlyUpdateHooks);
+                Broadcast("Update");
+                StepCoroutines(Phase.Main);
+                RunInvokes();
+                RunHooks(UpdateHooks);
+                Broadcast("LateUpdate");
+                RunHooks(LateUpdateHooks);
+                StepCoroutines(Phase.EndOfFrame);
+                RunHooks(EndOfFrameHooks);
+                RunDestroys();
+                SceneManagement.SceneManager.RunPendingLoad();
+                s_Active.RemoveAll(c =>
+                {
+                    if (c.m_On) return false;
+                    c.m_Listed = false;
+                    return true;
+                });
             }
-            RunHooks(EarlyUpdateHooks);
-            Broadcast("Update");
-            StepCoroutines(Phase.Main);
-            RunInvokes();
-            RunHooks(UpdateHooks);
-            Broadcast("LateUpdate");
-            RunHooks(LateUpdateHooks);
-            StepCoroutines(Phase.EndOfFrame);
-            RunHooks(EndOfFrameHooks);
-            RunDestroys();
-            SceneManagement.SceneManager.RunPendingLoad();
-            s_Active.RemoveAll(c =>
+            finally
             {
-                if (c.m_On) return false;
-                c.m_Listed = false;
-                return true;
-            });
-            s_InFrame = false;
-            Time.Advance();
+                s_InFrame = false;
+                Time.Advance();
+            }
         }
 
         // Calls OnApplicationQuit on every live component and raises Application.quitting; the host calls it before it exits.
@@ -77,6 +83,25 @@ namespace UnityEngine
                     foreach (var c in go.m_Components.ToArray())
                         Call(c, "OnApplicationQuit");
             Application.RaiseQuitting();
+        }
+
+        // Back to a blank world for the next test: every object destroyed, queues emptied, time at zero. The hooks stay.
+        public static void Reset()
+        {
+            foreach (var go in s_Objects.ToArray())
+                if (!go.m_Destroyed && go.transform.m_Parent == null) DestroyNow(go);
+            s_Objects.Clear();
+            s_Active.Clear();
+            s_PendingStart.Clear();
+            s_Coroutines.Clear();
+            s_Invokes.Clear();
+            s_Destroys.Clear();
+            s_AsyncOps.Clear();
+            Resources.s_Cache.Clear();
+            QuitRequested = false;
+            Time.s_Frame = 0;
+            Time.s_Time = Time.s_Unscaled = 0;
+            Time.timeScale = 1f;
         }
 
         // A GameObject that is a project asset (a prefab), not live in the scene: no callbacks until it is Instantiate-d.
@@ -381,10 +406,14 @@ namespace UnityEngine
 
         static void RunDestroys()
         {
-            var due = s_Destroys.FindAll(d => d.due <= Time.s_Time + 1e-6);
-            s_Destroys.RemoveAll(d => d.due <= Time.s_Time + 1e-6);
-            foreach (var d in due)
-                DestroyNow(d.obj);
+            for (int pass = 0; pass < 10; pass++)
+            {
+                var due = s_Destroys.FindAll(d => d.due <= Time.s_Time + 1e-6);
+                if (due.Count == 0) return;
+                s_Destroys.RemoveAll(d => d.due <= Time.s_Time + 1e-6);
+                foreach (var d in due)
+                    DestroyNow(d.obj);
+            }
         }
 
         internal static void DestroyNow(Object obj)

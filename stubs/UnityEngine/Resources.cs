@@ -21,7 +21,7 @@ namespace UnityEngine
 
     public static class Resources
     {
-        static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+        internal static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
 
         // $GAME_RESOURCES_DIR, or the Resources folder beside the program.
         static string Root

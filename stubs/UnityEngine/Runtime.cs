@@ -69,7 +69,6 @@ namespace UnityEngine
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
-        static string s_DataDir;
         static bool s_InLog;
 
         public static event LogCallback logMessageReceived;
@@ -80,14 +79,11 @@ namespace UnityEngine
         {
             get
             {
-                if (s_DataDir == null)
-                {
-                    s_DataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
-                    if (string.IsNullOrEmpty(s_DataDir))
-                        s_DataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MetalMind");
-                    Directory.CreateDirectory(s_DataDir);
-                }
-                return s_DataDir;
+                string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+                if (string.IsNullOrEmpty(dir))
+                    dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MetalMind");
+                Directory.CreateDirectory(dir);
+                return dir;
             }
         }
 

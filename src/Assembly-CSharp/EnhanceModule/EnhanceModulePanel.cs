@@ -296,7 +296,7 @@ public class EnhanceModulePanel : MonoBehaviour, IUIModuleSwitcher
         if (InputManager.Ins.InputEquipmentType
             == InputManager.TypeOfInputEquipment.Controller)
         {
-            ControllerScrollMove.OnInveItemChange_Hor(m_SpawnedLevelPanelList[m_CurSelectIdx.y].GetComponent<RectTransform>(), m_ContainerScrollPart, -870, 0f);
+            ControllerScrollMove.OnInveItemChange_Hor(m_SpawnedLevelPanelList[m_CurSelectIdx.y].GetComponent<RectTransform>(), m_ContainerScrollPart, -870, 0f, false);
 
             
             if (m_OpenNodeInfor == false)

@@ -125,7 +125,7 @@ public class EquippedGearPanel : MonoBehaviour, IUIModuleSwitcher, IMidwaySaveab
                 {
                     MachineLabUI.Instance.AddRecycledEquipment(e, pair.Value);
                     LootManager.LootMngIns.BanGearDropPermission(pair.Key);
-                    e.BeHidden();
+                    e.BeHidden(3);
                 }
             }
         }

@@ -193,7 +193,7 @@ public class MerchantNPC : BasicNPC
     {
         if (LootDecisionType == RActSpawnLoot.TypeOfLootDecision.ByLootMngRule)
         {
-            LootManager.LootMngIns.PrepareWorkBeforeDropLoot(LootManager.DROP_QUALITY_TYPE.MERCHANT, true);
+            LootManager.LootMngIns.PrepareWorkBeforeDropLoot(LootManager.DROP_QUALITY_TYPE.MERCHANT, true, false);
             List<int> newEIDList = new List<int>();
             if (m_IsFirstOpen || isFresh)
             {
@@ -204,7 +204,7 @@ public class MerchantNPC : BasicNPC
                 LastTimeRemainedEIDList.Clear();
                 for (int i = 0; i < EquipmentLootNum && LastTimeRemainedEIDList.Count == 0; i++)
                 {
-                    LootManager.LootMngIns.PrepareWorkBeforeDropLoot(LootManager.DROP_QUALITY_TYPE.MERCHANT, true);
+                    LootManager.LootMngIns.PrepareWorkBeforeDropLoot(LootManager.DROP_QUALITY_TYPE.MERCHANT, true, false);
                     int EID = LootManager.LootMngIns.DecideEquipmentIDFromTheGenre(limitType);
                     LootManager.LootMngIns.BanGearDropPermission(EID);
                     newEIDList.Add(EID);

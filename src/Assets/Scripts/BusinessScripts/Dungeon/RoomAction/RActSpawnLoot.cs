@@ -200,7 +200,7 @@ public class RActSpawnLoot : RoomActions.BasicRoomAction
         SpawnedLootBox = null;
         if (LootDecisionType == TypeOfLootDecision.ByLootMngRule)
         {
-            LootManager.LootMngIns.PrepareWorkBeforeDropLoot((IsBossType ? LootManager.DROP_QUALITY_TYPE.BOSS_ROOM : LootManager.DROP_QUALITY_TYPE.NORMAL_ROOM), FullRandomRateEffect);
+            LootManager.LootMngIns.PrepareWorkBeforeDropLoot((IsBossType ? LootManager.DROP_QUALITY_TYPE.BOSS_ROOM : LootManager.DROP_QUALITY_TYPE.NORMAL_ROOM), FullRandomRateEffect, false);
 
             if (IfAssignLootQuality)
             {
@@ -257,7 +257,7 @@ public class RActSpawnLoot : RoomActions.BasicRoomAction
         SpawnedLootBox = null;
         if (LootDecisionType == TypeOfLootDecision.ByLootMngRule)
         {
-            LootManager.LootMngIns.PrepareWorkBeforeDropLoot((IsBossType ? LootManager.DROP_QUALITY_TYPE.BOSS_ROOM : LootManager.DROP_QUALITY_TYPE.NORMAL_ROOM), FullRandomRateEffect);
+            LootManager.LootMngIns.PrepareWorkBeforeDropLoot((IsBossType ? LootManager.DROP_QUALITY_TYPE.BOSS_ROOM : LootManager.DROP_QUALITY_TYPE.NORMAL_ROOM), FullRandomRateEffect, false);
 
             LootManager.LootMngIns.AssignQualityLvByManual(_specifiedQuality);
 

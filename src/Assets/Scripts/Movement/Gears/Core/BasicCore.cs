@@ -38,7 +38,7 @@ public class BasicCore : Equipment
     {
         base.OnBeEquiped(actType);
 
-        BeHidden();
+        BeHidden(2);
 
         transform.parent = RelativePlayer.gameObject.transform.Find("CorePos");
         transform.localPosition = Vector3.zero;
@@ -69,7 +69,7 @@ public class BasicCore : Equipment
         RelativePlayer.CalculateMoveSpeedPunishment();
 
         RelativePlayer.CoreMode = null;
-        BeHidden();
+        BeHidden(2);
 
         //卸载后重新获取玩家的当前能源值，由于ui要刷新则需后于ui执行卸载动作
         RelativePlayer.CheckCurElecValue();

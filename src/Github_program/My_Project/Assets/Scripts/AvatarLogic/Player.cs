@@ -1004,7 +1004,7 @@ public class Player : AvaWithIndeWeapon, IMidwaySaveable
                 {
                     CurrentWeapon.CanFireDetectArea.ToggleSelf(true);
                 }
-                UIManager.UIMInstance.ShowBattleStateBox(true);
+                UIManager.UIMInstance.ShowBattleStateBox(true, true);
                 UIManager.UIMInstance.WeaponStateBoxMng.InitWeaponBoxState(CurrentWeaponIndex);
                 UIManager.UIMInstance.AAbStateBoxMng.InitAbStateBox();
                 ClearAllActBan();
@@ -2109,7 +2109,7 @@ public class Player : AvaWithIndeWeapon, IMidwaySaveable
             CoreMode.OnEnterMachineLab();
         }
         CheckIfCanCustomShield();
-        UIManager.UIMInstance.ShowBattleStateBox(false);
+        UIManager.UIMInstance.ShowBattleStateBox(false, false);
     }
     
     public void EnterEquipmentActionModeByBackpack()
@@ -2131,7 +2131,7 @@ public class Player : AvaWithIndeWeapon, IMidwaySaveable
             CoreMode.OnEnterMachineLab();
         }
         CheckIfCanCustomShield();
-        UIManager.UIMInstance.ShowBattleStateBox(false);
+        UIManager.UIMInstance.ShowBattleStateBox(false, false);
     }
     
     // 离开机械进程后装备停用的一系列装备机制
@@ -2142,7 +2142,7 @@ public class Player : AvaWithIndeWeapon, IMidwaySaveable
         SetIdelAnimator();
         PlayerMoveState = StateOfPlayerMove.Idle;
         TogglePlayerActionPermit(true, mlm);
-        UIManager.UIMInstance.ShowBattleStateBox(true);
+        UIManager.UIMInstance.ShowBattleStateBox(true, true);
         ArmorMode.OnLeaveMachineLab();
         EngineMode.OnLeaveMachineLab();
         if (CoreMode)
@@ -2168,7 +2168,7 @@ public class Player : AvaWithIndeWeapon, IMidwaySaveable
         SetIdelAnimator();
         PlayerMoveState = StateOfPlayerMove.Idle;
         TogglePlayerActionPermit(true, MainLevelScene.Instance.gameObject);
-        UIManager.UIMInstance.ShowBattleStateBox(true);
+        UIManager.UIMInstance.ShowBattleStateBox(true, true);
         ArmorMode.OnLeaveMachineLab();
         EngineMode.OnLeaveMachineLab();
         if (CoreMode)

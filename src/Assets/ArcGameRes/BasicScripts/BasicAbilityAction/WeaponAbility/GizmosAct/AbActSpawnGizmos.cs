@@ -172,7 +172,7 @@ public class AbActSpawnGizmos : BasicAbAction
         {
             if(MyAvaOwner.RelativeDungRoom)
             {
-                m_spawnedPos = MyAvaOwner.RelativeDungRoom.RandomGetRoomGroundPos(m_spawnedPos, RandomRadius);
+                m_spawnedPos = MyAvaOwner.RelativeDungRoom.RandomGetRoomGroundPos(m_spawnedPos, RandomRadius, 0f);
             }
             else
             {
@@ -223,7 +223,7 @@ public class AbActSpawnGizmos : BasicAbAction
         {
             if (MyAvaOwner.RelativeDungRoom)
             {
-                m_spawnedPos = MyAvaOwner.RelativeDungRoom.RandomGetRoomGroundPos(m_spawnedPos, RandomRadius);
+                m_spawnedPos = MyAvaOwner.RelativeDungRoom.RandomGetRoomGroundPos(m_spawnedPos, RandomRadius, 0f);
             }
         }
     }
@@ -384,7 +384,7 @@ public class AbActSpawnGizmos : BasicAbAction
         {
             if (MyAvaOwner.RelativeDungRoom)
             {
-                m_spawnedPos = MyAvaOwner.RelativeDungRoom.RandomGetRoomGroundPos(m_spawnedPos, RandomRadius);
+                m_spawnedPos = MyAvaOwner.RelativeDungRoom.RandomGetRoomGroundPos(m_spawnedPos, RandomRadius, 0f);
             }
             else
             {

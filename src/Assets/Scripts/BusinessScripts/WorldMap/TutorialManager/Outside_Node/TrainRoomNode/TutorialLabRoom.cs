@@ -12,7 +12,7 @@ public class TutorialLabRoom : BasicTutorialRoom
     {
         base.InitRoomData();
         TutorialManager.TutorialMngIns.AssignMyLabRoom(this);
-		UpdateNeedRenderSortObjList(Mlm);
+		UpdateNeedRenderSortObjList(Mlm, true);
     }
 
 
