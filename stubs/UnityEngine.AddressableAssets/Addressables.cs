@@ -58,7 +58,6 @@ namespace UnityEngine.AddressableAssets
         }
 
         public string AssetGUID { get; private set; } = "";
-        public object RuntimeKey => AssetGUID;
         public Object Asset { get; private set; }
 
         public AsyncOperationHandle<TObject> LoadAssetAsync<TObject>()
@@ -70,8 +69,6 @@ namespace UnityEngine.AddressableAssets
                 return asset;
             });
         }
-
-        public void ReleaseAsset() => Asset = null;
     }
 
     public class AssetReferenceT<TObject> : AssetReference where TObject : Object

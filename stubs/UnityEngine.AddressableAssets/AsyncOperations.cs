@@ -6,18 +6,10 @@ using UnityEngine;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
-    public enum AsyncOperationStatus
-    {
-        None,
-        Succeeded,
-        Failed
-    }
-
     // The shared state behind the handles (handles are structs that are copied around).
     internal abstract class AsyncOp
     {
         static readonly List<AsyncOp> s_Pending = new List<AsyncOp>();
-        static int s_Frame;
         int m_StartFrame;
 
         static AsyncOp()
@@ -25,21 +17,20 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             EngineLoop.UpdateHooks.Add(Tick);
         }
 
-        public AsyncOperationStatus Status;
+        public bool Done;
         public bool Released;
 
         internal void Start()
         {
-            m_StartFrame = s_Frame;
+            m_StartFrame = EngineLoop.FrameCount;
             s_Pending.Add(this);
         }
 
         static void Tick()
         {
-            s_Frame++;
             foreach (AsyncOp op in s_Pending.ToArray())
             {
-                if (op.m_StartFrame < s_Frame)
+                if (op.m_StartFrame < EngineLoop.FrameCount)
                 {
                     op.Complete();
                 }
@@ -53,7 +44,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
                 return;
             }
             Produce();
-            Status = AsyncOperationStatus.Succeeded;
+            Done = true;
             Fire();
         }
 
@@ -106,9 +97,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         }
 
         public TObject Result => m_Op != null ? m_Op.Result : default;
-        public AsyncOperationStatus Status => m_Op != null ? m_Op.Status : AsyncOperationStatus.None;
-        public bool IsDone => m_Op != null && m_Op.Status != AsyncOperationStatus.None;
-        public float PercentComplete => IsDone ? 1f : 0f;
+        public bool IsDone => m_Op != null && m_Op.Done;
 
         // Fires when the operation completes, or at once when it already has.
         public event Action<AsyncOperationHandle<TObject>> Completed
@@ -145,12 +134,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             {
                 m_Op.Released = true;
             }
-        }
-
-        public TObject WaitForCompletion()
-        {
-            m_Op?.Complete();
-            return Result;
         }
 
         object IEnumerator.Current => null;

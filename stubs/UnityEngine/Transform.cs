@@ -57,6 +57,15 @@ namespace UnityEngine
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
 
+        public Matrix4x4 worldToLocalMatrix
+        {
+            get
+            {
+                Vector3 o = InverseTransformPoint(Vector3.zero);
+                return new Matrix4x4 { Translation = o, Column0 = InverseTransformPoint(Vector3.right) - o, Column1 = InverseTransformPoint(Vector3.up) - o, Column2 = InverseTransformPoint(Vector3.forward) - o };
+            }
+        }
+
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
         public void SetParent(Transform p) => SetParent(p, true);

@@ -41,7 +41,7 @@ public class InputManager : MonoBehaviour
         }
     }
 
-    public Player PlayerInput
+    public Rewired.Player PlayerInput
     {
         get { return ReInput.players.GetPlayer(0); }
     }

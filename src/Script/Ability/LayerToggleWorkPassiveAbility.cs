@@ -397,7 +397,7 @@ public class LTWPropByCountLayers : LTWPropertyPAb
             }
             case TypeOfLTWPropWork.LayersByCurLostHeat:
             {
-                int l = MyPlayerOwner.CurLostHeatValue;
+                float l = MyPlayerOwner.CurLostHeatValue;
                 CalculateEffectVByStage(l);
 
                 break;

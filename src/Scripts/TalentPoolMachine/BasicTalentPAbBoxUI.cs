@@ -746,7 +746,7 @@ public class BasicTalentPAbBoxUI : CustomButton, ICancelHandler
 
 	public override void Select()
     {
-        if (InputManager.Ins.InputEquipmentType == Rewired.ControllerType.Keyboard)
+        if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.KeyboardAndMouse)
 		{
 			return;
 		}
@@ -757,7 +757,7 @@ public class BasicTalentPAbBoxUI : CustomButton, ICancelHandler
 
 	public override void OnSelect(BaseEventData eventData)
     {
-        if (InputManager.Ins.InputEquipmentType == Rewired.ControllerType.Keyboard)
+        if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.KeyboardAndMouse)
 		{
 			return;
 		}
@@ -768,7 +768,7 @@ public class BasicTalentPAbBoxUI : CustomButton, ICancelHandler
 	public override void OnDeselect(BaseEventData eventData)
     {
 		
-		if (InputManager.Ins.InputEquipmentType == Rewired.ControllerType.Keyboard)
+		if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.KeyboardAndMouse)
 		{
 			return;
 		}

@@ -1,5 +1,4 @@
 // Stand-in for Unity's animation (Animator, AnimatorStateInfo, AnimatorClipInfo, RuntimeAnimatorController, AnimationClip): not Unity's code; only the members the game calls. No clips: parameters and the state asked for are kept, and the state's time runs at one second a loop.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -23,7 +22,7 @@ namespace UnityEngine
 
         public float normalizedTime { get; internal set; }
 
-        public bool IsName(string name) => name == m_Name || name == "Base Layer." + m_Name;
+        public bool IsName(string name) => name == m_Name || (name != null && name.EndsWith("." + m_Name));
 
         public bool IsTag(string tag) => tag == m_Name;
     }
@@ -69,29 +68,24 @@ namespace UnityEngine
         public void Update(float deltaTime) => m_Time += deltaTime * speed;
 
         public void SetBool(string name, bool value) => m_Params[StringToHash(name)] = value ? 1f : 0f;
-        public void SetBool(int id, bool value) => m_Params[id] = value ? 1f : 0f;
-        public bool GetBool(string name) => GetFloat(name) != 0f;
         public void SetFloat(string name, float value) => m_Params[StringToHash(name)] = value;
-        public void SetFloat(int id, float value) => m_Params[id] = value;
         public float GetFloat(string name) => m_Params.TryGetValue(StringToHash(name), out float v) ? v : 0f;
-        public void SetInteger(string name, int value) => m_Params[StringToHash(name)] = value;
-        public int GetInteger(string name) => (int)GetFloat(name);
         public void SetTrigger(string name) => m_Params[StringToHash(name)] = 1f;
-        public void SetTrigger(int id) => m_Params[id] = 1f;
         public void ResetTrigger(string name) => m_Params[StringToHash(name)] = 0f;
-        public void ResetTrigger(int id) => m_Params[id] = 0f;
 
+        // The same state goes on from where it is unless a time is given, as in Unity.
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
+            string name = stateName == null ? "" : stateName.Substring(stateName.LastIndexOf('.') + 1);
             if (!float.IsInfinity(normalizedTime))
             {
                 m_Time = normalizedTime;
             }
-            else if (stateName != m_State)
+            else if (name != m_State)
             {
                 m_Time = 0f;
             }
-            m_State = stateName ?? "";
+            m_State = name;
         }
 
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)

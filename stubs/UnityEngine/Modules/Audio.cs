@@ -1,11 +1,9 @@
 // Stand-in for Unity's audio (AudioSource, AudioClip, the audio filters): not Unity's code; only the members the game calls. No sound: a source's play time runs through its clip's length.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum AudioReverbPreset
     {
-        Off,
         User = 27
     }
 

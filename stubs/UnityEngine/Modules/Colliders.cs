@@ -1,9 +1,9 @@
 // Stand-in for Unity's 3D physics components (Collider, BoxCollider, SphereCollider, CapsuleCollider, Rigidbody): not Unity's code; only the members the game calls.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    // A body's mass is 1, so Force acts as Acceleration and Impulse as VelocityChange.
     public enum ForceMode
     {
         Force,
@@ -42,12 +42,8 @@ namespace UnityEngine
         {
             Vector3 s = Scale();
             Quaternion r = transform.rotation;
-            Vector3 c = transform.position + r * new Vector3(center.x * s.x, center.y * s.y, center.z * s.z);
-            Vector3 ax = r * new Vector3(size.x * s.x * 0.5f, 0f, 0f), ay = r * new Vector3(0f, size.y * s.y * 0.5f, 0f), az = r * new Vector3(0f, 0f, size.z * s.z * 0.5f);
-            Vector3 ext = new Vector3(MathF.Abs(ax.x) + MathF.Abs(ay.x) + MathF.Abs(az.x),
-                MathF.Abs(ax.y) + MathF.Abs(ay.y) + MathF.Abs(az.y),
-                MathF.Abs(ax.z) + MathF.Abs(ay.z) + MathF.Abs(az.z));
-            return Aabb.FromCenter(c, ext);
+            Vector3 c = transform.position + Aabb.Rotate(r, new Vector3(center.x * s.x, center.y * s.y, center.z * s.z));
+            return Aabb.FromCenter(c, Aabb.Rotated(r, new Vector3(size.x * s.x, size.y * s.y, size.z * s.z) * 0.5f));
         }
 
         internal float MaxScale()
@@ -102,9 +98,7 @@ namespace UnityEngine
         }
 
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
-        public float mass { get; set; } = 1f;
 
         public Vector3 position
         {
@@ -118,16 +112,9 @@ namespace UnityEngine
             {
                 return;
             }
-            float m = MathF.Max(mass, 0.0001f), dt = Time.fixedDeltaTime;
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force * (dt / m); break;
-                case ForceMode.Acceleration: velocity += force * dt; break;
-                case ForceMode.Impulse: velocity += force / m; break;
-                default: velocity += force; break;
-            }
+            velocity += mode == ForceMode.Force || mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : force;
         }
 
-        public void MovePosition(Vector3 target) => transform.position = target;
+        public void MovePosition(Vector3 position) => transform.position = position;
     }
 }

@@ -22,14 +22,12 @@ namespace UnityEngine
 
     public struct ContactPoint
     {
-        public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
     }
 
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public GameObject gameObject => collider != null ? collider.gameObject : null;
         public ContactPoint[] contacts { get; internal set; }
     }
 
@@ -50,7 +48,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public static bool queriesHitTriggers { get; set; } = true;
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -116,11 +113,11 @@ namespace UnityEngine
             return false;
         }
 
-        public const int AllLayers = -1;
+        internal const int AllLayers = -1;
 
         internal static IEnumerable<Collider> Candidates(int layerMask, QueryTriggerInteraction q)
         {
-            bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+            bool triggers = q != QueryTriggerInteraction.Ignore;
             foreach (Collider c in PhysicsWorld.LiveColliders())
             {
                 if ((layerMask & (1 << c.gameObject.layer)) != 0 && (triggers || !c.isTrigger))
@@ -292,14 +289,14 @@ namespace UnityEngine
 
             List<Collider> live = LiveColliders();
             Aabb[] boxes = live.ConvertAll(c => c.WorldBounds()).ToArray();
+            Rigidbody[] bodies = live.ConvertAll(c => c.attachedRigidbody).ToArray();
             Dictionary<(Collider, Collider), bool> now = new Dictionary<(Collider, Collider), bool>();
             for (int i = 0; i < live.Count; i++)
             {
                 for (int j = i + 1; j < live.Count; j++)
                 {
                     Collider a = live[i], b = live[j];
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if ((ra == null && rb == null) || ra == rb || a.gameObject == b.gameObject || !boxes[i].Intersects(boxes[j]))
+                    if ((bodies[i] is null && bodies[j] is null) || bodies[i] == bodies[j] || a.gameObject == b.gameObject || !boxes[i].Intersects(boxes[j]))
                     {
                         continue;
                     }
@@ -328,9 +325,8 @@ namespace UnityEngine
                 return;
             }
             Vector3 n = ba.SeparationNormal(bb);
-            Vector3 p = bb.Closest(ba.Center);
-            Send(a, "OnCollision" + phase, new Collision { collider = b, contacts = new[] { new ContactPoint { point = p, normal = n } } });
-            Send(b, "OnCollision" + phase, new Collision { collider = a, contacts = new[] { new ContactPoint { point = p, normal = n * -1f } } });
+            Send(a, "OnCollision" + phase, new Collision { collider = b, contacts = new[] { new ContactPoint { normal = n } } });
+            Send(b, "OnCollision" + phase, new Collision { collider = a, contacts = new[] { new ContactPoint { normal = n * -1f } } });
         }
 
         // To the collider's object, and to its body's object when that is another one.

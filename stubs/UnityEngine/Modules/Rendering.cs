@@ -1,5 +1,4 @@
 // Stand-in for Unity's rendering components and assets (Renderer, SpriteRenderer, TrailRenderer, Sprite, Camera): not Unity's code; only the members the game calls. Nothing is drawn; the values are kept.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -29,10 +28,11 @@ namespace UnityEngine
         }
     }
 
-    // A top-down orthographic camera looking along +z at a 1920x1080 screen.
+    // A top-down orthographic camera looking along +z at the Screen's size (1920x1080 by default).
     public class Camera : Behaviour
     {
-        internal const float ScreenWidth = 1920f, ScreenHeight = 1080f;
+        static float ScreenWidth => Screen.width;
+        static float ScreenHeight => Screen.height;
         public float orthographicSize { get; set; } = 5f;
 
         public static Camera main

@@ -15,7 +15,7 @@ namespace UnityEngine.Video
         }
 
         public event EventHandler loopPointReached;
-        public bool isPlaying { get; private set; }
+        bool isPlaying;
 
         public void Play() => isPlaying = isActiveAndEnabled;
 

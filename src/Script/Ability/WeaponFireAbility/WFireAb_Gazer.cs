@@ -168,7 +168,7 @@ public class WFireAb_Gazer : BasicWeaponFireAb
         {
             if (isAimLaserInfoCorrect)
             {
-                GameObject instance = MainLevelScene.EffectPool.Spawn(AimLaserEndEffectPre);
+                GameObject instance = MainLevelScene.EffectPool.Spawn(AimLaserEndEffectPre).gameObject;
                 instance.transform.position = aimLaserInfo.point;
                 m_LaserEndEffectSpawnTimer = 0f;
             }
