@@ -17,7 +17,10 @@ namespace BehaviorDesigner.Runtime
         // A new variable holding the given value: the named Shared* class for its type if there is one, else SharedVariable<T>.
         internal static SharedVariable Create(Type valueType)
         {
-            s_Named ??= typeof(SharedVariable).Assembly.GetTypes()
+            string stubs = typeof(SharedVariable).Assembly.GetName().Name;
+            s_Named ??= AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => a == typeof(SharedVariable).Assembly || a.GetReferencedAssemblies().Any(r => r.Name == stubs))
+                .SelectMany(a => a.GetTypes())
                 .Where(t => !t.IsAbstract && t.BaseType is { IsGenericType: true } b && b.GetGenericTypeDefinition() == typeof(SharedVariable<>))
                 .ToDictionary(t => t.BaseType.GetGenericArguments()[0]);
             var type = s_Named.TryGetValue(valueType, out var named) ? named : typeof(SharedVariable<>).MakeGenericType(valueType);

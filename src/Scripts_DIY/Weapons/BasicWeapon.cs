@@ -295,8 +295,14 @@ namespace Weapon
             {
                 return;
             }
-            RelativePlayer.PlayDissHeatEffect();
-            RelativePlayer.PlayDissHeatSound();
+            if (RelativePlayer.DissHeatEffectPre)
+            {
+                RelativePlayer.PlayDissHeatEffect();
+            }
+            if (RelativePlayer.DissHeatSoundPre)
+            {
+                RelativePlayer.PlayDissHeatSound();
+            }
             if (triggerPAb)
             {
                 TriggerOnDissHeatLocPAb();
@@ -353,7 +359,10 @@ namespace Weapon
                 return;
             }
             RelativePlayer.KeepNonOverHeatTime = 0;
-            RelativePlayer.PlayOverHeatSound();
+            if (RelativePlayer.OverHeatSoundPre)
+            {
+                RelativePlayer.PlayOverHeatSound();
+            }
             TriggerOnEnterOverHeatLocPAb(this);
             RelativePlayer.TriggerOnEnterOverHeatPAb(this);
             StartOnLastOverHeatLocPAb(this);
@@ -517,6 +526,7 @@ namespace Weapon
         protected virtual void CheckFireInput()
         {
             if (RelativePlayer.CurrentWeapon != this || !MyFireAb || !MyFireAb.HasBeenInit
+                || MainLevelScene.Instance == null || UIManager.UIMInstance == null
                 || MainLevelScene.Instance.GameState != MainLevelScene.GameTotalState.Ongoing
                 || MainLevelScene.Instance.GameActionMode != MainLevelScene.ActionModeOfGame.FightMode
                 || UIManager.UIMInstance.CurUITotalModule != UIManager.TotalModuleOfUI.Null
@@ -651,7 +661,10 @@ namespace Weapon
         {
             InterruptFire();
             WeaponWorkState = StateOfWeaponWork.Transforming;
-            RelativePlayer.PlayWeaponTransformSound();
+            if (RelativePlayer.WeaponTransSoundPreList != null && RelativePlayer.WeaponTransSoundPreList.Count > 0)
+            {
+                RelativePlayer.PlayWeaponTransformSound();
+            }
             PlayAnimByStateName(m_CloseSName, 0);
         }
 
