@@ -1,7 +1,8 @@
-// Stand-in for Unity's Addressables (UnityEngine.AddressableAssets: Addressables, AssetReference, AssetReferenceGameObject): not Unity's code; only the members the game calls. No asset bundles ship: an address loads what Resources holds at that path (a shipped data file, else a blank placeholder of the asked type), a label set loads an empty list; each load completes on the next frame.
+// Stand-in for Unity's Addressables (UnityEngine.AddressableAssets: Addressables, AssetReference, AssetReferenceGameObject): not Unity's code; only the members the game calls. No asset bundles ship: an address loads what Resources holds at that path (a shipped data file, else a blank placeholder of the asked type), a label set loads one blank placeholder; each load completes on the next frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.ResourceManagement.AsyncOperations;
 
 namespace UnityEngine.AddressableAssets
@@ -25,10 +26,17 @@ namespace UnityEngine.AddressableAssets
 
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key) => Run(() => (TObject)Placeholder(typeof(TObject), key?.ToString()));
 
-        public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback) => Run<IList<TObject>>(() => new List<TObject>());
+        public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback) => LoadAssetsAsync(new[] { key }, callback, MergeMode.None);
 
+        // No asset ships under the labels: one blank placeholder, named after them, stands for what they would load.
         public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(IEnumerable keys, Action<TObject> callback, MergeMode mode)
-            => Run<IList<TObject>>(() => new List<TObject>());
+            => Run<IList<TObject>>(() =>
+            {
+                var asset = (TObject)Placeholder(typeof(TObject), null);
+                if (asset is Object o) o.name = string.Join("+", keys.Cast<object>());
+                callback?.Invoke(asset);
+                return new List<TObject> { asset };
+            });
 
         public static void Release<TObject>(AsyncOperationHandle<TObject> handle) => handle.Release();
 
@@ -37,7 +45,7 @@ namespace UnityEngine.AddressableAssets
         {
             if (string.IsNullOrEmpty(key))
             {
-                return type == typeof(GameObject) ? EngineLoop.CreatePrefab("")
+                return type == typeof(GameObject) ? new GameObject("", false, true) { m_Blank = true }
                     : typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type)
                     : Activator.CreateInstance(type, true);
             }

@@ -126,7 +126,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> m_Components = new List<Component>();
-        internal bool m_ActiveSelf = true, m_Asset, m_DontDestroy;
+        internal bool m_ActiveSelf = true, m_Asset, m_DontDestroy, m_Blank;
         string m_Tag = "Untagged";
 
         public Transform transform { get; internal set; }
@@ -186,15 +186,19 @@ namespace UnityEngine
         {
             foreach (var c in m_Components)
                 if (c is T t) return t;
-            return default;
+            return BlankComponent(typeof(T)) is T blank ? blank : default;
         }
 
         public Component GetComponent(Type type)
         {
             foreach (var c in m_Components)
                 if (type.IsInstanceOfType(c)) return c;
-            return null;
+            return BlankComponent(type);
         }
+
+        // A blank placeholder asset (its prefab isn't shipped) answers for any component asked of it with a blank one.
+        Component BlankComponent(Type type) =>
+            m_Blank && m_Asset && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract ? AddComponent(type) : null;
 
         public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
 

@@ -64,6 +64,7 @@ namespace UnityEngine
         {
             if (s_Cache.TryGetValue(path + "|" + typeof(GameObject).FullName, out var o) && o) return (GameObject)o;
             var go = EngineLoop.CreatePrefab(Path.GetFileName(path));
+            go.m_Blank = true;
             s_Cache[path + "|" + typeof(GameObject).FullName] = go;
             return go;
         }
