@@ -15,16 +15,24 @@ namespace Host
     {
         static readonly Assembly s_Game = typeof(TotalMMManager).Assembly;
 
-        // The scenes, each the manager components the game's code reaches in it (through a static instance or FindObjectOfType).
+        // The scenes, each the GameObjects it holds, as "Component+Component...": the game's manager components that its code
+        // reaches in that scene (through a static instance or FindObjectOfType), with the Unity components they sit beside.
         static readonly Dictionary<string, string[]> s_Scenes = new Dictionary<string, string[]>
         {
             [TotalMMManager.GameBaseScene.TitleScene.ToString()] = new[]
             {
-                "TotalMMManager", "InputManager", "UITextManager", "SettingRecordMng", "AudioManager", "VirtualCursorManager", "TitleInterfaceMng",
+                "TotalMMManager", "InputManager", "UITextManager", "SettingRecordMng", "AudioManager", "VirtualCursorManager", "StandardInputModule", "TitleInterfaceMng",
             },
             ["LoadingScene"] = new[] { "DataPreLoad", "LoadingScene" },
-            ["MainLevel"] = new[] { "MainLevelScene", "UIManager", "LootManager", "CurrencyMng", "MMDungeonGenerator", "CameraController", "TechUpgradeManager", "BornPlaceManager" },
+            ["MainLevel"] = new[]
+            {
+                "LootManager", "MainLevelScene", "UIManager", "MachineLabUI", "EnhanceModulePanel", "SceneCurtainCtrl", "BattleInfoShowMng", "CurrencyMng",
+                "MMDungeonGenerator", "Camera+CameraController", "TechUpgradeManager", "BornPlaceManager",
+            },
         };
+
+        // The scenes' wiring that the code needs: a reference to another of the scene's objects.
+        static readonly (string Field, string Target)[] s_Wiring = { ("MainLevelScene.MainCamera", "CameraController") };
 
         public static int Main(string[] args)
         {
@@ -100,52 +108,84 @@ namespace Host
         static object Convert(string text, Type type) =>
             type.IsEnum ? Enum.Parse(type, text) : System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 
-        static void BuildScene(string[] managers)
+        // Placeholders of the game's own component types, one per type in a scene, as a scene holds one of each panel or manager.
+        static readonly Dictionary<Type, Component> s_Shared = new Dictionary<Type, Component>();
+        const int MaxDepth = 4;
+
+        static void BuildScene(string[] objects)
         {
-            foreach (string name in managers)
+            s_Shared.Clear();
+            foreach (string names in objects)
             {
-                Type type = s_Game.GetType(name);
-                var component = new GameObject(name).AddComponent(type);
-                FillSerializedFields(component, component.transform);
+                string[] types = names.Split('+');
+                var go = new GameObject(types[^1]);
+                foreach (string name in types)
+                {
+                    var component = go.AddComponent(s_Game.GetType(name) ?? typeof(Object).Assembly.GetType("UnityEngine." + name));
+                    s_Shared[component.GetType()] = component;
+                }
             }
+            foreach (var (field, target) in s_Wiring)
+            {
+                string owner = field.Substring(0, field.IndexOf('.'));
+                var info = s_Game.GetType(owner).GetField(field.Substring(owner.Length + 1));
+                if (s_Shared.TryGetValue(s_Game.GetType(owner), out var from) && s_Shared.TryGetValue(s_Game.GetType(target), out var to))
+                    info.SetValue(from, info.FieldType == typeof(GameObject) ? to.gameObject : to);
+            }
+            foreach (var component in s_Shared.Values.ToList())
+                if (component.GetType().Assembly == s_Game) FillSerializedFields(component, component.transform, 0);
         }
 
-        // The scene's content is not written: each empty serialized reference gets a blank placeholder of its type,
-        // and each empty serialized list, array or string an empty one, as Unity's deserialization leaves them.
-        static void FillSerializedFields(object owner, Transform parent)
+        // The scene's content is not written: each empty serialized reference gets a blank placeholder of its type, whose own
+        // references are filled the same way, a few levels deep. Of the UI stand-ins, the references a scene wires (a dropdown's
+        // item text...) too.
+        static void FillSerializedFields(object owner, Transform parent, int depth)
         {
             for (Type t = owner.GetType(); t != null && t.Assembly == s_Game; t = t.BaseType)
                 foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (!(field.IsPublic || field.IsDefined(typeof(SerializeField))) || field.IsNotSerialized || field.IsInitOnly
-                        || field.GetValue(owner) is object current && !(current is Object o && o == null))
-                        continue;
-                    object value = Placeholder(field.FieldType, field.Name, parent);
-                    if (value != null) field.SetValue(owner, value);
-                }
+                    if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && (field.Attributes & FieldAttributes.NotSerialized) == 0 && !field.IsInitOnly && IsEmpty(field.GetValue(owner)))
+                    {
+                        object value = Placeholder(field.FieldType, field.Name, parent, depth);
+                        if (value != null) field.SetValue(owner, value);
+                    }
+            if (owner is UnityEngine.EventSystems.UIBehaviour)
+                foreach (var property in owner.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+                    if (property.CanWrite && property.GetIndexParameters().Length == 0 && typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(property.DeclaringType)
+                        && typeof(Component).IsAssignableFrom(property.PropertyType) && IsEmpty(property.GetValue(owner)))
+                        property.SetValue(owner, Placeholder(property.PropertyType, property.Name, parent, depth));
         }
 
-        static object Placeholder(Type type, string name, Transform parent)
+        static bool IsEmpty(object value) => value == null || value is Object o && o == null;
+
+        static object Placeholder(Type type, string name, Transform parent, int depth)
         {
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
             {
+                if (s_Shared.TryGetValue(type, out var shared)) return shared;
+                if (depth >= MaxDepth && type.Assembly == s_Game) return null;
                 var go = new GameObject(name);
                 go.transform.SetParent(parent, false);
                 if (type == typeof(GameObject)) return go;
-                return go.GetComponent(type) ?? go.AddComponent(type);
+                go.SetActive(type.Assembly != s_Game); // a blank of the game's own component stays inert until the game activates it
+                var component = go.GetComponent(type) ?? go.AddComponent(type);
+                if (type.Assembly == s_Game) s_Shared[type] = component;
+                FillSerializedFields(component, go.transform, depth + 1);
+                return component;
             }
-            if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract) return ScriptableObject.CreateInstance(type);
+            if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+            {
+                var data = ScriptableObject.CreateInstance(type);
+                FillSerializedFields(data, parent, depth + 1);
+                return data;
+            }
             if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
             {
                 var asset = (Object)Activator.CreateInstance(type);
                 asset.name = name;
                 return asset;
             }
-            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
-            if (type == typeof(string)) return "";
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
-            if (type.IsClass && type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
-            return null;
+            // An Odin-serialized asset's dictionary is empty, not null.
+            return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>) ? Activator.CreateInstance(type) : null;
         }
     }
 }

@@ -54,6 +54,7 @@ namespace UnityEngine.AddressableAssets
         }
     }
 
+    [Serializable]
     public class AssetReference
     {
         public AssetReference()
@@ -79,6 +80,7 @@ namespace UnityEngine.AddressableAssets
         }
     }
 
+    [Serializable]
     public class AssetReferenceT<TObject> : AssetReference where TObject : Object
     {
         public AssetReferenceT()
@@ -92,6 +94,7 @@ namespace UnityEngine.AddressableAssets
         public AsyncOperationHandle<TObject> LoadAssetAsync() => LoadAssetAsync<TObject>();
     }
 
+    [Serializable]
     public class AssetReferenceGameObject : AssetReferenceT<GameObject>
     {
         public AssetReferenceGameObject()

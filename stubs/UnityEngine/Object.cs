@@ -176,6 +176,7 @@ namespace UnityEngine
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (req.m_Type != null && GetComponent(req.m_Type) == null) AddComponent(req.m_Type);
             var c = (Component)Activator.CreateInstance(type, true);
+            SerializedDefaults.Fill(c);
             c.m_GameObject = this;
             m_Components.Add(c);
             EngineLoop.Refresh(c);
@@ -257,6 +258,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            SerializedDefaults.Fill(so);
             EngineLoop.Call(so, "Awake");
             EngineLoop.Call(so, "OnEnable");
             return so;
