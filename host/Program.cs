@@ -26,7 +26,7 @@ namespace Host
             ["LoadingScene"] = new[] { "DataPreLoad", "LoadingScene" },
             ["MainLevel"] = new[]
             {
-                "LootManager", "MainLevelScene", "UIManager", "MachineLabUI", "EnhanceModulePanel", "SceneCurtainCtrl", "BattleInfoShowMng", "CurrencyMng",
+                "LootManager", "MainLevelScene", "UIManager", "MainPauseMenu", "MachineLabUI", "EnhanceModulePanel", "SceneCurtainCtrl", "BattleInfoShowMng", "CurrencyMng",
                 "MMDungeonGenerator", "Camera+CameraController", "TechUpgradeManager", "BornPlaceManager",
             },
         };
@@ -101,6 +101,7 @@ namespace Host
             }
             var parameters = method.GetParameters();
             object[] values = args.Select((a, i) => Convert(a, parameters[i].ParameterType)).ToArray();
+            Console.WriteLine($"Host: call {target}({string.Join(", ", args)}).");
             try { method.Invoke(method.IsStatic ? null : component, values); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
@@ -134,6 +135,7 @@ namespace Host
             }
             foreach (var component in s_Shared.Values.ToList())
                 if (component.GetType().Assembly == s_Game) FillSerializedFields(component, component.transform, 0);
+            Console.WriteLine($"Host: scene '{SceneManager.GetActiveScene().name}' loaded: {string.Join(", ", objects)}.");
         }
 
         // The scene's content is not written: each empty serialized reference gets a blank placeholder of its type, whose own
