@@ -88,8 +88,13 @@ namespace UnityEngine
         // Back to a blank world for the next test: every object destroyed, queues emptied, time at zero. The hooks stay.
         public static void Reset()
         {
-            foreach (var go in s_Objects.ToArray())
-                if (!go.m_Destroyed && go.transform.m_Parent == null) DestroyNow(go);
+            // OnDestroy callbacks may create objects of their own: destroy until no live root is left.
+            for (bool any = true; any;)
+            {
+                any = false;
+                foreach (var go in s_Objects.ToArray())
+                    if (!go.m_Destroyed && go.transform.m_Parent == null) { DestroyNow(go); any = true; }
+            }
             s_Objects.Clear();
             s_Active.Clear();
             s_PendingStart.Clear();

@@ -160,7 +160,7 @@ public class CurrencyMng : MonoBehaviour, IMidwaySaveable
 
         float ActualPrice = BaseSMAmount * (1f + PerQuaLvIncRate_Gear * qualityLv) *
                      UnityEngine.Random.Range(LowerRandomRate, UpperRandomRate);
-        switch (EID / 10000)
+        switch (EID / 1000000)
         {
             case 1: //武器
                 ActualPrice *= WeaponParam;
@@ -233,7 +233,7 @@ public class CurrencyMng : MonoBehaviour, IMidwaySaveable
 
         float ActualPrice = BaseSMAmount * (1f + PerQuaLvIncRate_Gear * qualityLv);
 
-        switch (EID / 10000)
+        switch (EID / 1000000)
         {
             case 1: //武器
                 ActualPrice *= WeaponParam;
