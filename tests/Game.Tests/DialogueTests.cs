@@ -1,0 +1,67 @@
+// An NPC's dialogue graph walked by DialogManager: a receive node asks the NPC's listener, which picks the branch shown.
+using System.Collections.Generic;
+using GraphSpace;
+using Rewired;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class DialogueTests : LevelTest
+    {
+        static T Node<T>(int next = -1) where T : DialogueBaseNode
+        {
+            var n = ScriptableObject.CreateInstance<T>();
+            n.NextNode = next;
+            return n;
+        }
+
+        [Fact]
+        public void BlacksmithDialogueBranchesOnTheCashItsListenerChecks()
+        {
+            DialogueContainer box = null;
+            NPCShieldBlackSmith smith = null;
+            LoadMainLevel(() =>
+            {
+                box = Make<DialogueContainer>(depth: 0);
+                smith = Make<NPCShieldBlackSmith>("Blacksmith", depth: 0);
+            });
+            var currency = CurrencyMng.CurrencyMngIns;
+            var ask = Node<ReceiveNode>();
+            ask.EventName = "NPCShieldBlackSmithCheckCash";
+            ask.Values = new List<ReceiveValueClass> { new ReceiveValueClass { Value = "True", NextNode = 1 }, new ReceiveValueClass { Value = "False", NextNode = 2 } };
+            var deal = Node<DialogueNode>();
+            deal.Dialogue.Add("Deal.");
+            var broke = Node<DialogueNode>();
+            broke.Dialogue.Add("Come back with 50 metal.");
+            smith.RelDialogueGraph = ScriptableObject.CreateInstance<DialogueGraph>();
+            smith.RelDialogueGraph.Nodes.AddRange(new DialogueBaseNode[] { ask, deal, broke });
+            Set(smith, "m_CurrencyType", CurrencyMng.TypeOfCurrency.SyntheticMetal);
+            Set(smith, "m_Cost", 50);
+            currency.SynMetalNum = 10;
+
+            smith.ActiveNPC();
+            smith.StartMyDialogue();
+            Frames(2);
+            Assert.True(DialogManager.IsInDialog);
+            Assert.Equal("Come back with 50 metal.", box.Comment.text);
+            Assert.Equal("Blacksmith", box.TalkerName.text);
+
+            ReInput.SetButton("Submit", true);
+            Frames(1);
+            ReInput.SetButton("Submit", false);
+            Frames(1);
+            Assert.False(DialogManager.IsInDialog);
+            Assert.Equal("", box.Comment.text);
+
+            currency.SynMetalNum = 60;
+            smith.StartMyDialogue();
+            Frames(2);
+            Assert.Equal("Deal.", box.Comment.text);
+            ReInput.SetButton("Interact", true);
+            Frames(1);
+            ReInput.SetButton("Interact", false);
+            Assert.False(DialogManager.IsInDialog);
+        }
+    }
+}
