@@ -74,12 +74,23 @@ namespace Game.Tests
                         if (game) Fill(c, depth - 1, path); else FillParts(c);
                         f.SetValue(owner, c);
                     }
-                    else if (f.GetValue(owner) != null) continue;
-                    else if (ft == typeof(string)) f.SetValue(owner, "");
-                    else if (ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
-                        f.SetValue(owner, Activator.CreateInstance(ft));
                 }
             path.RemoveAt(path.Count - 1);
+        }
+
+        // The breaker enemy's prefab (table ID 1102) as the editor holds it: its body parts and their collision detecters.
+        protected static GameObject BreakerPrefab()
+        {
+            var prefab = EngineLoop.CreatePrefab("Breaker", typeof(Rigidbody), typeof(Enemy));
+            var breaker = prefab.GetComponent<Enemy>();
+            Fill(breaker, 0);
+            breaker.EnermyID = 1102;
+            breaker.BodyStruct = BasicAvatar.StructOfBody.Whole;
+            foreach (var part in new[] { typeof(SpriteCustomRender), typeof(EnemyAnimEvent), typeof(Animator) })
+                breaker.BaseSprite.gameObject.AddComponent(part);
+            breaker.LogicCollider.AddComponent<AvaSelfCollDetecter>();
+            breaker.BasePoint.gameObject.AddComponent<AvaSelfCollDetecter>();
+            return prefab;
         }
 
         // An engine widget's own parts (a dropdown's caption and item labels).

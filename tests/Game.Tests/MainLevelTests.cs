@@ -82,15 +82,7 @@ namespace Game.Tests
         public void SpawnedEnemyTakesDamageOnItsShieldThenItsStructureAndDies()
         {
             LoadMainLevelData();
-            var prefab = EngineLoop.CreatePrefab("Breaker", typeof(Rigidbody), typeof(Enemy));
-            var breaker = prefab.GetComponent<Enemy>();
-            Fill(breaker, 0);
-            breaker.EnermyID = 1102;
-            breaker.BodyStruct = BasicAvatar.StructOfBody.Whole;
-            foreach (var part in new[] { typeof(SpriteCustomRender), typeof(EnemyAnimEvent), typeof(Animator) })
-                breaker.BaseSprite.gameObject.AddComponent(part);
-            breaker.LogicCollider.AddComponent<AvaSelfCollDetecter>();
-            breaker.BasePoint.gameObject.AddComponent<AvaSelfCollDetecter>();
+            var prefab = BreakerPrefab();
 
             BattleInfoShowMng.BIMInstance.IfShowBattleInforBySetting = false;
             var enemy = m_Level.GenerateEnemyByPrefab(prefab, Vector3.zero);
