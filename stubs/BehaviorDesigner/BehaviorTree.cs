@@ -15,17 +15,18 @@ namespace BehaviorDesigner.Runtime
         public bool RestartWhenComplete { get; set; }
         public TaskStatus ExecutionStatus { get; private set; }
 
-        readonly Dictionary<string, SharedVariable> m_Variables = new Dictionary<string, SharedVariable>();
+        readonly List<SharedVariable> m_Variables = new List<SharedVariable>();
         readonly HashSet<Task> m_Woken = new HashSet<Task>();
         int m_Index;
         bool m_Started, m_Paused;
 
-        public SharedVariable GetVariable(string name) => name != null && m_Variables.TryGetValue(name, out var v) ? v : null;
+        public SharedVariable GetVariable(string name) => name == null ? null : m_Variables.Find(v => v.Name == name);
 
         public void SetVariable(string name, SharedVariable item)
         {
+            m_Variables.RemoveAll(v => v.Name == name);
             item.Name = name;
-            m_Variables[name] = item;
+            m_Variables.Add(item);
         }
 
         public void SetVariableValue(string name, object value)

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -163,13 +164,16 @@ namespace UnityEngine
             if (t.IsValueType)
             {
                 if (Plain(t) || (t.Namespace != null && t.Namespace.StartsWith("System"))) return v;
-                object box = s_MemberwiseClone.Invoke(v, null);
+                object box = Activator.CreateInstance(t);
                 CopyFields(v, box, t, map, depth + 1);
                 return box;
             }
-            if (!t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(object).Assembly || (t.Namespace != null && t.Namespace.StartsWith("System")))
+            // Behavior Designer serializes its tasks and variables itself: each instance gets its own too.
+            bool tree = v is BehaviorDesigner.Runtime.Tasks.Task || v is BehaviorDesigner.Runtime.SharedVariable;
+            if (!tree && (!t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(object).Assembly || (t.Namespace != null && t.Namespace.StartsWith("System"))))
                 return Fresh;
-            object copy = s_MemberwiseClone.Invoke(v, null);
+            // A new instance takes the serialized data; what isn't serialized (UnityEvent's runtime listeners...) is its constructor's.
+            object copy = t.GetConstructor(Fields, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
             map[v] = copy;
             CopyFields(v, copy, t, map, depth + 1);
             return copy;
