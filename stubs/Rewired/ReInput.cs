@@ -19,6 +19,7 @@ namespace Rewired
         static ReInput()
         {
             EngineLoop.EndOfFrameHooks.Add(() => { foreach (var p in players.Players) p.EndFrame(); });
+            EngineLoop.ResetHooks.Add(() => players.m_Players = null);
         }
 
         public static void SetButton(string actionName, bool down, ControllerType source = ControllerType.Keyboard)
@@ -35,10 +36,12 @@ namespace Rewired
 
         public sealed class PlayerHelper
         {
-            readonly List<Player> m_Players = new List<Player> { new Player(0, "Player0") };
-            public IList<Player> Players => m_Players.AsReadOnly();
-            public Player GetPlayer(int playerId) => m_Players.Find(p => p.id == playerId);
-            public Player GetPlayer(string name) => m_Players.Find(p => p.name == name);
+            // Created on first use after a start, with their saved key maps.
+            internal List<Player> m_Players;
+            List<Player> Created => m_Players ??= new List<Player> { userDataStore.Load(new Player(0, "Player0")) };
+            public IList<Player> Players => Created.AsReadOnly();
+            public Player GetPlayer(int playerId) => Created.Find(p => p.id == playerId);
+            public Player GetPlayer(string name) => Created.Find(p => p.name == name);
         }
 
         public sealed class ControllerHelper
@@ -94,7 +97,8 @@ namespace Rewired
             public InputAction GetAction(string actionName) => m_Actions.Find(a => a.name == actionName);
         }
 
-        // Saves each player's key maps (a line an element: player, controller, category, action, pole, key) in the data folder.
+        // Saves each player's key maps (a line an element: player, controller, category, action, pole, key) in the data folder;
+        // a player created later reads its saved maps back (a map with no saved line keeps its defaults).
         public sealed class UserDataStore
         {
             internal static string FilePath => Path.Combine(Application.persistentDataPath, "Rewired", "UserData.txt");
@@ -107,6 +111,21 @@ namespace Rewired
                             select string.Join("|", p.id, m.controllerType, m.categoryName, mapping.GetAction(e.actionId).name, e.axisContribution, e.keyCode);
                 Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
                 File.WriteAllLines(FilePath, lines);
+            }
+
+            internal Player Load(Player player)
+            {
+                if (!File.Exists(FilePath)) return player;
+                var saved = File.ReadAllLines(FilePath).Select(l => l.Split('|')).Where(f => f.Length == 6 && f[0] == player.id.ToString()).ToList();
+                foreach (var m in player.controllers.maps.AllMaps)
+                {
+                    var lines = saved.FindAll(f => f[1] == m.controllerType.ToString() && f[2] == m.categoryName);
+                    if (lines.Count == 0) continue;
+                    foreach (var e in m.AllMaps.ToList()) m.DeleteElementMap(e.id);
+                    foreach (var f in lines)
+                        m.Add(mapping.GetAction(f[3]).id, Enum.Parse<Pole>(f[4]), Enum.Parse<KeyCode>(f[5]));
+                }
+                return player;
             }
         }
     }

@@ -14,6 +14,8 @@ namespace UnityEngine
         internal static readonly List<Action> UpdateHooks = new List<Action>();
         internal static readonly List<Action> LateUpdateHooks = new List<Action>();
         internal static readonly List<Action> EndOfFrameHooks = new List<Action>();
+        // What the other stand-ins forget on Reset (a new start of the game).
+        internal static readonly List<Action> ResetHooks = new List<Action>();
 
         public static bool QuitRequested;
         public static int FrameCount => Time.s_Frame;
@@ -85,7 +87,7 @@ namespace UnityEngine
             Application.RaiseQuitting();
         }
 
-        // Back to a blank world for the next test: every object destroyed, queues emptied, time at zero. The hooks stay.
+        // Back to a blank world for the next test: every object destroyed, queues emptied, time at zero, the reset hooks run. The hooks stay.
         public static void Reset()
         {
             // OnDestroy callbacks may create objects of their own: destroy until no live root is left.
@@ -107,6 +109,7 @@ namespace UnityEngine
             Time.s_Frame = 0;
             Time.s_Time = Time.s_Unscaled = 0;
             Time.timeScale = 1f;
+            RunHooks(ResetHooks);
         }
 
         // A GameObject that is a project asset (a prefab), not live in the scene: no callbacks until it is Instantiate-d.
