@@ -22,17 +22,21 @@ namespace Host
             [TotalMMManager.GameBaseScene.TitleScene.ToString()] = new[]
             {
                 "TotalMMManager", "InputManager", "UITextManager", "SettingRecordMng", "AudioManager", "VirtualCursorManager", "StandardInputModule", "TitleInterfaceMng",
+                "MidwaySaveManager", "PlayerExtraData",
             },
             ["LoadingScene"] = new[] { "DataPreLoad", "LoadingScene" },
             ["MainLevel"] = new[]
             {
                 "LootManager", "MainLevelScene", "UIManager", "MainPauseMenu", "MachineLabUI", "EnhanceModulePanel", "SceneCurtainCtrl", "BattleInfoShowMng", "CurrencyMng",
-                "MMDungeonGenerator", "Camera+CameraController", "TechUpgradeManager", "BornPlaceManager",
+                "MMDungeonGenerator", "Camera+CameraController", "TechUpgradeManager", "BornPlaceManager", "MidwaySaveManager", "IconManager", "LevelAdjuster",
             },
         };
 
         // The scenes' wiring that the code needs: a reference to another of the scene's objects.
         static readonly (string Field, string Target)[] s_Wiring = { ("MainLevelScene.MainCamera", "CameraController") };
+
+        // References that a scene's content leaves empty: the title's settings page has no HP-display dropdown.
+        static readonly (string Scene, string Field)[] s_Empty = { (TotalMMManager.GameBaseScene.TitleScene.ToString(), "GamePlaySetting.HPDisplaySelector") };
 
         public static int Main(string[] args)
         {
@@ -145,7 +149,8 @@ namespace Host
         {
             for (Type t = owner.GetType(); t != null && t.Assembly == s_Game; t = t.BaseType)
                 foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && (field.Attributes & FieldAttributes.NotSerialized) == 0 && !field.IsInitOnly && IsEmpty(field.GetValue(owner)))
+                    if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && (field.Attributes & FieldAttributes.NotSerialized) == 0 && !field.IsInitOnly && IsEmpty(field.GetValue(owner))
+                        && Array.IndexOf(s_Empty, (SceneManager.GetActiveScene().name, t.Name + "." + field.Name)) < 0)
                     {
                         object value = Placeholder(field.FieldType, field.Name, parent, depth);
                         if (value != null) field.SetValue(owner, value);

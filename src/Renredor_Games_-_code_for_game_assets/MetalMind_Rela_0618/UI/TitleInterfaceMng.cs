@@ -99,6 +99,7 @@ public class TitleInterfaceMng : MonoBehaviour
 	void Start ()
 	{
 		UITextManager.Instance.OnLangChangeEvent += SetButtonText; 
+		InputManager.Ins.OnSubTypeChange += OnInputTypeChange;
 		TotalMMMng.SwitchLanguageByWindowsSystemLang();
 		SettingRecordMng.GameSettingMngIns.ReadGameSetting();
 		InitInterfaceElement();
@@ -120,6 +121,7 @@ public class TitleInterfaceMng : MonoBehaviour
 	{
 		StopAllCoroutines();
 		UITextManager.Instance.OnLangChangeEvent -= SetButtonText;
+		InputManager.Ins.OnSubTypeChange -= OnInputTypeChange;
 	}
 
 	protected void SetButtonText()
