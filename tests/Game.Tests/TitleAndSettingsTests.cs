@@ -1,6 +1,12 @@
-// The title screen and its settings: the settings file under the data folder, defaults when it is missing, input on the title.
+// The title screen and its settings: the settings file under the data folder, defaults when it is missing, input on the title,
+// key binding, continuing a saved run.
 using System.IO;
+using MMMobile;
 using Rewired;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -8,6 +14,7 @@ namespace Game.Tests
     public class TitleAndSettingsTests : EngineTest
     {
         TitleInterfaceMng m_Title;
+        KeyBindMenu m_KeyBind;
 
         string SettingFile => Path.Combine(DataDir, "GameSetting", "MMGameSetting.sav");
 
@@ -23,7 +30,16 @@ namespace Game.Tests
                 Make<AudioManager>();
                 Make<VirtualCursorManager>();
                 Make<BattleInfoShowMng>(depth: 0);
+                Make<MidwaySaveManager>();
                 m_Title = Make<TitleInterfaceMng>();
+                m_Title.ProcessLostPanel.transform.localScale = Vector3.zero;
+                // The settings' key binding page, closed; its rows are made from a key field and a label prefab.
+                m_KeyBind = Make<KeyBindMenu>();
+                m_KeyBind.ButtonPrefab = EngineLoop.CreatePrefab("KeyField", typeof(RectTransform), typeof(CustomButton));
+                Fill(m_KeyBind.ButtonPrefab.GetComponent<CustomButton>(), 0);
+                m_KeyBind.TextPrefab = EngineLoop.CreatePrefab("ActionLabel", typeof(RectTransform), typeof(Text));
+                m_KeyBind.Btn_ConflictTip.gameObject.SetActive(false);
+                m_KeyBind.gameObject.SetActive(false);
             });
             Frames(2);
         }
@@ -64,6 +80,73 @@ namespace Game.Tests
             Frames(1);
             ReInput.SetButton("Start", false);
             Assert.False(m_Title.Cont_Credit.activeSelf);
+        }
+    
+        [Fact]
+        public void KeyBindingRebindsFireRefusesAConflictAndIsKeptAfterARestart()
+        {
+            LoadTitle();
+            m_KeyBind.gameObject.SetActive(true);
+            Frames(1);
+            var labels = m_KeyBind.ActionGroupTransform;
+            int row = 0;
+            while (labels.GetChild(row).GetComponent<Text>().text != UITextManager.PM_Sec_KeySetting_Fire) row++;
+            var fireField = m_KeyBind.FieldGroupTransform.GetChild(row).GetComponent<CustomButton>();
+            Assert.Equal("Mouse0", fireField.RelText.text);
+
+            void Bind(KeyCode key)
+            {
+                ExecuteEvents.Execute(fireField.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+                Frames(10);
+                Input.SetKey(key, true);
+                Frames(2);
+                Input.SetKey(key, false);
+                Frames(2);
+            }
+
+            Bind(KeyCode.G);
+            Assert.Equal("G", InputManager.Ins.ActionMap["Fire"]);
+            Assert.Equal("G", fireField.RelText.text);
+            Assert.Equal("F", InputManager.Ins.ActionMap["Armory"]);
+            Input.SetKey(KeyCode.G, true);
+            Assert.True(InputManager.GetButton("Fire"));
+            Input.SetKey(KeyCode.G, false);
+
+            // F is Armory's: the conflict tip shows and Fire keeps G.
+            Bind(KeyCode.F);
+            Assert.True(m_KeyBind.Btn_ConflictTip.gameObject.activeSelf);
+            Assert.Equal("G", fireField.RelText.text);
+            Input.SetKey(KeyCode.F, true);
+            Assert.False(InputManager.GetButton("Fire"));
+            Input.SetKey(KeyCode.F, false);
+
+            EngineLoop.Reset();
+            LoadTitle();
+            Assert.Equal("G", InputManager.Ins.ActionMap["Fire"]);
+        }
+
+        [Fact]
+        public void ContinueShowsWithASaveOfThisVersionAndContinuesTheRun()
+        {
+            SceneManager.RegisterScene("LoadingScene", () => { });
+            LoadTitle();
+            var save = new MidwaySaveManager.MidwaySaveData { HardLv = 1, MidwaySaveVer = TotalMMManager.TotalMMMng.MidwaySaveVersion };
+            IOHelper.SetData(Path.Combine(DataDir, "Save", "Mid.sav"), new SaveDataContainer(save));
+            m_Title.ShowTitle(); // the title logo clip's event
+            Frames(70);
+            Assert.True(m_Title.Btn_Continue.gameObject.activeSelf);
+
+            // Starting anew with a run saved asks first.
+            m_Title.BtnFunc_StartGame();
+            Assert.Equal(Vector3.one, m_Title.ProcessLostPanel.transform.localScale);
+            Frames(1);
+            Assert.Equal("TestScene", SceneManager.GetActiveScene().name);
+
+            m_Title.ContinueGame();
+            Frames(1);
+            Assert.Equal("LoadingScene", SceneManager.GetActiveScene().name);
+            Assert.True(TotalMMManager.StartByContinue);
+            Assert.Equal(TotalMMManager.GameBaseScene.LoadingScene, TotalMMManager.TotalMMMng.CurBaseScene);
         }
     }
 }
