@@ -340,7 +340,7 @@ public class BasicEngine : BodyEquipment
         base.Update();
 
         // 引擎的激活状态控制执行代码的开关
-        if (TotalState == Equipment.EquipmentState.InActive)
+        if (TotalState == Equipment.EquipmentState.Locked)
         {
             return;
         }

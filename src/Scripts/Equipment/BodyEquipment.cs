@@ -275,7 +275,7 @@ public class BodyEquipment : Equipment
         
         switch (TotalState)
         {
-            case EquipmentState.InActive:
+            case EquipmentState.Locked:
                 return;
         }
 

@@ -62,7 +62,7 @@ namespace Weapon
         [HideInInspector] public StateOfWeaponWork WeaponWorkState = StateOfWeaponWork.Stored;
         [HideInInspector] public InstallSort InsSort;
         [HideInInspector] public float CurHeatValue;
-        [HideInInspector] public float CurHeatRate;
+        public float CurHeatRate { get { return CurHeatValue / MaxHeat; } } //热量比
         [HideInInspector] public float CurHeatIncrease;
         [HideInInspector] public float CurOverHeatTime;
         [HideInInspector] public float CurRecoveringTime;
@@ -144,7 +144,6 @@ namespace Weapon
             UpdateOverHeatTimeTake();
             UpdateRecoveringTime();
             CurProLifeTime = OriProLifeTime + m_ExProLifeTime;
-            CurHeatRate = OriHeatRate;
         }
 
         //子弹生成时用子弹的额外原始值刷新武器的当前值
@@ -259,6 +258,7 @@ namespace Weapon
             }
             CurHeatValue += value;
             CheckIfIntoOverheat();
+            UpdateHeatBar(true);
         }
 
         //外部给予的热量；canCauseOH为假时不会使武器过热
@@ -274,6 +274,7 @@ namespace Weapon
                 CurHeatValue = Mathf.Min(CurHeatValue, MaxHeat * 0.99f);
             }
             CheckIfIntoOverheat();
+            UpdateHeatBar(true);
         }
 
         public void GetExtraHeatToOH(bool byOutside)
@@ -291,6 +292,7 @@ namespace Weapon
             float lost = Mathf.Min(value, CurHeatValue);
             CurHeatValue -= lost;
             OnHeatLost(lost);
+            UpdateHeatBar(true);
             if (!RelativePlayer)
             {
                 return;
@@ -315,6 +317,12 @@ namespace Weapon
                     RelativePlayer.TriggerOnPassiveDissHeat();
                 }
             }
+        }
+
+        //热量变化后刷新武器热量条
+        protected void UpdateHeatBar(bool withTwAnim)
+        {
+            UIManager.UIMInstance.WeaponStateBoxMng.UpdateHeatState(m_EquipSort, CurHeatRate, withTwAnim);
         }
 
         protected void OnHeatLost(float lost)
@@ -390,9 +398,10 @@ namespace Weapon
                 case StateOfHeat.Normal:
                     if (CurHeatValue > 0)
                     {
-                        float lost = Mathf.Min(CurHeatRate * dt, CurHeatValue);
+                        float lost = Mathf.Min(OriHeatRate * dt, CurHeatValue);
                         CurHeatValue -= lost;
                         OnHeatLost(lost);
+                        UpdateHeatBar(false);
                     }
                     if (RelativePlayer && RelativePlayer.CurrentWeapon == this)
                     {
@@ -414,6 +423,7 @@ namespace Weapon
                     float before = CurHeatValue;
                     CurHeatValue = CurRecoveringTime > 0 ? MaxHeat * Mathf.Clamp01(1 - m_RecoverPassedTime / CurRecoveringTime) : 0;
                     OnHeatLost(before - CurHeatValue);
+                    UpdateHeatBar(false);
                     if (CurHeatValue <= 0)
                     {
                         CurHeatValue = 0;
@@ -433,6 +443,7 @@ namespace Weapon
             {
                 HeatState = StateOfHeat.Normal;
                 CurHeatValue = 0;
+                UpdateHeatBar(false);
             }
         }
 

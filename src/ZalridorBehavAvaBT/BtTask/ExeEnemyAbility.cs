@@ -17,7 +17,7 @@ namespace BehaviorDesigner.Runtime.Tasks
         {
             base.OnStart();
             m_Ability = MyEnemy && AbilityIndex >= 0 && AbilityIndex < MyEnemy.MyAbilityList.Count ? MyEnemy.MyAbilityList[AbilityIndex] : null;
-            if (m_Ability == null)
+            if (m_Ability == null || m_Ability.EnemyAbState != EnemyAbility.BasicEnemyAbility.StateOfEnAb.Ready)
             {
                 AvaTaskResult = BehavAvatar.BtTaskResult.Failure;
                 return;

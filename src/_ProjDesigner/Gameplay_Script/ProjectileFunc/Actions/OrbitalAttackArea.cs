@@ -10,8 +10,6 @@ namespace Projectile
     public class OrbitalAttackArea : BasicProjectile
     {
         [Header("轨道打击区域")]
-        [Tooltip("跟随瞄准点的速度")]
-        public float TrackSpeed = 8f;
         [Tooltip("爆炸判定持续时间")]
         public float ExplodeLastTime = 0.2f;
         [Tooltip("结束引导的动画参数")]
@@ -39,7 +37,7 @@ namespace Projectile
                 return;
             }
             targetPos.z = transform.position.z;
-            transform.position = Vector3.MoveTowards(transform.position, targetPos, TrackSpeed * Time.deltaTime);
+            transform.position = Vector3.MoveTowards(transform.position, targetPos, ((WFireAb_OrbitalMark)RelativeWeapon.MyFireAb).OrbAreaFollowSpd * Time.deltaTime);
         }
 
         public void EndOrbitalLaser()

@@ -123,7 +123,7 @@ public class IndependentPartComp : MonoBehaviour
 
     protected virtual void Update()
     {
-        if (RelativeBE.TotalState == Equipment.EquipmentState.InActive) { return; }
+        if (RelativeBE.TotalState == Equipment.EquipmentState.Locked) { return; }
 
 
         if (MyAnimator.isActiveAndEnabled)

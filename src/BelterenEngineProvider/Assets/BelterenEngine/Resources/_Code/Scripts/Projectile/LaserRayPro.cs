@@ -190,6 +190,10 @@ namespace Projectile
         {
             base.SetTowardVec(assignVec);
 
+            if(ProSpawnState == StateOfProSpawn.Despawned)
+            {
+                return;
+            }
 
 
             //生成前向射线逻辑
