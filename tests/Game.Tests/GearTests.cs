@@ -2,40 +2,11 @@
 using UnityEngine;
 using Weapon;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
     public class GearTests : LevelTest
     {
-        // The player's robot frame from the pool and the rifle from the gear prefabs, equipped in the first slot.
-        BasicWeapon EquipRifle()
-        {
-            var rifle = EngineLoop.CreatePrefab("OriginRifle", typeof(BoxCollider), typeof(TutorialWeapon)).GetComponent<TutorialWeapon>();
-            rifle.EquipmentID = 1000310;
-            Fill(rifle, 0);
-            var frame = EngineLoop.CreatePrefab("PlayerRobotFrame", typeof(Rigidbody), typeof(Player));
-            Fill(frame.GetComponent<Player>(), 1);
-            frame.GetComponent<Player>().OverHeatSoundPre = null;
-            LoadMainLevel(() =>
-            {
-                Make<MachineLabUI>(depth: 1);
-                var ui = Make<UIManager>(depth: 0);
-                ui.WeaponStateBoxMng = Make<WeaponStateBoxManager>(depth: 1);
-                ui.BattleInfoMng = Object.FindObjectOfType<BattleInfoShowMng>();
-                ui.BattleInfoMng.WeaponHUD = Make<PlayerWeaponBattleHUD>();
-            }, rifle.gameObject);
-
-            var player = Level.PlayerPool.Spawn(frame).GetComponent<Player>();
-            player.PreInitPropertyData();
-            var weapon = (BasicWeapon)Level.GenerateEquipmentByID(1000310);
-            weapon.GetMyOwner(player.gameObject);
-            weapon.BeEquippedByMechanical(1);
-            UIManager.UIMInstance.BattleInfoMng.InitExtraData(player);
-            Assert.Same(weapon, player.CurrentWeapon);
-            return weapon;
-        }
-
         // The heat pin of the player's weapon HUD, which follows the current weapon's heat ratio.
         static float HeatPin() => UIManager.UIMInstance.BattleInfoMng.WeaponHUD.HeatPin.fillAmount;
 

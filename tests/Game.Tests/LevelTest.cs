@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
@@ -26,6 +27,35 @@ namespace Game.Tests
                 more?.Invoke();
             });
             Frames(1);
+        }
+
+        // The main level with the machine lab, the weapon boxes and the player's weapon HUD; the player's robot frame spawned
+        // from the pool as MainLevelScene.CustomInstallPlayerRobot does, and the rifle from the gear prefabs equipped in the first slot.
+        protected Weapon.BasicWeapon EquipRifle()
+        {
+            var rifle = EngineLoop.CreatePrefab("OriginRifle", typeof(BoxCollider), typeof(TutorialWeapon)).GetComponent<TutorialWeapon>();
+            rifle.EquipmentID = 1000310;
+            Fill(rifle, 0);
+            var frame = EngineLoop.CreatePrefab("PlayerRobotFrame", typeof(Rigidbody), typeof(Player));
+            Fill(frame.GetComponent<Player>(), 1);
+            frame.GetComponent<Player>().OverHeatSoundPre = null;
+            LoadMainLevel(() =>
+            {
+                Make<MachineLabUI>(depth: 1);
+                var ui = Make<UIManager>(depth: 0);
+                ui.WeaponStateBoxMng = Make<WeaponStateBoxManager>(depth: 1);
+                ui.BattleInfoMng = Object.FindObjectOfType<BattleInfoShowMng>();
+                ui.BattleInfoMng.WeaponHUD = Make<PlayerWeaponBattleHUD>();
+            }, rifle.gameObject);
+
+            Level.PlayerObj = Level.PlayerPool.Spawn(frame).gameObject;
+            var player = MainLevelScene.PlayerSc = Level.PlayerObj.GetComponent<Player>();
+            player.PreInitPropertyData();
+            UIManager.UIMInstance.BattleInfoMng.InitExtraData(player);
+            var weapon = (Weapon.BasicWeapon)Level.GenerateEquipmentByID(1000310);
+            weapon.GetMyOwner(player.gameObject);
+            weapon.BeEquippedByMechanical(1);
+            return weapon;
         }
 
         // A serialized field the inspector sets.
