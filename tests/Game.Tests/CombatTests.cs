@@ -62,7 +62,6 @@ namespace Game.Tests
             enemy.ActiveAndGetReady();
             Level.GameState = MainLevelScene.GameTotalState.Ongoing;
             ability = enemy.MyAbilityList[0];
-            enemy.MyBT.Tasks[0] = new ExeEnemyAbility(); // the clone's own task, until the cloner copies the tree's tasks (issue 7)
 
             Frames(2);
             Assert.Equal(BasicEnemyAbility.StateOfEnAb.Working, ability.EnemyAbState);
