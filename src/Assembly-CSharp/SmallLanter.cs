@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Serialization;
 
 public class SmallLanter : BreakAbleGizmos {
 	[Tooltip("被撞击特效")]

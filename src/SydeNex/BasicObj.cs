@@ -1,6 +1,7 @@
 using System;
 using DG.Tweening;
 using Sirenix.OdinInspector;
+using ExcelDataReader.Log;
 using MMMobile;
 using UnityEngine;
 using Random = UnityEngine.Random;

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Pixeye.Unity;
 using UnityEngine;
+using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 /// <summary>

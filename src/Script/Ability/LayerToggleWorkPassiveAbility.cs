@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PathologicalGames;
 using UnityEngine;
+using UnityEngine.Serialization;
 
 public class LTWPropByCountLayers : LTWPropertyPAb
 {

@@ -1,3 +1,4 @@
+using Rewired.Integration.UnityUI;
 using PathologicalGames;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,7 +4,9 @@ using PathologicalGames;
 using PlayTextSupport;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.Serialization;
 using GraphSpace;
+using Newtonsoft.Json.Linq;
 using TMPro;
 
 public class TutorialManager : MonoBehaviour

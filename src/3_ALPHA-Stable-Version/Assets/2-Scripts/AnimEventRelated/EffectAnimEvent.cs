@@ -1,5 +1,6 @@
 using Pixeye.Unity;
 using UnityEngine;
+using UnityEngine.Serialization;
 
 public class EffectAnimEvent : MonoBehaviour
 {

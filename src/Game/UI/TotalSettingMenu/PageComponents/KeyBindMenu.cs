@@ -1,5 +1,6 @@
 using DG.Tweening;
 using Rewired;
+using Rewired.Integration.UnityUI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

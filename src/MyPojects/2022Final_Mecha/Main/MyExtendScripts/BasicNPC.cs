@@ -1,6 +1,7 @@
 using GraphSpace;
 using MMMobile;
 using UnityEngine;
+using UnityEngine.Serialization;
 
 
 public class BasicNPC : InteractiveObj,IMidwaySaveable

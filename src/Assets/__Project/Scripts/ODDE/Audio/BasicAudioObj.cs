@@ -1,6 +1,7 @@
 using Pixeye.Unity;
 using DG.Tweening;
 using UnityEngine;
+using UnityEngine.Serialization;
 
 public class BasicAudioObj : MonoBehaviour
 {

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using DG.Tweening;
+using JetBrains.Annotations;
 using MMMobile;
 using Pixeye.Unity;
 using UnityEngine;

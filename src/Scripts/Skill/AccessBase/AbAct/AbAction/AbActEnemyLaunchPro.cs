@@ -3,6 +3,7 @@ using Pixeye.Unity;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Serialization;
 
 //Enemy专用
 //发射势力飞行物的元素集合

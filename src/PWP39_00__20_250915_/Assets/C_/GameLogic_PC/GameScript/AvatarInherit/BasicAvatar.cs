@@ -4,6 +4,7 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using DG.Tweening;
 using MMMobile;
+using Newtonsoft.Json.Linq;
 using PathologicalGames;
 using Pixeye.Unity;
 using Rewired;

@@ -1,11 +1,15 @@
 using DG.Tweening;
 
+using MoreMountains.Tools;
 using PathologicalGames;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using MMMobile;
+using Newtonsoft.Json;
 using Projectile;
+using Rewired.Utils;
+using UnityEngine.Rendering;
 
 
 public partial class BasicObj : MonoBehaviour, IMidwaySaveable
