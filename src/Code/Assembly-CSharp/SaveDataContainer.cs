@@ -12,7 +12,6 @@ namespace MMMobile
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore
         };
 
-        public string TypeName;
         public string Data;
 
         public SaveDataContainer()
@@ -21,7 +20,6 @@ namespace MMMobile
 
         public SaveDataContainer(object _data)
         {
-            TypeName = _data?.GetType().FullName;
             Data = JsonConvert.SerializeObject(_data, JsonSetting);
         }
 

@@ -68,11 +68,26 @@ public class SpriteCustomRender : MonoBehaviour
         }
         float wave = (Mathf.Sin(Time.time * FlashFrequency * 2f * Mathf.PI) + 1f) * 0.5f;
         Color c = m_OriColor;
-        if (m_Outline) c = Color.Lerp(c, OutlineColor, 0.5f);
-        if (m_Unstoppable) c = Color.Lerp(c, UnstoppableColor, wave * 0.5f);
-        if (m_ShutDown) c = Color.Lerp(c, ShutDownColor, wave);
-        if (m_PureFlash) c = Color.Lerp(c, m_PureColor, wave);
-        if (m_HittedTimer > 0) c = HittedColor;
+        if (m_Outline)
+        {
+            c = Color.Lerp(c, OutlineColor, 0.5f);
+        }
+        if (m_Unstoppable)
+        {
+            c = Color.Lerp(c, UnstoppableColor, wave * 0.5f);
+        }
+        if (m_ShutDown)
+        {
+            c = Color.Lerp(c, ShutDownColor, wave);
+        }
+        if (m_PureFlash)
+        {
+            c = Color.Lerp(c, m_PureColor, wave);
+        }
+        if (m_HittedTimer > 0)
+        {
+            c = HittedColor;
+        }
         c.a = m_OriColor.a;
         m_SR.color = c;
     }

@@ -119,6 +119,7 @@ public class IconManager : MonoBehaviour
     [HideInInspector] public static IconManager IconIns;
     protected string m_KeyTipPreRoot = "IconRes/KeyIcon/KeyboardIcon/";
     protected string m_JoyStickTipRoot = "IconRes/KeyIcon/JoyStickIcon/";
+    public string JoyStickTipRoot { get { return m_JoyStickTipRoot; } }
 
     // 新加装备版本的Icon图片
     [HideInInspector] public static Sprite GenIcon;

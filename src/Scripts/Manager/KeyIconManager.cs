@@ -1,16 +1,11 @@
-using System.Collections.Generic;
+using System;
 using UnityEngine;
 
 /// <summary>
-/// 按键提示图标：功能 -> 当前绑定的键盘按键图标；手柄按键 -> 手柄图标
+/// 按键提示图标：功能 -> 当前绑定的键盘按键（交给IconManager取图标）；手柄按键 -> IconManager下的手柄图标
 /// </summary>
 public static class KeyIconManager
 {
-    private const string KeyboardIconPath = "IconRes/KeyIcon/KeyboardIcon/Keyboard_";
-    private const string JoyStickIconPath = "IconRes/KeyIcon/JoyStickIcon/JoyStick_";
-
-    private static readonly Dictionary<string, Sprite> m_LoadedIconDic = new Dictionary<string, Sprite>();
-
     /// <summary>
     /// 功能对应的 Rewired 动作名
     /// </summary>
@@ -44,51 +39,20 @@ public static class KeyIconManager
         }
     }
 
-    /// <summary>
-    /// 键名 -> 图标文件名后缀
-    /// </summary>
-    private static string GetKeyIconName(string keyName)
-    {
-        switch (keyName)
-        {
-            case "LeftAlt":
-            case "Left Alt":
-                return "LAlt";
-            case "Mouse0":
-            case "Left Mouse Button":
-                return "MouseLeft";
-            case "Mouse1":
-            case "Right Mouse Button":
-                return "MouseRight";
-            default:
-                return keyName.Replace(" ", "");
-        }
-    }
-
     public static Sprite GetKeyIcon(FUNCTION_ICON func)
     {
         string action = GetActionName(func);
         string keyName;
-        if (action == null || !InputManager.Ins.ActionMap.TryGetValue(action, out keyName) || string.IsNullOrEmpty(keyName))
+        KeyCode code;
+        if (action == null || !InputManager.Ins.ActionMap.TryGetValue(action, out keyName) || !Enum.TryParse(keyName, out code))
         {
             return null;
         }
-        return LoadIcon(KeyboardIconPath + GetKeyIconName(keyName));
+        return IconManager.IconIns.GetSpriteByKeyCode(code);
     }
 
     public static Sprite GetKeyIcon(KEY_ICON key)
     {
-        return LoadIcon(JoyStickIconPath + key.ToString());
-    }
-
-    private static Sprite LoadIcon(string path)
-    {
-        Sprite sprite;
-        if (!m_LoadedIconDic.TryGetValue(path, out sprite) || sprite == null)
-        {
-            sprite = Resources.Load<Sprite>(path);
-            m_LoadedIconDic[path] = sprite;
-        }
-        return sprite;
+        return Resources.Load<Sprite>(IconManager.IconIns.JoyStickTipRoot + IconManager.IconIns.TipSpritePrefix + key);
     }
 }

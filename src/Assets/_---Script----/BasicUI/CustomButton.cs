@@ -44,7 +44,7 @@ public class CustomButton : Button
     public Text RelTextOnChoose;
 
     [Tooltip("按住多久后开始触发长按事件")]
-    public float m_HoldTriggerWaitTime = 0.3f;
+    protected float m_HoldTriggerWaitTime = 0.3f;
 
     protected HoldingInput m_HoldingInput = HoldingInput.None;
     protected float m_HoldTime;

@@ -1,10 +1,9 @@
 using System;
-using System.Collections.Generic;
 
 namespace DungeonManage
 {
     /// <summary>
-    /// 关卡强化的作用对象筛选：玩家或敌人（敌人可限定ID，空表示全部）
+    /// 关卡强化的作用对象筛选：玩家或敌人
     /// </summary>
     [Serializable]
     public class AvatarFilter
@@ -16,7 +15,6 @@ namespace DungeonManage
         }
 
         public BasicAvatarType BasicType;
-        public List<int> EnemyIDList = new List<int>();
 
         public bool IsTarget(BehavAvatar ava)
         {
@@ -29,8 +27,7 @@ namespace DungeonManage
                 case BasicAvatarType.Player:
                     return ava.ClassType == BasicAvatar.TypeOfClass.Player;
                 case BasicAvatarType.Enemy:
-                    Enemy enemy = ava as Enemy;
-                    return enemy != null && (EnemyIDList == null || EnemyIDList.Count == 0 || EnemyIDList.Contains(enemy.EnermyID));
+                    return ava is Enemy;
             }
             return false;
         }

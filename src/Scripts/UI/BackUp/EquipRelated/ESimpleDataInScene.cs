@@ -11,9 +11,6 @@ public class ESimpleDataInScene : MonoBehaviour
     public Text NameText;
     [Tooltip("数值文本（依次为质量与该类装备的主要数值）")]
     public List<Text> ValueTextList = new List<Text>();
-    public Color StrongerColor = Color.green;
-    public Color WeakerColor = Color.red;
-    public Color NormalColor = Color.white;
 
     public void AssignBoxData(Equipment sceneE, Equipment playerE)
     {
@@ -36,12 +33,12 @@ public class ESimpleDataInScene : MonoBehaviour
                 continue;
             }
             ValueTextList[i].text = mine[i].ToString("0.##");
-            Color c = NormalColor;
+            Color c = ColorDef.ColorIns.NormalStrColor;
             if (other != null && mine[i] != other[i])
             {
                 //质量越小越好，其余数值越大越好
                 bool better = i == 0 ? mine[i] < other[i] : mine[i] > other[i];
-                c = better ? StrongerColor : WeakerColor;
+                c = better ? ColorDef.ColorIns.StrongerStrColor : ColorDef.ColorIns.WeakerStrColor;
             }
             ValueTextList[i].color = c;
         }
