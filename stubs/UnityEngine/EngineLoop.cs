@@ -107,6 +107,7 @@ namespace UnityEngine
             Time.s_Frame = 0;
             Time.s_Time = Time.s_Unscaled = 0;
             Time.timeScale = 1f;
+            Screen.SetResolution(1920, 1080, true);
         }
 
         // A GameObject that is a project asset (a prefab), not live in the scene: no callbacks until it is Instantiate-d.
