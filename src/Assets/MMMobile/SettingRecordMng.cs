@@ -168,7 +168,7 @@ public class SettingRecordMng : MonoBehaviour
 
 		IfFullScreen = CurrentGameSettingMenu.SubPage_GraphSettingRoot.ToggleFullScreen.isOn;
 		IfVSync = CurrentGameSettingMenu.SubPage_GraphSettingRoot.ToggleVSync.isOn;
-		ResolutionStr = CurrentGameSettingMenu.SubPage_GraphSettingRoot.ResolutionSelector.options[CurrentGameSettingMenu.SubPage_GraphSettingRoot.ResolutionSelector.value].text;
+		ResolutionStr = CurrentGameSettingMenu.SubPage_GraphSettingRoot.ResolutionSelector.captionText.text;
 
 		UpdateGameSettingStruct();
 	}
