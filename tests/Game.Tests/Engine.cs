@@ -61,7 +61,7 @@ namespace Game.Tests
             for (Type t = owner.GetType(); t != null && t.Assembly == s_Game; t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsInitOnly || f.IsDefined(typeof(HideInInspector))) continue;
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsInitOnly) continue;
                     if (f.GetValue(owner) is Object o && o != null) continue;
                     Type ft = f.FieldType;
                     bool game = ft.Assembly == s_Game;

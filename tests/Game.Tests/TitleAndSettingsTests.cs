@@ -190,6 +190,7 @@ namespace Game.Tests
             LoadTitle(() =>
             {
                 m_Audio.BGM_Title = bgm;
+                m_Audio.CurPlayingBGM = m_Audio.CurSubBGM = null; // hidden in the inspector: set at run time only
                 var musicLow = m_Title.OptionInterface.SubPage_SoundSettingRoot.MusicVolButton_Low;
                 musicLow.AdjustingType = SoundVolButton.TypeOfAdjusting.Lower;
                 musicLow.SoundClass = SoundVolButton.ClassOfAdjustSound.MusicVolume;
