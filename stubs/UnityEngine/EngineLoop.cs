@@ -132,11 +132,11 @@ namespace UnityEngine
 
         // ---- lifecycle ----
 
-        internal static IEnumerable<Object> LiveObjects(Type type)
+        internal static IEnumerable<Object> LiveObjects(Type type, bool includeInactive = false)
         {
             foreach (var go in s_Objects.ToArray())
             {
-                if (!go.IsLive || !go.activeInHierarchy) continue;
+                if (!go.IsLive || !includeInactive && !go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) yield return go;
                 foreach (var c in go.m_Components.ToArray())
                     if (type.IsInstanceOfType(c)) yield return c;

@@ -49,9 +49,10 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static Object FindObjectOfType(Type type)
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
+        public static Object FindObjectOfType(Type type, bool includeInactive = false)
         {
-            foreach (var o in EngineLoop.LiveObjects(type))
+            foreach (var o in EngineLoop.LiveObjects(type, includeInactive))
                 return o;
             return null;
         }

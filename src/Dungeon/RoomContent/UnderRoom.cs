@@ -142,6 +142,9 @@ public class UnderRoom : DungeonRoom, IMidwaySaveable {
         if (IfClearedAtBegin && QuestState == StateOfQuest.Inactived) {
 	    	RoomQuestComplete();
         }
+        if (IfDirectStart) {//进入房间后直接启用房间
+            StartRoomQuest();
+        }
 
 	    if (QuestState != StateOfQuest.OnGoing) {
 			MachineLabUI.Instance.ToggleArmoryTip(true);

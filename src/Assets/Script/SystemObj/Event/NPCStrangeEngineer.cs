@@ -29,6 +29,8 @@ public class NPCStrangeEngineer : BasicNPC
     public int OverloadDialogIndex = 2;
     [Tooltip("过载后开口前的等待")]
     public float TalkDelayAfterOverload = 0.5f;
+    //设施只在第一次对话结束后启动，之后的奖励/过载对话不再重启
+    protected bool m_HasStartedFacility;
 
     public override void ActiveNPC()
     {
@@ -39,6 +41,11 @@ public class NPCStrangeEngineer : BasicNPC
     public override void OnTalkEnd()
     {
         base.OnTalkEnd();
+        if (m_HasStartedFacility)
+        {
+            return;
+        }
+        m_HasStartedFacility = true;
         if (WorkFacility)
         {
             WorkFacility.StartWork();

@@ -107,6 +107,12 @@ public class LittleMapManager : MonoBehaviour
             }
             DespawnIcon(ref lmRoom.SpawnedLootBoxIcon);
             DespawnIcon(ref lmRoom.SpawnedDoorIcon);
+            //房间类型图标
+            for (int i = lmRoom.RoomTypeIconRootParent.childCount - 1; i >= 0; i--)
+            {
+                Transform icon = lmRoom.RoomTypeIconRootParent.GetChild(i);
+                DespawnIcon(ref icon);
+            }
             m_LMPool.Despawn(lmRoom.transform);
         }
         m_LMRoomDic.Clear();

@@ -4,7 +4,7 @@ using PlayTextSupport;
 using UnityEngine;
 
 /// <summary>
-/// 对话管理：按对话图逐节点进行，台词显示在场景里的 DialogueContainer 上
+/// 对话管理：按对话图逐节点进行，台词显示在场景里的 DialogueContainer 上，选项显示在其下的 DialogueChoiceBox 上
 /// </summary>
 public static class DialogManager
 {
@@ -16,6 +16,7 @@ public static class DialogManager
     private static Coroutine m_Coro;
     private static int m_Session;
     private static int m_ReceivedNext = -1;
+    private static int m_ClickedOption = -1;
 
     public static void StartNPCDialog(DialogueGraph _graph, BasicNPC _npc, Sprite _icon = null)
     {
@@ -30,7 +31,11 @@ public static class DialogManager
         m_Graph = _graph;
         m_NPC = _npc;
         IsInDialog = true;
-        m_Box = Object.FindObjectOfType<DialogueContainer>();
+        m_Box = Object.FindObjectOfType<DialogueContainer>(true);
+        if (m_Box != null)
+        {
+            m_Box.gameObject.SetActive(true);
+        }
         ChangeNPCIcon(_icon);
         m_Coro = _npc.StartCoroutine(RunGraph(++m_Session));
     }
@@ -47,6 +52,12 @@ public static class DialogManager
     internal static void FinishReceive(int _nextNode)
     {
         m_ReceivedNext = _nextNode;
+    }
+
+    //点击选项框
+    internal static void ChooseOption(int _index)
+    {
+        m_ClickedOption = _index;
     }
 
     private static IEnumerator RunGraph(int _session)
@@ -72,9 +83,10 @@ public static class DialogManager
             else if (_node is OptionNode _option && _option.Options.Count > 0)
             {
                 int _sel = 0;
+                m_ClickedOption = -1;
                 ShowOptions(_graph, _option, _sel);
                 yield return null;
-                while (!IsConfirmDown())
+                while (!IsConfirmDown() && m_ClickedOption < 0)
                 {
                     int _move = (InputManager.GetButtonDown("DPadDown") ? 1 : 0) - (InputManager.GetButtonDown("DPadUp") ? 1 : 0);
                     if (_move != 0)
@@ -84,7 +96,8 @@ public static class DialogManager
                     }
                     yield return null;
                 }
-                _next = _option.Options[_sel].NextNode;
+                _next = _option.Options[m_ClickedOption >= 0 ? m_ClickedOption : _sel].NextNode;
+                ShowOptions(_graph, null, -1);
             }
             else if (_node is EventNode _event)
             {
@@ -120,14 +133,25 @@ public static class DialogManager
         return InputManager.GetButtonDown("Submit") || InputManager.GetButtonDown("Interact");
     }
 
+    //每个选项一个选项框，多余的隐藏；_option 为空时全部隐藏
     private static void ShowOptions(DialogueGraph _graph, OptionNode _option, int _sel)
     {
-        string _text = "";
-        for (int i = 0; i < _option.Options.Count; i++)
+        if (m_Box == null)
         {
-            _text += (i == _sel ? "> " : "  ") + _graph.GetProfile().ReplaceText(_option.Options[i].Text, GetLangIdx()) + "\n";
+            return;
         }
-        ShowText(_text.TrimEnd('\n'));
+        DialogueChoiceBox[] _boxes = m_Box.GetComponentsInChildren<DialogueChoiceBox>(true);
+        for (int i = 0; i < _boxes.Length; i++)
+        {
+            bool _used = _option != null && i < _option.Options.Count;
+            _boxes[i].gameObject.SetActive(_used);
+            if (_used)
+            {
+                _boxes[i].AssignCommentIndex(i);
+                _boxes[i].RelText.text = _graph.GetProfile().ReplaceText(_option.Options[i].Text, GetLangIdx());
+                _boxes[i].ChangeButtonState(CustomButton.TARGET_STATE.ON_ENTER, i == _sel);
+            }
+        }
     }
 
     private static void ShowText(string _text)
@@ -158,13 +182,17 @@ public static class DialogManager
         m_Coro = null;
         m_Graph = null;
         m_NPC = null;
-        if (m_Box != null && m_Box.Comment != null)
+        if (m_Box != null)
         {
-            m_Box.Comment.text = "";
+            if (m_Box.Comment != null)
+            {
+                m_Box.Comment.text = "";
+            }
+            m_Box.gameObject.SetActive(false);
         }
         if (_npc != null)
         {
-            _npc.StopMyDialogue();
+            _npc.OnTalkEnd();
         }
     }
 }

@@ -11,6 +11,7 @@ public class DialogueChoiceBox : CustomButton {
     }
     private void OnClick()
     {
+        DialogManager.ChooseOption(AssignedIndex);
     }
     public void AssignCommentIndex(int index)
     {

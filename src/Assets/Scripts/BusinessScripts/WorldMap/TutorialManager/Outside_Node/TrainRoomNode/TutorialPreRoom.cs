@@ -29,7 +29,7 @@ public class TutorialPreRoom : BasicTutorialRoom
 
 		TutorialManager.TutorialMngIns.MyPlayer.AutoMove(PlayerStopPos.position,PlayerMoveTime,BasicAvatar.CharacterToward.Right);
 		yield return new WaitForSeconds(PlayerMoveTime);
-        if (TutorialManager.TutorialMngIns.TutorialPhase == TutorialManager.PhaseOfTutorial.BaseIntro)
+        if (TutorialManager.TutorialMngIns.TutorialPhase == TutorialManager.PhaseOfTutorial.NotReady)
         {
             TutorialRob.ActualInteractFunc();
         }
