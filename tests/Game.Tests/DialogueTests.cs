@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using GraphSpace;
 using Rewired;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests
@@ -61,6 +62,64 @@ namespace Game.Tests
             ReInput.SetButton("Interact", true);
             Frames(1);
             ReInput.SetButton("Interact", false);
+            Assert.False(DialogManager.IsInDialog);
+        }
+
+        // The dialogue box, hidden until a talk, with its choice boxes for a talk's options.
+        [Fact]
+        public void TalkShowsTheBoxAndItsOptionsOnTheChoiceBoxes()
+        {
+            DialogueContainer box = null;
+            BasicNPC vendor = null;
+            var choices = new DialogueChoiceBox[3];
+            LoadMainLevel(() =>
+            {
+                box = Make<DialogueContainer>(depth: 0);
+                for (int i = 0; i < choices.Length; i++)
+                {
+                    var go = new GameObject("Choice" + i, typeof(RectTransform));
+                    go.transform.SetParent(box.transform, false);
+                    go.SetActive(false);
+                    Fill(choices[i] = go.AddComponent<DialogueChoiceBox>(), 0);
+                }
+                box.gameObject.SetActive(false);
+                vendor = Make<BasicNPC>("Vendor", depth: 0);
+            });
+            var ask = Node<OptionNode>();
+            ask.Options.Add(new OptionNode.Option { Text = "Buy", NextNode = 1 });
+            ask.Options.Add(new OptionNode.Option { Text = "Leave", NextNode = 2 });
+            var deal = Node<DialogueNode>();
+            deal.Dialogue.Add("Deal.");
+            var bye = Node<DialogueNode>();
+            bye.Dialogue.Add("Bye.");
+            vendor.RelDialogueGraph = ScriptableObject.CreateInstance<DialogueGraph>();
+            vendor.RelDialogueGraph.Nodes.AddRange(new DialogueBaseNode[] { ask, deal, bye });
+
+            vendor.StartMyDialogue();
+            Frames(2);
+            Assert.True(box.gameObject.activeSelf);
+            Assert.Equal("Buy", choices[0].RelText.text);
+            Assert.Equal("Leave", choices[1].RelText.text);
+            Assert.False(choices[2].gameObject.activeSelf);
+            ReInput.SetButton("Submit", true);
+            Frames(1);
+            ReInput.SetButton("Submit", false);
+            Frames(1);
+            Assert.Equal("Deal.", box.Comment.text);
+            Assert.False(choices[0].gameObject.activeSelf);
+            ReInput.SetButton("Submit", true);
+            Frames(1);
+            ReInput.SetButton("Submit", false);
+            Assert.False(box.gameObject.activeSelf);
+
+            vendor.StartMyDialogue();
+            Frames(2);
+            ExecuteEvents.Execute(choices[1].gameObject, new PointerEventData(null) { button = PointerEventData.InputButton.Left }, ExecuteEvents.pointerClickHandler);
+            Frames(1);
+            Assert.Equal("Bye.", box.Comment.text);
+            ReInput.SetButton("Submit", true);
+            Frames(1);
+            ReInput.SetButton("Submit", false);
             Assert.False(DialogManager.IsInDialog);
         }
     }
