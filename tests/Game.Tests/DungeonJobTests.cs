@@ -43,6 +43,20 @@ namespace Game.Tests
             return c;
         }
 
+        // A fight room: two waves of one breaker (table ID 1102) each, at the wave's spawn point.
+        static NormalDungRoom NormalRoomPrefab(int id)
+        {
+            var room = RoomPrefab<NormalDungRoom>("NormalRoom" + id, id);
+            for (int w = 0; w < 2; w++)
+            {
+                var wave = Part<RoomActions.SpawnSpecificWaveEnemy>(room, "Wave" + w);
+                new GameObject("SpawnPos").transform.SetParent(wave.transform, false);
+                wave.BaseWaveEnemyInfoList.Add(new RoomActions.SpawnSpecificWaveEnemy.SpawnEnemyInfo { IfFixedEnemyPrefab = true, EnemyID = 1102 });
+                room.SpawnSpecWaveEActList.Add(wave);
+            }
+            return room;
+        }
+
         // An under room's portal, the animation event receiver on its sprite.
         static UnderRoomPortal Portal(Component prefab)
         {
@@ -124,7 +138,7 @@ namespace Game.Tests
             DataPreLoad.StyleIconList = new List<Sprite>();
             DataPreLoad.GrayStyleIconList = new List<Sprite>();
             DataPreLoad.MechaCGList = new List<Sprite>();
-            DataPreLoad.EnemyPreList = new List<GameObject>();
+            DataPreLoad.EnemyPreList = new List<GameObject> { BreakerPrefab() };
             DataPreLoad.FixedEnemyPreList = new List<GameObject>();
             DataPreLoad.DeadPieceList_BioSmall = DataPreLoad.DeadPieceList_BioLarge = new List<GameObject>();
             DataPreLoad.DeadPieceList_MacSmall = DataPreLoad.DeadPieceList_MacLarge = new List<GameObject>();
@@ -132,7 +146,7 @@ namespace Game.Tests
             var merchant = RoomPrefab<MerchantRoom>("MerchantRoom", 2, DungeonRoom.ClassOfRoom.MerchantRoom);
             merchant.MyMerchantNPC = Part<MerchantNPC>(merchant);
             DataPreLoad.MerchantRoomPre = merchant.gameObject;
-            DataPreLoad.NormalRoomList = Enumerable.Range(0, 4).Select(i => RoomPrefab<NormalDungRoom>("NormalRoom" + i, 100 + i).gameObject).ToList();
+            DataPreLoad.NormalRoomList = Enumerable.Range(100, 4).Select(i => NormalRoomPrefab(i).gameObject).ToList();
             var boss = RoomPrefab<BasicBossRoom>("BossRoom", 200, DungeonRoom.ClassOfRoom.BossRoom);
             boss.CabinToNextLv = Part<BossRoomCabin>(boss);
             DataPreLoad.BossRoomList = new List<GameObject> { boss.gameObject };
@@ -149,15 +163,24 @@ namespace Game.Tests
             LoadMainLevel(() =>
             {
                 Gen = Make<MMDungeonGenerator>(depth: 1);
+                var spawnEffect = EngineLoop.CreatePrefab("EnemySpawnEffect", typeof(EnemySpawnEffect)).GetComponent<EnemySpawnEffect>();
+                Fill(spawnEffect, 0);
+                spawnEffect.ArriveSFXPre = spawnEffect.OnceSFXPre = spawnEffect.LifeTimeSFXPre = null; // a silent effect
+                spawnEffect.MyEffectAnimEvent = spawnEffect.MyAnimator.gameObject.AddComponent<EffectAnimEvent>();
+                Gen.EnemySpawnEffectPre = spawnEffect.gameObject;
                 UI = Make<UIManager>(depth: 0);
                 Map = UI.LMapManager = Make<LittleMapManager>(depth: 0);
                 var lmRoom = EngineLoop.CreatePrefab("LMRoom", typeof(RectTransform), typeof(LittleMapRoom)).GetComponent<LittleMapRoom>();
                 Fill(lmRoom, 1);
+                for (int i = 0; i < 4; i++)
+                    new GameObject("Link" + i).transform.SetParent(lmRoom.LinkObjParent, false);
                 Map.LMRoomPre = lmRoom.gameObject;
                 Make<IconManager>(depth: 0);
                 Make<LevelAdjuster>(depth: 0);
-                Make<MachineLabUI>(depth: 0);
-                Set(Make<AudioManager>(depth: 0), "m_AudioData", ScriptableObject.CreateInstance<AudioDatabase>());
+                Make<MachineLabUI>(depth: 0).EquipGearPanle = Make<EquippedGearPanel>(depth: 0);
+                var audio = Make<AudioManager>(depth: 0);
+                Set(audio, "m_AudioData", ScriptableObject.CreateInstance<AudioDatabase>());
+                audio.BGM_LevelGroup = new GameObject[4];
                 // The camera, not following: its follow aims the installed robot.
                 Level.MainCamControl = Make<CameraController>(depth: 0);
                 Level.MainCamControl.enabled = false;
@@ -170,10 +193,15 @@ namespace Game.Tests
             Frames(2);
         }
 
-        // Level 1 generated as the rocket from the base starts it, with the player (not its robot) in the level.
+        // Level 1 generated as the rocket from the base starts it, with the player (not its robot) in the level; the settings
+        // that hide enemy HP bars and damage numbers (their UI isn't built here).
         void EnterLevel1()
         {
+            TotalMMManager.TotalMMMng.EnemyHPBarDisplayType = TotalMMManager.ENEMY_HP_BAR_DISPLAY_TYPE.ALWAYS_TURN_OFF;
+            BattleInfoShowMng.BIMInstance.IfShowBattleInforBySetting = false;
             MainLevelScene.PlayerSc = Make<Player>(depth: 0);
+            MainLevelScene.PlayerSc.gameObject.AddComponent<PlayerExtraData>();
+            Level.CreateRelativePools();
             Level.StartCoroutine(Level.GenerateLevelByLvIndex(1));
             Frames(40);
         }
@@ -216,6 +244,37 @@ namespace Game.Tests
             Assert.Equal(3, TypeIcons());
             Map.GenerateLittleMap();
             Assert.Equal(3, TypeIcons());
+        }
+
+        // The spawn effect of a room's wave plays: its clip's events spawn the enemy and end the effect.
+        static Enemy SpawnFromEffect(DungeonRoom room)
+        {
+            var effect = MainLevelScene.EffectPool.GetComponentsInChildren<EnemySpawnEffect>().Single(e => e.RelativeRoom == room);
+            effect.MyEffectAnimEvent.NoneParaFun01();
+            effect.MyEffectAnimEvent.OnAnimEnd();
+            return room.CurRoomAliveEnemyList.Single();
+        }
+
+        // Clearing the room after its last wave drops its loot near the player: that needs the installed robot.
+        [Fact]
+        public void EnteredRoomSpawnsItsWavesOneAfterTheOther()
+        {
+            LoadDungeon();
+            EnterLevel1();
+            var room = Gen.MainPath1RoomList[0];
+            room.OnPlayerEnterRoom();
+            Frames(10);
+            var first = SpawnFromEffect(room);
+            Assert.Equal(1102, first.EnermyID);
+            Assert.Equal(0, room.CurEnemyWaveIndex);
+            Frames(10);
+            Assert.Empty(MainLevelScene.EffectPool.GetComponentsInChildren<EnemySpawnEffect>());
+
+            first.GetHittedJudgement(room, BasicAvatar.TypeOfDmgOrHeal.OnlyStruct, 1000, Vector3.zero, false);
+            Frames(10);
+            Assert.Equal(1, room.CurEnemyWaveIndex);
+            Assert.NotSame(first, SpawnFromEffect(room));
+            Assert.False(room.IsCleared);
         }
 
         [Fact]
