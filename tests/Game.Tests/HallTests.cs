@@ -1,0 +1,78 @@
+// The hall: the machine lab, talents, gear unlock, enhance modules, tech upgrade, difficulty and launch, the archive, death and return.
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class HallTests : HallTest
+    {
+        const int Hammer = 1001740, ChargeBlade = 1002820, Saber = 1001610, Core = 4000110;
+
+        static PointerEventData Pointer => new PointerEventData(EventSystem.current);
+
+        // The pointer on an equipped slot, then on an inventory item, then the key.
+        void Equip(EquippedGearBox slot, int id)
+        {
+            slot.OnPointerEnter(Pointer);
+            Lab.EquipGearPanle.InventoryEBoxDict[id].OnPointerEnter(Pointer);
+            Press("InstallEquipment");
+            Frames(70);
+        }
+
+        [Fact]
+        public void MachineLabEquipsWithinTheMassLimitUnloadsScrapsAndSellsShieldPlates()
+        {
+            SaveArchive(new MMArchiveData { WorkingStyle = "1007", UnlockedStyleList = { "1000", "1007" } });
+            LoadHall(Gear<BasicArmor>(GearData.OriginArmor_Ninja), Gear<BasicEngine>(GearData.OriginEngine_Ninja),
+                Gear<TutorialWeapon>(Hammer), Gear<TutorialCore>(Core), Gear<TutorialWeapon>(ChargeBlade), Gear<TutorialWeapon>(Saber));
+            foreach (var id in new[] { Hammer, Core, ChargeBlade, Saber })
+                Lab.AddRecycledEquipment(Level.GenerateEquipmentByID(id), true);
+            UIManager.UIMInstance.OpenMachineLabByBackpack();
+            Frames(30);
+            var panel = Lab.EquipGearPanle;
+            int mass = GearData.GetMass(GearData.OriginArmor_Ninja) + GearData.GetMass(GearData.OriginEngine_Ninja) + Robot.ShieldValue;
+            Assert.Equal(mass, Robot.TotalMass);
+
+            Equip(panel.EquippedWpBox01, Hammer);
+            Equip(panel.EquippedCoreBox, Core);
+            Equip(panel.EquippedWpBox02, ChargeBlade);
+            Assert.Equal(Hammer, Robot.Weapon01.EquipmentID);
+            Assert.Equal(Core, Robot.CoreMode.EquipmentID);
+            Assert.Null(Robot.Weapon02);
+            Assert.Equal(mass += GearData.GetMass(Hammer) + GearData.GetMass(Core), Robot.TotalMass);
+            Assert.True(mass + GearData.GetMass(ChargeBlade) > Robot.CurMaxCarryWeight + Robot.ShieldValue);
+            Click(UIManager.UIMInstance.GeneralPureTextTipBox.ExitButton);
+            Equip(panel.EquippedWpBox02, Saber);
+            Assert.Equal(Saber, Robot.Weapon02.EquipmentID);
+            Assert.Equal(mass += GearData.GetMass(Saber), Robot.TotalMass);
+
+            panel.EquippedWpBox01.OnPointerEnter(Pointer);
+            Press("Unload");
+            Frames(70);
+            Assert.Null(Robot.Weapon01);
+            Assert.Equal(mass -= GearData.GetMass(Hammer), Robot.TotalMass);
+
+            var currency = CurrencyMng.CurrencyMngIns;
+            int metal = currency.SynMetalNum, data = currency.SecDataNum;
+            panel.InventoryEBoxDict[Hammer].OnPointerEnter(Pointer);
+            Rewired.ReInput.SetButton("DestoryEquipment", true);
+            Frames(160);
+            Rewired.ReInput.SetButton("DestoryEquipment", false);
+            Frames(2);
+            Assert.False(panel.InventoryEBoxDict.ContainsKey(Hammer));
+            Assert.Equal(metal += currency.GetGearRecyclePrice(Hammer)[0], currency.SynMetalNum);
+            Assert.Equal(data + currency.GetGearRecyclePrice(Hammer)[1], currency.SecDataNum);
+
+            var shields = Lab.ShieldActManager.MyShieldActionBox;
+            int shield = Robot.ShieldValue;
+            Lab.ShieldActManager.EnterCustomShieldLoad();
+            shields.AdjustSlider.value = shield - 30;
+            Click(shields.ConfirmButton);
+            Frames(70);
+            Assert.Equal(shield - 30, Robot.ShieldValue);
+            Assert.Equal(mass - 30, Robot.TotalMass);
+            Assert.Equal(metal + 30 * currency.Param_ShieldToSM, currency.SynMetalNum);
+        }
+    }
+}
