@@ -74,5 +74,38 @@ namespace Game.Tests
             Assert.Equal(mass - 30, Robot.TotalMass);
             Assert.Equal(metal + 30 * currency.Param_ShieldToSM, currency.SynMetalNum);
         }
+
+        [Fact]
+        public void ArchiveKeepsUnlocksStylesCurrenciesAndPassedLevelsOverARestart()
+        {
+            LoadHall(Gear<BasicArmor>(GearData.OriginArmor_Ninja), Gear<BasicEngine>(GearData.OriginEngine_Ninja));
+            var unlockedTalents = TalentData.Ins.CurAllUnlockedTalentIDList;
+            try
+            {
+                LootManager.UnlockEquipment(ChargeBlade);
+                unlockedTalents.Add(20002);
+                TechUpgradeManager.TechUpgradeManagerIns.UnlockedStyleList.Add("1007");
+                TechUpgradeManager.TechUpgradeManagerIns.CurWorkingStyle = "1007";
+                CurrencyMng.CurrencyMngIns.SynMetalNum = 120;
+                CurrencyMng.CurrencyMngIns.SecDataNum = 34;
+                CurrencyMng.CurrencyMngIns.HammondEmblemNum = 5;
+                Level.PassLv = 2;
+                EngineLoop.Shutdown();
+                EngineLoop.Reset();
+                unlockedTalents.Clear();
+
+                LoadHall(Gear<BasicArmor>(GearData.OriginArmor_Ninja), Gear<BasicEngine>(GearData.OriginEngine_Ninja));
+                Assert.Contains(ChargeBlade, LootManager.LootMngIns.CurUnlockedEIDList);
+                Assert.Equal(new[] { 20002 }, unlockedTalents);
+                Assert.Contains("1007", TechUpgradeManager.TechUpgradeManagerIns.UnlockedStyleList);
+                Assert.Equal(GearData.OriginArmor_Ninja, Robot.ArmorMode.EquipmentID);
+                Assert.Equal((120, 34, 5), (CurrencyMng.CurrencyMngIns.SynMetalNum, CurrencyMng.CurrencyMngIns.SecDataNum, CurrencyMng.CurrencyMngIns.HammondEmblemNum));
+                Assert.Equal(2, Level.PassLv);
+            }
+            finally
+            {
+                unlockedTalents.Clear();
+            }
+        }
     }
 }

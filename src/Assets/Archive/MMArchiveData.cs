@@ -13,6 +13,7 @@ public class MMArchiveData
     public int SynMetalNum;
     public int SecDataNum;
     public int HammondEmblemNum;
+    public int PassLv;
     public List<List<TreeDataInLevel>> EnhanceTreeUnlockState;
 
     /// <summary>

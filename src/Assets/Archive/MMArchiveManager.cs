@@ -24,7 +24,7 @@ public class MMArchiveManager
     private MMArchiveData m_CurData = new MMArchiveData();
 
     /// <summary>
-    /// 读取存档，先写回不依赖玩家机体的数据（解锁、教程、强化模组）
+    /// 读取存档，先写回不依赖玩家机体的数据（解锁、教程、通关关卡、强化模组）
     /// </summary>
     public void ReadArchive()
     {
@@ -40,6 +40,10 @@ public class MMArchiveManager
         m_CurData = _data ?? new MMArchiveData();
 
         TutorialManager.HasCompletedTutorial = m_CurData.HasCompletedTutorial;
+        if (MainLevelScene.Instance != null)
+        {
+            MainLevelScene.Instance.PassLv = m_CurData.PassLv;
+        }
         if (m_CurData.EnhanceTreeUnlockState != null && m_CurData.EnhanceTreeUnlockState.Count > 0)
         {
             EnhanceModuleManager.TreeUnlockState = m_CurData.EnhanceTreeUnlockState;
@@ -96,6 +100,10 @@ public class MMArchiveManager
         {
             CopyList(TechUpgradeManager.TechUpgradeManagerIns.UnlockedStyleList, m_CurData.UnlockedStyleList);
             m_CurData.WorkingStyle = TechUpgradeManager.TechUpgradeManagerIns.CurWorkingStyle;
+        }
+        if (MainLevelScene.Instance != null)
+        {
+            m_CurData.PassLv = MainLevelScene.Instance.PassLv;
         }
         m_CurData.HasCompletedTutorial = TutorialManager.HasCompletedTutorial;
         m_CurData.EnhanceTreeUnlockState = EnhanceModuleManager.TreeUnlockState;
