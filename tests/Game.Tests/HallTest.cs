@@ -53,6 +53,16 @@ namespace Game.Tests
             UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, new UnityEngine.EventSystems.PointerEventData(null) { pointerId = -1 },
                 UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
 
+        // A mouse button pressed on the object and released after the frames, as the event system sends it.
+        protected static void Hold(Component target, int frames)
+        {
+            var pointer = new UnityEngine.EventSystems.PointerEventData(null) { pointerId = -1 };
+            UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+            Frames(frames);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerUpHandler);
+            Frames(1);
+        }
+
         // A key held down for one frame, as the player presses it.
         protected static void Press(string action)
         {
@@ -78,6 +88,7 @@ namespace Game.Tests
             player.MyRadar = Part<RadarDetecter>(player);
             player.MyRadar.SearchCollider = player.MyRadar.gameObject.AddComponent<SphereCollider>();
             DataPreLoad.UAVPreList = new List<GameObject>();
+            DataPreLoad.TechIconList = DataPreLoad.StyleIconList = DataPreLoad.GrayStyleIconList = DataPreLoad.MechaCGList = new List<Sprite>();
             DataPreLoad.GenTransportEffect = EngineLoop.CreatePrefab("TransportEffect", typeof(EffectAnimObj));
             var bornPlace = EngineLoop.CreatePrefab("BornPlace", typeof(BornPlace)).GetComponent<BornPlace>();
             Fill(bornPlace, 0);
@@ -132,7 +143,9 @@ namespace Game.Tests
                 for (int i = 0; i < 19; i++) scan.PropertiesHeader.Add(Part<UnityEngine.UI.Text>(scan));
                 for (int i = 0; i < 14; i++) scan.TotalPropertyPanel.TextBoxList.Add(Part<UnityEngine.UI.Text>(scan.TotalPropertyPanel));
                 foreach (var node in new[] { scan.FixedPAbParentNode, scan.RandomPAbParentNode, scan.ChipParentNode }) Part<ImageTextBox>(node);
-                Make<TechUpgradeManager>(depth: 0);
+                var styleBox = EngineLoop.CreatePrefab("BtnStyleUpgrade", typeof(RectTransform), typeof(BtnStyleUpgrade)).GetComponent<BtnStyleUpgrade>();
+                Fill(styleBox, 0);
+                Make<TechUpgradeManager>(depth: 0).StyleBoxPre = styleBox;
                 Make<BornPlaceManager>(depth: 0);
                 var bgm = Sound<MusicObj>();
                 var audio = new GameObject("AudioManager").AddComponent<AudioManager>(); // its sound effect prefabs left out
@@ -148,6 +161,7 @@ namespace Game.Tests
                 Make<MainPauseMenu>();
                 Make<IconManager>(depth: 0);
                 Make<MMDungeonGenerator>(depth: 0);
+                Make<TutorialManager>(depth: 0);
                 Level.MainCamera = Make<CameraController>(depth: 0).gameObject;
             }, prefabs.ToArray());
             Frames(250);

@@ -1,4 +1,5 @@
 // The hall: the machine lab, talents, gear unlock, enhance modules, tech upgrade, difficulty and launch, the archive, death and return.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -106,6 +107,44 @@ namespace Game.Tests
             {
                 unlockedTalents.Clear();
             }
+        }
+
+        [Fact]
+        public void TechUpgradeUnlocksAStyleForEmblemsAndTheRebuiltRobotTakesItsArmourAndEngine()
+        {
+            var text = ScriptableObject.CreateInstance<CentralModuleTextData>();
+            text.data = new System.Collections.Generic.Dictionary<string, CentralModuleTextData.CentralModuleTextContainer[]>();
+            (TechUpgradeUIData.InsTechData ?? new TechUpgradeUIData()).InitData(text); // as the title scene leaves it
+            LoadHall(Gear<BasicArmor>(GearData.OriginArmor_Ninja), Gear<BasicEngine>(GearData.OriginEngine_Ninja));
+            var tech = TechUpgradeManager.TechUpgradeManagerIns;
+            var ninja = tech.StyleBoxRoot.GetComponentsInChildren<BtnStyleUpgrade>().Single(b => b.StrID == "1007");
+            Assert.Equal(150, ninja.UnlockCost);
+            tech.OpenUnlockPanel();
+
+            Hold(ninja, 60);
+            Assert.Equal(BtnStyleUpgrade.StateOfUnlock.Locked, ninja.UnlockState);
+            Assert.DoesNotContain("1007", tech.UnlockedStyleList);
+            Click(UIManager.UIMInstance.GeneralPureTextTipBox.ExitButton);
+
+            CurrencyMng.CurrencyMngIns.HammondEmblemNum = 200;
+            Hold(ninja, 60);
+            Assert.Equal(BtnStyleUpgrade.StateOfUnlock.Unlocked, ninja.UnlockState);
+            Assert.Contains("1007", tech.UnlockedStyleList);
+            Assert.Equal(50, CurrencyMng.CurrencyMngIns.HammondEmblemNum);
+            Assert.Equal("1000", tech.CurWorkingStyle);
+
+            Frames(40);
+            Hold(ninja, 2);
+            Assert.Equal("1007", tech.CurWorkingStyle);
+            var npc = new GameObject("MechaUpgradeNPC").AddComponent<MechaUpgradeNPC>(); // its door sounds left out
+            Set(npc, "m_DoorAnim", npc.gameObject.AddComponent<Animator>());
+            var clip = npc.gameObject.AddComponent<TFAnimEvent>();
+            Set(clip, "m_RelNPC", npc);
+            npc.ShowBuildChangeAnim();
+            clip.ChangeMecha();
+            clip.WorkAnimComplete();
+            Assert.Equal(GearData.OriginArmor_Ninja, Robot.ArmorMode.EquipmentID);
+            Assert.Equal(GearData.OriginEngine_Ninja, Robot.EngineMode.EquipmentID);
         }
     }
 }
