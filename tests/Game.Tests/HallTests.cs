@@ -146,5 +146,38 @@ namespace Game.Tests
             Assert.Equal(GearData.OriginArmor_Ninja, Robot.ArmorMode.EquipmentID);
             Assert.Equal(GearData.OriginEngine_Ninja, Robot.EngineMode.EquipmentID);
         }
+
+        [Fact]
+        public void HardLevelsUnlockWithPassedLevelsAndTheChosenOneLaunchesTheFirstLevel()
+        {
+            HardLevelSelect select = null;
+            LoadHall(() =>
+            {
+                select = Make<HardLevelSelect>(depth: 1);
+                Make<LevelAdjuster>(depth: 0);
+            }, Gear<TutorialWeapon>(GearData.OriginWeapon01), Gear<TutorialWeapon>(GearData.OriginWeapon02));
+            Level.PassLv = 1;
+            BornPlaceManager.BornPlaceMIns.TheBornPlace.LaunchRocketAndEnterDungeon();
+            select.ShowSelectPanel(); // the rocket clip's end
+
+            Assert.False(select.Btn_Challenge.interactable);
+            Assert.False(select.Btn_HardCore.interactable);
+            Click(select.Btn_Challenge);
+            Click(select.Btn_HardCore);
+            Assert.Equal(0, Level.CurSelectLv);
+            Assert.Equal(-1, Level.CurLevel);
+            Level.PassLv = 2;
+            select.UpdateLockState();
+            Assert.True(select.Btn_Challenge.interactable);
+            Assert.False(select.Btn_HardCore.interactable);
+
+            Click(select.Btn_Hard);
+            Frames(60);
+            Assert.Equal(1, Level.CurSelectLv);
+            Assert.Equal(1, LevelAdjuster.InsLevelAdjuster.CurHardLevel);
+            Assert.Equal(1, Level.CurLevel);
+            Assert.Equal(MMDungeonGenerator.LevelOfDungeon.AbdLab, MMDungeonGenerator.MMDGIns.DungeonLevelType);
+            Assert.Equal(GearData.OriginWeapon01, Robot.Weapon01.EquipmentID);
+        }
     }
 }
