@@ -3,12 +3,13 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
     public class HallTests : HallTest
     {
-        const int Hammer = 1001740, ChargeBlade = 1002820, Saber = 1001610, Core = 4000110;
+        const int Hammer = 1001740, ChargeBlade = 1002820, Saber = 1001610, Chainsaw = 1002720, Core = 4000110;
 
         static PointerEventData Pointer => new PointerEventData(EventSystem.current);
 
@@ -178,6 +179,40 @@ namespace Game.Tests
             Assert.Equal(1, Level.CurLevel);
             Assert.Equal(MMDungeonGenerator.LevelOfDungeon.AbdLab, MMDungeonGenerator.MMDGIns.DungeonLevelType);
             Assert.Equal(GearData.OriginWeapon01, Robot.Weapon01.EquipmentID);
+        }
+
+        [Fact]
+        public void LockedGearIsListedWithItsEmblemCostAndUnlocksWhenPaid()
+        {
+            EquipmentUnlockPanel panel = null;
+            LoadHall(() =>
+            {
+                panel = Object.FindObjectOfType<LootManager>().LootInfoMng.EUnlockPanel;
+                Fill(panel, 1);
+                Clickable(panel.Btn_Weapon);
+                var box = EngineLoop.CreatePrefab("UnlockBox", typeof(RectTransform), typeof(UnlockBox)).GetComponent<UnlockBox>();
+                Fill(box, 1);
+                panel.UIBoxPre = box;
+            });
+            new GameObject("UnlockGearNPC").AddComponent<UnlockGearNPC>().ShowGearUnlockPanel(null); // its talk's event
+            Click(panel.Btn_Weapon);
+            var chainsaw = panel.Root_OriLockParent.GetComponentsInChildren<UnlockBox>().Single(b => b.RelID == Chainsaw);
+            Assert.Equal(CurrencyMng.CurrencyMngIns.GetGearUnlockPrice(Chainsaw), chainsaw.UnlockCost);
+            Assert.Equal(6, chainsaw.UnlockCost);
+            Assert.Equal(UnlockBox.StateOfUnlock.Locked, chainsaw.UnlockState);
+
+            CurrencyMng.CurrencyMngIns.HammondEmblemNum = 5;
+            Hold(chainsaw, 60);
+            Assert.Equal(UnlockBox.StateOfUnlock.Locked, chainsaw.UnlockState);
+            Assert.Contains(Chainsaw, LootManager.LootMngIns.CurLockedEIDList);
+            Click(UIManager.UIMInstance.GeneralPureTextTipBox.ExitButton);
+
+            CurrencyMng.CurrencyMngIns.HammondEmblemNum = 10;
+            Hold(chainsaw, 60);
+            Assert.Equal(UnlockBox.StateOfUnlock.Unlocked, chainsaw.UnlockState);
+            Assert.Equal(4, CurrencyMng.CurrencyMngIns.HammondEmblemNum);
+            Assert.Contains(Chainsaw, LootManager.LootMngIns.CurUnlockedEIDList);
+            Assert.DoesNotContain(Chainsaw, LootManager.LootMngIns.CurLockedEIDList);
         }
     }
 }
