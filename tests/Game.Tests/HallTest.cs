@@ -53,10 +53,11 @@ namespace Game.Tests
             UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, new UnityEngine.EventSystems.PointerEventData(null) { pointerId = -1 },
                 UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
 
-        // A mouse button pressed on the object and released after the frames, as the event system sends it.
-        protected static void Hold(Component target, int frames)
+        // A mouse button (the left, or the right) pressed on the object and released after the frames, as the event system sends it.
+        protected static void Hold(Component target, int frames, bool right = false)
         {
-            var pointer = new UnityEngine.EventSystems.PointerEventData(null) { pointerId = -1 };
+            var pointer = new UnityEngine.EventSystems.PointerEventData(null) { pointerId = right ? -2 : -1 };
+            if (right) pointer.button = UnityEngine.EventSystems.PointerEventData.InputButton.Right;
             UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
             Frames(frames);
             UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerUpHandler);

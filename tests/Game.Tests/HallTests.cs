@@ -214,5 +214,60 @@ namespace Game.Tests
             Assert.Contains(Chainsaw, LootManager.LootMngIns.CurUnlockedEIDList);
             Assert.DoesNotContain(Chainsaw, LootManager.LootMngIns.CurLockedEIDList);
         }
+
+        [Fact]
+        public void TalentsInstallForSecretDataLevelUpUninstallAndTheRerollPays()
+        {
+            BasicTalentPAbBoxUI talent = null;
+            LoadHall(() =>
+            {
+                var text = ScriptableObject.CreateInstance<TalentTextData>();
+                var name = new TalentTextData.TalentTextContainer { Name = "FixedGeneral", Description = "", Lv1Value = "", Lv2Value = "", Lv3Value = "", Lv4Value = "", Lv5Value = "" };
+                text.data = new System.Collections.Generic.Dictionary<int, TalentTextData.TalentTextContainer[]> { [10001] = Enumerable.Repeat(name, 9).ToArray() };
+                Set(Object.FindObjectOfType<TotalMMManager>(), "m_TalentTextData", text);
+                var pool = Lab.TalentPoolManager;
+                var group = new GameObject("FixGroup_General", typeof(RectTransform)).GetComponent<RectTransform>();
+                group.SetParent(pool.transform, false);
+                pool.FixPAbGroupList.Add(group);
+                for (int i = 0; i < 4; i++) pool.PAbInfoBox.TextBoxList.Add(Part<UnityEngine.UI.Text>(pool.PAbInfoBox));
+                pool.TalentHoldSFXPre = pool.TalentAddSFXPre = pool.TalentRemoveSFXPre = Sound<SoundEffectObj>();
+                talent = Part<BasicTalentPAbBoxUI>(group);
+                talent.RelativePAbID = 10001;
+                talent.PAbInstallType = BasicTalentPAbBoxUI.TypeOfPAbInstall.ByLevelUpdate;
+                for (int i = 0; i < 3; i++) pool.TotalTagManager.TagButtonList.Add(Part<BasicTagButton>(pool.TotalTagManager));
+                Clickable(pool.RefreshButton).GetComponent<UnityEngine.UI.Button>().onClick.AddListener(pool.RandomUpdateTalent);
+            });
+            UIManager.UIMInstance.OpenMachineLabByBackpack();
+            Frames(30);
+            Press("R1");
+            Assert.Equal(MachineLabUI.ModuleOfMachineLab.TalentPool, Lab.CurMachineLabModule);
+            var currency = CurrencyMng.CurrencyMngIns;
+            int mass = Robot.TotalMass;
+            currency.SecDataNum = 50;
+            Hold(talent, 60);
+            Assert.False(talent.HasBeenInstalled);
+            Click(UIManager.UIMInstance.GeneralPureTextTipBox.ExitButton);
+
+            currency.SecDataNum = 300;
+            Hold(talent, 60);
+            Assert.Equal(1, talent.CurPAbLevel);
+            Assert.Contains(10001, Lab.TalentPoolManager.ActivedPAbIDList);
+            Assert.Equal(200, currency.SecDataNum);
+            Assert.Equal(mass + 100, Robot.TotalMass);
+            Hold(talent, 60);
+            Assert.Equal(2, talent.CurPAbLevel);
+            Assert.Equal(50, currency.SecDataNum);
+            Assert.Equal(mass + 150, Robot.TotalMass);
+
+            Hold(talent, 60, right: true);
+            Hold(talent, 60, right: true);
+            Assert.False(talent.HasBeenInstalled);
+            Assert.DoesNotContain(10001, Lab.TalentPoolManager.ActivedPAbIDList);
+            Assert.Equal(300, currency.SecDataNum);
+            Assert.Equal(mass, Robot.TotalMass);
+
+            Click(Lab.TalentPoolManager.RefreshButton);
+            Assert.Equal(250, currency.SecDataNum);
+        }
     }
 }
