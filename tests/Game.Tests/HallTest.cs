@@ -160,6 +160,7 @@ namespace Game.Tests
                 audio.BGM_BornPlaceBGM = bgm;
                 audio.BGM_BornPlaceSubBGM = new[] { bgm };
                 Make<VirtualCursorManager>(depth: 0);
+                Make<StandardInputModule>("EventSystem", depth: 0);
                 Make<SettingRecordMng>(depth: 0);
                 Make<SceneCurtainCtrl>(depth: 0);
                 Make<MainPauseMenu>();

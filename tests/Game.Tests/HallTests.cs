@@ -269,5 +269,85 @@ namespace Game.Tests
             Click(Lab.TalentPoolManager.RefreshButton);
             Assert.Equal(250, currency.SecDataNum);
         }
+
+        // The loading scene's enhance module assets: one tree of two levels, the first opening the second once a node of it is unlocked.
+        static void EnhanceModuleAssets()
+        {
+            var enhancement = EngineLoop.CreatePrefab("Enhancement", typeof(GamePlayEnhancement)).GetComponent<GamePlayEnhancement>();
+            EnhanceModuleLeafNode Node(ushort cost) => new EnhanceModuleLeafNode
+                { Name = new string[9], Description = new string[9], InstallCost = cost, NodeMaxLevel = 1, EffectValue = new float[0], RelEnhancement = new LevelEnhancement[] { enhancement } };
+            var tree = ScriptableObject.CreateInstance<EnhanceModuleTree>();
+            tree.Levels = new[]
+            {
+                new EnhanceModuleTree.TreeLevel { TreeNode = new[] { Node(3), Node(5) }, NumToUnlockNextLv = 1, RewardGearID = new int[0] },
+                new EnhanceModuleTree.TreeLevel { TreeNode = new[] { Node(8) }, NumToUnlockNextLv = 1, RewardGearID = new int[0] },
+            };
+            DataPreLoad.EnhanModuleData = ScriptableObject.CreateInstance<EnhanceModuleDatabase>();
+            Set(DataPreLoad.EnhanModuleData, "m_Tree", new[] { tree });
+
+            var level = EngineLoop.CreatePrefab("LevelPanel", typeof(RectTransform), typeof(EnhanceModuleLevelPanel)).GetComponent<EnhanceModuleLevelPanel>();
+            Fill(level, 0);
+            var roots = new[] { Part<EnhanceModuleLevelPanelGridRoot>(level), Part<EnhanceModuleLevelPanelGridRoot>(level) };
+            foreach (var root in roots) Set(root, "m_AutoLayout", true);
+            Set(level, "NodeBtnRootGroup", roots);
+            Set(level, "m_Lab_LockRemainInfor", Part<TMPro.TextMeshProUGUI>(level));
+            var node = EngineLoop.CreatePrefab("NodeBtn", typeof(RectTransform), typeof(EnhanceModuleNodeBtn)).GetComponent<EnhanceModuleNodeBtn>();
+            Fill(node, 0);
+            Set(node, "m_Lab_Cost", Part<TMPro.TextMeshProUGUI>(node));
+            Set(node, "m_Lab_UnlockCount", Part<TMPro.TextMeshProUGUI>(node));
+            var point = EngineLoop.CreatePrefab("UnlockPoint", typeof(RectTransform), typeof(Effect_EnhanceModuleUnlockPoint)).GetComponent<Effect_EnhanceModuleUnlockPoint>();
+            Fill(point, 0);
+            var ui = DataPreLoad.EnhanceUIRes = ScriptableObject.CreateInstance<EnhanceModuleUIResources>();
+            Set(ui, "m_LevelPanelBakImgGroup", new[] { new Sprite(), new Sprite() });
+            Set(ui, "m_LevelPanelBakImgGroup_Locked", new[] { new Sprite() });
+            Set(ui, "m_LevelPanelPre", level.gameObject);
+            Set(ui, "<NodeBtnPre>k__BackingField", node.gameObject);
+            Set(ui, "<LevelPanelUnlockEffect>k__BackingField", EngineLoop.CreatePrefab("UnlockEffect", typeof(RectTransform), typeof(CommonAnimEvent)));
+            Set(ui, "<LevelPanelUnlockSFX>k__BackingField", Sound<SoundEffectObj>());
+            Set(ui, "<NodeInstallSFX>k__BackingField", Sound<SoundEffectObj>());
+            ui.m_UnlockPoint = point.gameObject;
+            ui.m_IDToIcon = new System.Collections.Generic.Dictionary<string, (Sprite, Sprite)>
+                { ["000"] = (new Sprite(), new Sprite()), ["001"] = (new Sprite(), new Sprite()), ["010"] = (new Sprite(), new Sprite()) };
+        }
+
+        [Fact]
+        public void EnhanceNodePaysItsDatabaseCostInEmblemsAndOpensTheNextLevel()
+        {
+            EnhanceModulePanel panel = null;
+            EnhanceModuleAssets();
+            try
+            {
+                LoadHall(() =>
+                {
+                    panel = Make<EnhanceModulePanel>(depth: 1);
+                    Set(panel, "m_TagBtnList", new System.Collections.Generic.List<EnhanceModuleTagBtn> { Part<EnhanceModuleTagBtn>(panel) });
+                    Set(panel, "m_BakImgGroup", new[] { new Sprite() });
+                });
+                EnhanceModulePanel.OpenPanel(); // the enhance module NPC's interaction
+                Frames(30);
+                var nodes = panel.GetComponentsInChildren<EnhanceModuleNodeBtn>();
+                Assert.Equal(3, nodes.Length);
+                var first = nodes.Single(n => n.TreeData == Vector3Int.zero);
+                Assert.False(EnhanceModuleManager.IsLevelUnlocked(0, 1));
+
+                CurrencyMng.CurrencyMngIns.HammondEmblemNum = 2;
+                Hold(first, 30);
+                Assert.Equal(0, EnhanceModuleManager.GetNodeUnlockCount(0, 0, 0));
+                Assert.Equal(2, CurrencyMng.CurrencyMngIns.HammondEmblemNum);
+                Click(UIManager.UIMInstance.GeneralPureTextTipBox.ExitButton);
+
+                CurrencyMng.CurrencyMngIns.HammondEmblemNum = 10;
+                Hold(first, 30);
+                Assert.Equal(1, EnhanceModuleManager.GetNodeUnlockCount(0, 0, 0));
+                Assert.Equal(7, CurrencyMng.CurrencyMngIns.HammondEmblemNum);
+                Assert.True(EnhanceModuleManager.IsLevelUnlocked(0, 1));
+            }
+            finally
+            {
+                DataPreLoad.EnhanModuleData = null;
+                DataPreLoad.EnhanceUIRes = null;
+                EnhanceModuleManager.TreeUnlockState = new System.Collections.Generic.List<System.Collections.Generic.List<TreeDataInLevel>>();
+            }
+        }
     }
 }
