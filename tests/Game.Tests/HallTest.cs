@@ -17,6 +17,7 @@ namespace Game.Tests
             gear.EquipmentID = id;
             Fill(gear, 0);
             gear.MySprite.AddComponent<SpriteRenderer>();
+            gear.MySprite.AddComponent<SpriteCustomRender>();
             if (gear is BodyEquipment) gear.MySprite.AddComponent<BodyEquipAnimEvent>();
             if (gear is Weapon.BasicWeapon) gear.MySprite.AddComponent<WeaponAnimEvent>();
             return gear.gameObject;
@@ -29,6 +30,14 @@ namespace Game.Tests
             part.transform.SetParent(parent.transform, false);
             Fill(part, depth);
             return part;
+        }
+
+        // The TextMesh Pro labels of a panel or prefab (TMP_Text fields hold a TextMeshProUGUI).
+        protected static void Labels(Component owner)
+        {
+            for (var t = owner.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    if (f.FieldType == typeof(TMPro.TMP_Text) && f.GetValue(owner) == null) f.SetValue(owner, Part<TMPro.TextMeshProUGUI>(owner, name: f.Name));
         }
 
         // An audio prefab (a sound effect or a piece of music) with its clip.
@@ -71,6 +80,20 @@ namespace Game.Tests
             Frames(1);
             Rewired.ReInput.SetButton(action, false);
             Frames(1);
+        }
+
+        // The talent pool's texts (the talent text asset, with the given talents), its info box, tags and sounds.
+        protected void TalentPoolContent(params int[] talents)
+        {
+            var text = ScriptableObject.CreateInstance<TalentTextData>();
+            text.data = new Dictionary<int, TalentTextData.TalentTextContainer[]>();
+            foreach (int id in talents)
+                text.data[id] = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new TalentTextData.TalentTextContainer { Name = "Talent" + id, Description = "", Lv1Value = "", Lv2Value = "", Lv3Value = "", Lv4Value = "", Lv5Value = "" }, 9));
+            Set(Object.FindObjectOfType<TotalMMManager>(), "m_TalentTextData", text);
+            var pool = Lab.TalentPoolManager;
+            for (int i = 0; i < 4; i++) pool.PAbInfoBox.TextBoxList.Add(Part<UnityEngine.UI.Text>(pool.PAbInfoBox));
+            for (int i = 0; i < 3; i++) pool.TotalTagManager.TagButtonList.Add(Part<BasicTagButton>(pool.TotalTagManager));
+            pool.TalentHoldSFXPre = pool.TalentAddSFXPre = pool.TalentRemoveSFXPre = Sound<SoundEffectObj>();
         }
 
         // The long-term progress saved on an earlier run (MMArchiveManager's file).

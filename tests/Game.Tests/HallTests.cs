@@ -221,20 +221,14 @@ namespace Game.Tests
             BasicTalentPAbBoxUI talent = null;
             LoadHall(() =>
             {
-                var text = ScriptableObject.CreateInstance<TalentTextData>();
-                var name = new TalentTextData.TalentTextContainer { Name = "FixedGeneral", Description = "", Lv1Value = "", Lv2Value = "", Lv3Value = "", Lv4Value = "", Lv5Value = "" };
-                text.data = new System.Collections.Generic.Dictionary<int, TalentTextData.TalentTextContainer[]> { [10001] = Enumerable.Repeat(name, 9).ToArray() };
-                Set(Object.FindObjectOfType<TotalMMManager>(), "m_TalentTextData", text);
+                TalentPoolContent(10001);
                 var pool = Lab.TalentPoolManager;
                 var group = new GameObject("FixGroup_General", typeof(RectTransform)).GetComponent<RectTransform>();
                 group.SetParent(pool.transform, false);
                 pool.FixPAbGroupList.Add(group);
-                for (int i = 0; i < 4; i++) pool.PAbInfoBox.TextBoxList.Add(Part<UnityEngine.UI.Text>(pool.PAbInfoBox));
-                pool.TalentHoldSFXPre = pool.TalentAddSFXPre = pool.TalentRemoveSFXPre = Sound<SoundEffectObj>();
                 talent = Part<BasicTalentPAbBoxUI>(group);
                 talent.RelativePAbID = 10001;
                 talent.PAbInstallType = BasicTalentPAbBoxUI.TypeOfPAbInstall.ByLevelUpdate;
-                for (int i = 0; i < 3; i++) pool.TotalTagManager.TagButtonList.Add(Part<BasicTagButton>(pool.TotalTagManager));
                 Clickable(pool.RefreshButton).GetComponent<UnityEngine.UI.Button>().onClick.AddListener(pool.RandomUpdateTalent);
             });
             UIManager.UIMInstance.OpenMachineLabByBackpack();
@@ -290,11 +284,10 @@ namespace Game.Tests
             var roots = new[] { Part<EnhanceModuleLevelPanelGridRoot>(level), Part<EnhanceModuleLevelPanelGridRoot>(level) };
             foreach (var root in roots) Set(root, "m_AutoLayout", true);
             Set(level, "NodeBtnRootGroup", roots);
-            Set(level, "m_Lab_LockRemainInfor", Part<TMPro.TextMeshProUGUI>(level));
+            Labels(level);
             var node = EngineLoop.CreatePrefab("NodeBtn", typeof(RectTransform), typeof(EnhanceModuleNodeBtn)).GetComponent<EnhanceModuleNodeBtn>();
             Fill(node, 0);
-            Set(node, "m_Lab_Cost", Part<TMPro.TextMeshProUGUI>(node));
-            Set(node, "m_Lab_UnlockCount", Part<TMPro.TextMeshProUGUI>(node));
+            Labels(node);
             var point = EngineLoop.CreatePrefab("UnlockPoint", typeof(RectTransform), typeof(Effect_EnhanceModuleUnlockPoint)).GetComponent<Effect_EnhanceModuleUnlockPoint>();
             Fill(point, 0);
             var ui = DataPreLoad.EnhanceUIRes = ScriptableObject.CreateInstance<EnhanceModuleUIResources>();

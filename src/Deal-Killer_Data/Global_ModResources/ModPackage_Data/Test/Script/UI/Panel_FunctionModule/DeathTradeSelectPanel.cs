@@ -68,7 +68,7 @@ public class DeathTradeSelectPanel : MonoBehaviour, IUIModuleSwitcher
             m_PAbInforPanel.gameObject.SetActive(false);
       }
 
-      protected void OnDeSpanwed()
+      protected void OnDespawned()
       {
             m_CashTipCloseBtn.onClick.RemoveAllListeners();
             Instance    = null;
