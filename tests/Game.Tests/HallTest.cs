@@ -17,6 +17,7 @@ namespace Game.Tests
             gear.EquipmentID = id;
             Fill(gear, 0);
             gear.MySprite.AddComponent<SpriteRenderer>();
+            gear.MySprite.AddComponent<SpriteCustomRender>();
             if (gear is BodyEquipment) gear.MySprite.AddComponent<BodyEquipAnimEvent>();
             if (gear is Weapon.BasicWeapon) gear.MySprite.AddComponent<WeaponAnimEvent>();
             return gear.gameObject;
@@ -29,6 +30,14 @@ namespace Game.Tests
             part.transform.SetParent(parent.transform, false);
             Fill(part, depth);
             return part;
+        }
+
+        // The TextMesh Pro labels of a panel or prefab (TMP_Text fields hold a TextMeshProUGUI).
+        protected static void Labels(Component owner)
+        {
+            for (var t = owner.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    if (f.FieldType == typeof(TMPro.TMP_Text) && f.GetValue(owner) == null) f.SetValue(owner, Part<TMPro.TextMeshProUGUI>(owner, name: f.Name));
         }
 
         // An audio prefab (a sound effect or a piece of music) with its clip.
@@ -53,6 +62,17 @@ namespace Game.Tests
             UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, new UnityEngine.EventSystems.PointerEventData(null) { pointerId = -1 },
                 UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
 
+        // A mouse button (the left, or the right) pressed on the object and released after the frames, as the event system sends it.
+        protected static void Hold(Component target, int frames, bool right = false)
+        {
+            var pointer = new UnityEngine.EventSystems.PointerEventData(null) { pointerId = right ? -2 : -1 };
+            if (right) pointer.button = UnityEngine.EventSystems.PointerEventData.InputButton.Right;
+            UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+            Frames(frames);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerUpHandler);
+            Frames(1);
+        }
+
         // A key held down for one frame, as the player presses it.
         protected static void Press(string action)
         {
@@ -62,11 +82,28 @@ namespace Game.Tests
             Frames(1);
         }
 
+        // The talent pool's texts (the talent text asset, with the given talents), its info box, tags and sounds.
+        protected void TalentPoolContent(params int[] talents)
+        {
+            var text = ScriptableObject.CreateInstance<TalentTextData>();
+            text.data = new Dictionary<int, TalentTextData.TalentTextContainer[]>();
+            foreach (int id in talents)
+                text.data[id] = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new TalentTextData.TalentTextContainer { Name = "Talent" + id, Description = "", Lv1Value = "", Lv2Value = "", Lv3Value = "", Lv4Value = "", Lv5Value = "" }, 9));
+            Set(Object.FindObjectOfType<TotalMMManager>(), "m_TalentTextData", text);
+            var pool = Lab.TalentPoolManager;
+            for (int i = 0; i < 4; i++) pool.PAbInfoBox.TextBoxList.Add(Part<UnityEngine.UI.Text>(pool.PAbInfoBox));
+            for (int i = 0; i < 3; i++) pool.TotalTagManager.TagButtonList.Add(Part<BasicTagButton>(pool.TotalTagManager));
+            pool.TalentHoldSFXPre = pool.TalentAddSFXPre = pool.TalentRemoveSFXPre = Sound<SoundEffectObj>();
+        }
+
         // The long-term progress saved on an earlier run (MMArchiveManager's file).
         protected static void SaveArchive(MMArchiveData data) => IOHelper.SetData(Application.persistentDataPath + "/Save/MMArchive.sav", data);
 
         // The main level with the robot frame, the origin armour and engine and the given gear; the robot installed as the born place does.
-        protected void LoadHall(params GameObject[] gear)
+        protected void LoadHall(params GameObject[] gear) => LoadHall(null, gear);
+
+        // The same, with what a test's scene adds.
+        protected void LoadHall(System.Action more, params GameObject[] gear)
         {
             var frame = EngineLoop.CreatePrefab("PlayerRobotFrame", typeof(Rigidbody), typeof(Player));
             var player = frame.GetComponent<Player>();
@@ -78,6 +115,7 @@ namespace Game.Tests
             player.MyRadar = Part<RadarDetecter>(player);
             player.MyRadar.SearchCollider = player.MyRadar.gameObject.AddComponent<SphereCollider>();
             DataPreLoad.UAVPreList = new List<GameObject>();
+            DataPreLoad.TechIconList = DataPreLoad.StyleIconList = DataPreLoad.GrayStyleIconList = DataPreLoad.MechaCGList = new List<Sprite>();
             DataPreLoad.GenTransportEffect = EngineLoop.CreatePrefab("TransportEffect", typeof(EffectAnimObj));
             var bornPlace = EngineLoop.CreatePrefab("BornPlace", typeof(BornPlace)).GetComponent<BornPlace>();
             Fill(bornPlace, 0);
@@ -132,7 +170,9 @@ namespace Game.Tests
                 for (int i = 0; i < 19; i++) scan.PropertiesHeader.Add(Part<UnityEngine.UI.Text>(scan));
                 for (int i = 0; i < 14; i++) scan.TotalPropertyPanel.TextBoxList.Add(Part<UnityEngine.UI.Text>(scan.TotalPropertyPanel));
                 foreach (var node in new[] { scan.FixedPAbParentNode, scan.RandomPAbParentNode, scan.ChipParentNode }) Part<ImageTextBox>(node);
-                Make<TechUpgradeManager>(depth: 0);
+                var styleBox = EngineLoop.CreatePrefab("BtnStyleUpgrade", typeof(RectTransform), typeof(BtnStyleUpgrade)).GetComponent<BtnStyleUpgrade>();
+                Fill(styleBox, 0);
+                Make<TechUpgradeManager>(depth: 0).StyleBoxPre = styleBox;
                 Make<BornPlaceManager>(depth: 0);
                 var bgm = Sound<MusicObj>();
                 var audio = new GameObject("AudioManager").AddComponent<AudioManager>(); // its sound effect prefabs left out
@@ -143,12 +183,15 @@ namespace Game.Tests
                 audio.BGM_BornPlaceBGM = bgm;
                 audio.BGM_BornPlaceSubBGM = new[] { bgm };
                 Make<VirtualCursorManager>(depth: 0);
+                Make<StandardInputModule>("EventSystem", depth: 0);
                 Make<SettingRecordMng>(depth: 0);
                 Make<SceneCurtainCtrl>(depth: 0);
                 Make<MainPauseMenu>();
                 Make<IconManager>(depth: 0);
                 Make<MMDungeonGenerator>(depth: 0);
+                Make<TutorialManager>(depth: 0);
                 Level.MainCamera = Make<CameraController>(depth: 0).gameObject;
+                more?.Invoke();
             }, prefabs.ToArray());
             Frames(250);
         }
