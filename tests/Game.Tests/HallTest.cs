@@ -66,7 +66,10 @@ namespace Game.Tests
         protected static void SaveArchive(MMArchiveData data) => IOHelper.SetData(Application.persistentDataPath + "/Save/MMArchive.sav", data);
 
         // The main level with the robot frame, the origin armour and engine and the given gear; the robot installed as the born place does.
-        protected void LoadHall(params GameObject[] gear)
+        protected void LoadHall(params GameObject[] gear) => LoadHall(null, gear);
+
+        // The same, with what a test's scene adds.
+        protected void LoadHall(System.Action more, params GameObject[] gear)
         {
             var frame = EngineLoop.CreatePrefab("PlayerRobotFrame", typeof(Rigidbody), typeof(Player));
             var player = frame.GetComponent<Player>();
@@ -148,7 +151,9 @@ namespace Game.Tests
                 Make<MainPauseMenu>();
                 Make<IconManager>(depth: 0);
                 Make<MMDungeonGenerator>(depth: 0);
+                Make<TutorialManager>(depth: 0);
                 Level.MainCamera = Make<CameraController>(depth: 0).gameObject;
+                more?.Invoke();
             }, prefabs.ToArray());
             Frames(250);
         }
