@@ -396,7 +396,7 @@ public class MainPauseMenu : MonoBehaviour, IUIModuleSwitcher
         ResumeFun();
         HelpPage.UnlockAllTag();
         {
-            HelpPage.ToggleTutorialBookPanel(true);//打开教程面板
+            HelpPage.OpenManualByPauseMenu();//打开教程面板
         }
 
         MainLevelScene.ChangeTimeScale(0);//时间停下
