@@ -379,7 +379,7 @@ public class MainLevelScene : MonoBehaviour
                             TogglePlayerActionPermit(false, gameObject);
                             ToggleGenerationCurtain(true);
                             
-                            if(AbleToContinue && TotalMMManager.StartByContinue && MidwaySaveManager.MidSaveExist()){
+                            if(AbleToContinue && TotalMMManager.StartByContinue && MidwaySaveManager.PreMidSave()){
                                 Debug.Log("<color=\"red\">load : " + AbleToContinue.ToString() + "</color>");
                                 MidwaySaveManager.Instance.Load();
                             }else{

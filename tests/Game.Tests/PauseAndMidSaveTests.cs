@@ -128,6 +128,30 @@ namespace Game.Tests
             Frames(150);
         }
 
+        // The mouse button held on the object for the frames, as the event system sends it.
+        static void Hold(Component target, int frames)
+        {
+            var pointer = new PointerEventData(EventSystem.current);
+            ExecuteEvents.Execute(target.gameObject, pointer, ExecuteEvents.pointerDownHandler);
+            Frames(frames);
+            ExecuteEvents.Execute(target.gameObject, pointer, ExecuteEvents.pointerUpHandler);
+            Frames(1);
+        }
+
+        // The game started again and continued from the title: StartByContinue on the TotalMMManager the title hands on;
+        // the game's midway save version the run was saved under ("") or another.
+        void Continue(string saveVersion = "")
+        {
+            EngineLoop.Reset();
+            LoadRunHall(() =>
+            {
+                var total = Object.FindObjectOfType<TotalMMManager>();
+                total.MidwaySaveVersion = saveVersion;
+                Set(total, "m_StartByContinue", true);
+                Level.AbleToContinue = true; // as the scene holds it: nothing else sets it before the first launch
+            });
+        }
+
         // The level's rooms are not left to the next test.
         void IDisposable.Dispose()
         {
@@ -179,6 +203,45 @@ namespace Game.Tests
             Click(menu.ConfirmBox.LeftButton);
             Assert.True(MidwaySaveManager.PreMidSave()); // a readable save of this version, as the title's Continue asks
             Assert.True(EngineLoop.QuitRequested);
+        }
+
+        [Fact]
+        public void ARunSavedAndContinuedComesBackWithItsLevelGearCurrenciesAndTalents()
+        {
+            LoadRunHall();
+            Click(m_Select.Btn_Hard);
+            LandCabin();
+            UIManager.UIMInstance.OpenMachineLabByBackpack();
+            Frames(30);
+            Lab.EquipGearPanle.EquippedWpBox02.OnPointerEnter(new PointerEventData(EventSystem.current));
+            Press("Unload");
+            Frames(70);
+            Press("R1");
+            var currency = CurrencyMng.CurrencyMngIns;
+            currency.SynMetalNum = 345;
+            currency.SecDataNum = 300;
+            Hold(m_Talent, 60);
+            Assert.Equal(1, m_Talent.CurPAbLevel);
+            MidwaySaveManager.Instance.Save(); // as save-and-quit does
+            int data = currency.SecDataNum;
+
+            Continue();
+            Assert.Equal(1, Level.CurSelectLv);
+            Assert.Equal(1, LevelAdjuster.InsLevelAdjuster.CurHardLevel);
+            Assert.Equal(1, MMDungeonGenerator.MMDGIns.CurLevelIndex);
+            Assert.Equal(GearData.OriginWeapon01, Robot.Weapon01.EquipmentID);
+            Assert.Null(Robot.Weapon02);
+            Assert.True(Lab.EquipGearPanle.InventoryEBoxDict.ContainsKey(GearData.OriginWeapon02));
+            Assert.Equal((345, data), (CurrencyMng.CurrencyMngIns.SynMetalNum, CurrencyMng.CurrencyMngIns.SecDataNum));
+            Assert.Equal(1, m_Talent.CurPAbLevel);
+            Assert.Contains(Talent, Lab.TalentPoolManager.ActivedPAbIDList);
+
+            // A save of another version is not continued: the run starts afresh.
+            Continue("2");
+            Frames(60);
+            Assert.Equal(0, Level.CurSelectLv);
+            Assert.Equal(GearData.OriginWeapon02, Robot.Weapon02.EquipmentID);
+            Assert.Equal(0, m_Talent.CurPAbLevel);
         }
     }
 }
