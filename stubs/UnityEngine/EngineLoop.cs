@@ -110,6 +110,7 @@ namespace UnityEngine
             Time.s_Time = Time.s_Unscaled = 0;
             Time.timeScale = 1f;
             RunHooks(ResetHooks);
+            Application.ClearQuitting();
             Screen.SetResolution(1920, 1080, true);
         }
 

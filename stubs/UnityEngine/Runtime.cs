@@ -95,6 +95,9 @@ namespace UnityEngine
 
         internal static void RaiseQuitting() => quitting?.Invoke();
 
+        // A new start of the program: no handlers from the last one.
+        internal static void ClearQuitting() => quitting = null;
+
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
             if (s_InLog || logMessageReceived == null) return;

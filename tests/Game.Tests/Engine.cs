@@ -19,6 +19,7 @@ namespace Game.Tests
         protected EngineTest()
         {
             EngineLoop.Reset();
+            RestoreStatics();
             DataDir = Directory.CreateTempSubdirectory("mm_tests").FullName;
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         }
@@ -27,6 +28,35 @@ namespace Game.Tests
         {
             EngineLoop.Reset();
             Directory.Delete(DataDir, true);
+        }
+
+        // Each test starts the game anew: the game's static fields (singletons, dialogue and event state) as they stood before
+        // the first test, their collections refilled as they were.
+        static List<(FieldInfo Field, object Value, object[] Items)> s_Statics;
+
+        static void RestoreStatics()
+        {
+            if (s_Statics == null)
+            {
+                s_Statics = new List<(FieldInfo, object, object[])>();
+                var seen = new HashSet<Type>();
+                foreach (var type in s_Game.GetTypes())
+                    for (Type t = type; t != null && t.Assembly == s_Game && !t.ContainsGenericParameters && seen.Add(t); t = t.BaseType)
+                        foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                            if (!f.IsLiteral)
+                            {
+                                object v = f.GetValue(null);
+                                s_Statics.Add((f, v, v is System.Collections.ICollection c ? System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Cast<object>(c)) : null));
+                            }
+                return;
+            }
+            foreach (var (f, v, items) in s_Statics)
+            {
+                if (!f.IsInitOnly) f.SetValue(null, v);
+                if (v is Array array) Array.Copy(items, array, items.Length);
+                else if (v is System.Collections.IList list) { list.Clear(); foreach (var i in items) list.Add(i); }
+                else if (v is System.Collections.IDictionary dict) { dict.Clear(); foreach (System.Collections.DictionaryEntry e in items) dict.Add(e.Key, e.Value); }
+            }
         }
 
         protected static void Frames(int n)
