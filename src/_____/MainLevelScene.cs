@@ -905,6 +905,8 @@ public class MainLevelScene : MonoBehaviour
                             bw02.GetMyOwner(PlayerObj);
                             bw.BeEquippedByMechanical(1);
                                 bw02.BeEquippedByMechanical(2);
+                            PlayerSc.CalculateMoveSpeedPunishment();
+                            PlayerSc.InitAnimEvent();
                             }
                 //额外协程部署玩家机甲，无需往后面添加
                     public IEnumerator CustomInstallPlayerRobot()

@@ -50,7 +50,11 @@ public class AmSummonEffect : EffectAnimObj
         {
             return;
         }
-        AmMng.SpawnAutomataByID<Player>(ToSpawnAmID, MyPlayer);
+        Automata am = AmMng.SpawnAutomataByID<Player>(ToSpawnAmID, MyPlayer);
+        if (am)
+        {
+            am.ActiveAndGetReady();
+        }
         if(ArriveSFXPre)
         {
             AudioManager.PlaySoundEffectWithOverride(ArriveSFXPre, this.transform.position);
