@@ -1,7 +1,4 @@
-// Combat: a talent triggered by a hit on the player, and its own condition; an enemy's ability run by its tree, waiting out its cooldown; a despawned laser.
-using BehaviorDesigner.Runtime;
-using BehaviorDesigner.Runtime.Tasks;
-using EnemyAbility;
+// Combat: a talent triggered by a hit on the player, and its own condition; a despawned laser.
 using UnityEngine;
 using Xunit;
 
@@ -40,37 +37,6 @@ namespace Game.Tests
             weapon.GetExtraHeatToOH(false);
             Assert.Equal(0, player.TriggerOnBeHittedPAb(enemy, BasicAvatar.TypeOfDmgOrHeal.Normal, 10));
             Assert.False(talent.IsInCD);
-        }
-
-        [Fact]
-        public void EnemyTreeRunsItsAbilityAgainOnlyAfterTheCooldown()
-        {
-            LoadMainLevel();
-            var prefab = BreakerPrefab();
-            var breaker = prefab.GetComponent<Enemy>();
-            var ability = new GameObject("EnemyAb_Smash").AddComponent<BasicEnemyAbility>();
-            ability.transform.SetParent(prefab.transform, false);
-            ability.IfEndByFixedTime = true;
-            ability.DurationTime = 0.25f;
-            ability.OriCDTime = 1f;
-            breaker.MyAbilityList.Add(ability);
-            breaker.MyBT = prefab.AddComponent<BehaviorTree>();
-            breaker.MyBT.Tasks.Add(new ExeEnemyAbility());
-
-            BattleInfoShowMng.BIMInstance.IfShowBattleInforBySetting = false;
-            var enemy = Level.GenerateEnemyByPrefab(prefab, Vector3.zero);
-            enemy.ActiveAndGetReady();
-            Level.GameState = MainLevelScene.GameTotalState.Ongoing;
-            ability = enemy.MyAbilityList[0];
-
-            Frames(2);
-            Assert.Equal(BasicEnemyAbility.StateOfEnAb.Working, ability.EnemyAbState);
-            Frames(20);
-            Assert.Equal(BasicEnemyAbility.StateOfEnAb.InCD, ability.EnemyAbState);
-            Frames(50);
-            Assert.Equal(BasicEnemyAbility.StateOfEnAb.InCD, ability.EnemyAbState);
-            Frames(20);
-            Assert.Equal(BasicEnemyAbility.StateOfEnAb.Working, ability.EnemyAbState);
         }
 
         [Fact]

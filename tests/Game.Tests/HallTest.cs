@@ -17,6 +17,7 @@ namespace Game.Tests
             gear.EquipmentID = id;
             Fill(gear, 0);
             gear.MySprite.AddComponent<SpriteRenderer>();
+            gear.MySprite.AddComponent<SpriteCustomRender>();
             if (gear is BodyEquipment) gear.MySprite.AddComponent<BodyEquipAnimEvent>();
             if (gear is Weapon.BasicWeapon) gear.MySprite.AddComponent<WeaponAnimEvent>();
             return gear.gameObject;
@@ -77,7 +78,7 @@ namespace Game.Tests
             player.BasePoint.gameObject.AddComponent<AvaSelfCollDetecter>();
             player.MyRadar = Part<RadarDetecter>(player);
             player.MyRadar.SearchCollider = player.MyRadar.gameObject.AddComponent<SphereCollider>();
-            DataPreLoad.UAVPreList = new List<GameObject>();
+            DataPreLoad.UAVPreList = new List<GameObject>(System.Array.FindAll(gear, g => g.GetComponent<Automata>())); // the automaton prefabs among them
             DataPreLoad.GenTransportEffect = EngineLoop.CreatePrefab("TransportEffect", typeof(EffectAnimObj));
             var bornPlace = EngineLoop.CreatePrefab("BornPlace", typeof(BornPlace)).GetComponent<BornPlace>();
             Fill(bornPlace, 0);
