@@ -114,7 +114,7 @@ namespace Game.Tests
             player.BasePoint.gameObject.AddComponent<AvaSelfCollDetecter>();
             player.MyRadar = Part<RadarDetecter>(player);
             player.MyRadar.SearchCollider = player.MyRadar.gameObject.AddComponent<SphereCollider>();
-            DataPreLoad.UAVPreList = new List<GameObject>();
+            DataPreLoad.UAVPreList = new List<GameObject>(System.Array.FindAll(gear, g => g.GetComponent<Automata>())); // the automaton prefabs among them
             DataPreLoad.TechIconList = DataPreLoad.StyleIconList = DataPreLoad.GrayStyleIconList = DataPreLoad.MechaCGList = new List<Sprite>();
             DataPreLoad.GenTransportEffect = EngineLoop.CreatePrefab("TransportEffect", typeof(EffectAnimObj));
             var bornPlace = EngineLoop.CreatePrefab("BornPlace", typeof(BornPlace)).GetComponent<BornPlace>();
