@@ -1,211 +1,15 @@
-// The dungeon's jobs on a level generated from the room prefabs the loading scene holds: generation, event rooms, tutorial.
+// The dungeon's jobs on level 1 generated from the room prefabs the loading scene holds: generation, event rooms, tutorial.
 using System.Collections.Generic;
 using System.Linq;
 using GraphSpace;
-using Rewired;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Game.Tests
 {
-    public class DungeonJobTests : LevelTest
+    public class DungeonJobTests : DungeonTest
     {
-        MMDungeonGenerator Gen;
-        LittleMapManager Map;
-        UIManager UI;
-        DialogueContainer Box;
-
-        // A room prefab as the editor holds it: the four closed and the four opened door areas, the four door anchors.
-        static T RoomPrefab<T>(string name, int id, DungeonRoom.ClassOfRoom roomClass = DungeonRoom.ClassOfRoom.Null) where T : DungeonRoom
-        {
-            var room = EngineLoop.CreatePrefab(name, typeof(T)).GetComponent<T>();
-            Fill(room, 0);
-            room.DungRoomID = id;
-            room.RoomClass = roomClass;
-            for (int i = 0; i < 4; i++)
-            {
-                new GameObject("Ori" + i).AddComponent<ChangableRoomArea>().transform.SetParent(room.DoorOriAreaParent, false);
-                var area = Part<RoomNewArea>(room.DoorNewAreaParent, "New" + i);
-                area.NewAreaDir = (RoomNewArea.DirOfNewArea)i;
-                new GameObject("Door" + i).transform.SetParent(room.DoorTransParent, false);
-            }
-            return room;
-        }
-
-        // A part of a prefab: a child holding the component, its references filled, an interactive object's outline renderer.
-        static T Part<T>(Component prefab, string name = null) where T : Component
-        {
-            var go = new GameObject(name ?? typeof(T).Name);
-            go.transform.SetParent(prefab.transform, false);
-            var c = go.AddComponent<T>();
-            Fill(c, 0);
-            if (c is InteractiveObj obj) obj.InteractAreaSprite.AddComponent<SpriteCustomRender>();
-            return c;
-        }
-
-        // A fight room: two waves of one breaker (table ID 1102) each, at the wave's spawn point.
-        static NormalDungRoom NormalRoomPrefab(int id)
-        {
-            var room = RoomPrefab<NormalDungRoom>("NormalRoom" + id, id);
-            for (int w = 0; w < 2; w++)
-            {
-                var wave = Part<RoomActions.SpawnSpecificWaveEnemy>(room, "Wave" + w);
-                new GameObject("SpawnPos").transform.SetParent(wave.transform, false);
-                wave.BaseWaveEnemyInfoList.Add(new RoomActions.SpawnSpecificWaveEnemy.SpawnEnemyInfo { IfFixedEnemyPrefab = true, EnemyID = 1102 });
-                room.SpawnSpecWaveEActList.Add(wave);
-            }
-            return room;
-        }
-
-        // An under room's portal, the animation event receiver on its sprite.
-        static UnderRoomPortal Portal(Component prefab)
-        {
-            var portal = Part<UnderRoomPortal>(prefab);
-            portal.MainSpAnimator.gameObject.AddComponent<URPortalAnimEvent>();
-            return portal;
-        }
-
-        // The strange engineer's event room (no fight: cleared at its start): the engineer, the facility he starts and its
-        // animation events, his dialogue group (the first talk, the reward talk, the talk after the overload).
-        static UnderRoom EngineerRoomPrefab(int id, bool overload)
-        {
-            var room = RoomPrefab<UnderRoom>("ER" + id, id, DungeonRoom.ClassOfRoom.UnderRoom);
-            room.URPortal = Portal(room);
-            room.IfClearedAtBegin = true;
-            var npc = Part<NPCStrangeEngineer>(room, "StrangeEngineer");
-            if (overload)
-            {
-                npc.OverloadFacility = Part<ER102Facility>(room);
-                npc.OverloadFacility.MyEngineer = npc;
-                npc.OverloadFacility.MyAnimator.gameObject.AddComponent<ER102FacilityAnimEvent>().MyFacility = npc.OverloadFacility;
-            }
-            else
-            {
-                npc.WorkFacility = Part<ER101Facility>(room);
-                npc.WorkFacility.MyNPC = npc;
-                npc.WorkFacility.MyAnimator.gameObject.AddComponent<ER101FacilityAnimEvent>().MyFaciclity = npc.WorkFacility;
-            }
-            npc.DialogGroup = new[] { Talk("Step into my machine."), Talk("Here, all repaired."), Talk("Oops, it overloaded.") };
-            npc.RelDialogueGraph = npc.DialogGroup[0];
-            room.RelativeNPCList.Add(npc);
-            return room;
-        }
-
-        // The doghouse: a fight room started on entering, its doghouse door, its wave.
-        static UR_Doghouse DoghousePrefab(int id)
-        {
-            var room = RoomPrefab<UR_Doghouse>("UR" + id, id, DungeonRoom.ClassOfRoom.UnderRoom);
-            room.URPortal = Portal(room);
-            room.Door = Part<BasicGizmos>(room, "Doghouse");
-            room.SpawnSpecWaveEActList.Add(Part<RoomActions.SpawnSpecificWaveEnemy>(room, "Wave"));
-            return room;
-        }
-
-        static T Node<T>(int next = -1) where T : DialogueBaseNode
-        {
-            var n = ScriptableObject.CreateInstance<T>();
-            n.NextNode = next;
-            return n;
-        }
-
-        static DialogueGraph Graph(params DialogueBaseNode[] nodes)
-        {
-            var graph = ScriptableObject.CreateInstance<DialogueGraph>();
-            graph.Nodes.AddRange(nodes);
-            return graph;
-        }
-
-        static DialogueGraph Talk(string line)
-        {
-            var node = Node<DialogueNode>();
-            node.Dialogue.Add(line);
-            return Graph(node);
-        }
-
-        static void Press(string action)
-        {
-            ReInput.SetButton(action, true);
-            Frames(1);
-            ReInput.SetButton(action, false);
-            Frames(1);
-        }
-
-        // The loading scene's lists (rooms, doors, portals) and the main level's managers, the hidden dialogue box among them.
-        void LoadDungeon(System.Action more = null)
-        {
-            Random.InitState(3);
-            DataPreLoad.TechIconList = new List<Sprite>();
-            DataPreLoad.StyleIconList = new List<Sprite>();
-            DataPreLoad.GrayStyleIconList = new List<Sprite>();
-            DataPreLoad.MechaCGList = new List<Sprite>();
-            DataPreLoad.EnemyPreList = new List<GameObject> { BreakerPrefab() };
-            DataPreLoad.FixedEnemyPreList = new List<GameObject>();
-            DataPreLoad.DeadPieceList_BioSmall = DataPreLoad.DeadPieceList_BioLarge = new List<GameObject>();
-            DataPreLoad.DeadPieceList_MacSmall = DataPreLoad.DeadPieceList_MacLarge = new List<GameObject>();
-            DataPreLoad.OriginRoomPre = RoomPrefab<OriginDungRoom>("OriginRoom", 1).gameObject;
-            var merchant = RoomPrefab<MerchantRoom>("MerchantRoom", 2, DungeonRoom.ClassOfRoom.MerchantRoom);
-            merchant.MyMerchantNPC = Part<MerchantNPC>(merchant);
-            DataPreLoad.MerchantRoomPre = merchant.gameObject;
-            DataPreLoad.NormalRoomList = Enumerable.Range(100, 4).Select(i => NormalRoomPrefab(i).gameObject).ToList();
-            var boss = RoomPrefab<BasicBossRoom>("BossRoom", 200, DungeonRoom.ClassOfRoom.BossRoom);
-            boss.CabinToNextLv = Part<BossRoomCabin>(boss);
-            DataPreLoad.BossRoomList = new List<GameObject> { boss.gameObject };
-            DataPreLoad.GenUnderRoomGroup = new List<GameObject> { EngineerRoomPrefab(101, false).gameObject, EngineerRoomPrefab(102, true).gameObject, DoghousePrefab(103).gameObject };
-            typeof(DataPreLoad).GetProperty("UnderRoomPortal_Event_Up").SetValue(null, Portal(EngineLoop.CreatePrefab("URPortal_Event_Up").transform).gameObject);
-            for (int i = 0; i < 4; i++)
-            {
-                var door = EngineLoop.CreatePrefab("Door" + i, typeof(Door)).GetComponent<Door>();
-                Fill(door, 0);
-                door.DoorAnim.gameObject.AddComponent<DoorAnimEvent>();
-                DataPreLoad.NormalDoorGroup[i] = door.gameObject;
-                DataPreLoad.BossRoomPortal[i] = Part<BossRoomDoorPortal>(EngineLoop.CreatePrefab("BossPortal" + i).transform).gameObject;
-            }
-            LoadMainLevel(() =>
-            {
-                Gen = Make<MMDungeonGenerator>(depth: 1);
-                var spawnEffect = EngineLoop.CreatePrefab("EnemySpawnEffect", typeof(EnemySpawnEffect)).GetComponent<EnemySpawnEffect>();
-                Fill(spawnEffect, 0);
-                spawnEffect.ArriveSFXPre = spawnEffect.OnceSFXPre = spawnEffect.LifeTimeSFXPre = null; // a silent effect
-                spawnEffect.MyEffectAnimEvent = spawnEffect.MyAnimator.gameObject.AddComponent<EffectAnimEvent>();
-                Gen.EnemySpawnEffectPre = spawnEffect.gameObject;
-                UI = Make<UIManager>(depth: 0);
-                Map = UI.LMapManager = Make<LittleMapManager>(depth: 0);
-                var lmRoom = EngineLoop.CreatePrefab("LMRoom", typeof(RectTransform), typeof(LittleMapRoom)).GetComponent<LittleMapRoom>();
-                Fill(lmRoom, 1);
-                for (int i = 0; i < 4; i++)
-                    new GameObject("Link" + i).transform.SetParent(lmRoom.LinkObjParent, false);
-                Map.LMRoomPre = lmRoom.gameObject;
-                Make<IconManager>(depth: 0);
-                Make<LevelAdjuster>(depth: 0);
-                Make<MachineLabUI>(depth: 0).EquipGearPanle = Make<EquippedGearPanel>(depth: 0);
-                var audio = Make<AudioManager>(depth: 0);
-                Set(audio, "m_AudioData", ScriptableObject.CreateInstance<AudioDatabase>());
-                audio.BGM_LevelGroup = new GameObject[4];
-                // The camera, not following: its follow aims the installed robot.
-                Level.MainCamControl = Make<CameraController>(depth: 0);
-                Level.MainCamControl.enabled = false;
-                var loot = Object.FindObjectOfType<LootManager>().LootInfoMng = Make<LootInfoListMng>(depth: 1);
-                Fill(loot.GoodsPanel.AddComponent<GoodsSellPanel>(), 1);
-                Box = Make<DialogueContainer>(depth: 0);
-                Box.gameObject.SetActive(false);
-                more?.Invoke();
-            });
-            Frames(2);
-        }
-
-        // Level 1 generated as the rocket from the base starts it, with the player (not its robot) in the level; the settings
-        // that hide enemy HP bars and damage numbers (their UI isn't built here).
-        void EnterLevel1()
-        {
-            TotalMMManager.TotalMMMng.EnemyHPBarDisplayType = TotalMMManager.ENEMY_HP_BAR_DISPLAY_TYPE.ALWAYS_TURN_OFF;
-            BattleInfoShowMng.BIMInstance.IfShowBattleInforBySetting = false;
-            MainLevelScene.PlayerSc = Make<Player>(depth: 0);
-            MainLevelScene.PlayerSc.gameObject.AddComponent<PlayerExtraData>();
-            Level.CreateRelativePools();
-            Level.StartCoroutine(Level.GenerateLevelByLvIndex(1));
-            Frames(40);
-        }
-
         [Fact]
         public void LevelIndexGeneratesConnectedRoomsWithDoorsAndLinkedUnderRooms()
         {
@@ -345,7 +149,7 @@ namespace Game.Tests
             TutorialManager tutorial = null;
             LoadDungeon(() =>
             {
-                tutorial = Make<TutorialManager>(depth: 0);
+                tutorial = Object.FindObjectOfType<TutorialManager>();
                 var rob = EngineLoop.CreatePrefab("TutorialRob", typeof(TutorialNPC)).GetComponent<TutorialNPC>();
                 Fill(rob, 0);
                 rob.InteractAreaSprite.AddComponent<SpriteCustomRender>();
@@ -373,7 +177,6 @@ namespace Game.Tests
                 Gen.TutorialRangeRoomPre = RoomPrefab<TutorialRangeRoom>("TutoRange", 903).gameObject;
                 Gen.TutorialTrapRoomPre = RoomPrefab<TutorialTrapRoom>("TutoTrap", 904).gameObject;
             });
-            MainLevelScene.PlayerSc = Make<Player>(depth: 0);
             Gen.GenerateTutorialLevel();
             var rooms = Gen.PlacedUpperRoomsList;
             Assert.Equal(new[] { 900, 901, 902, 903, 904 }, rooms.Select(r => r.DungRoomID));

@@ -19,6 +19,7 @@ namespace Game.Tests
         protected EngineTest()
         {
             EngineLoop.Reset();
+            typeof(PlayTextSupport.SingleClassBase<PlayTextSupport.EventCenter>).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null); // a fresh game's dialogue events
             DataDir = Directory.CreateTempSubdirectory("mm_tests").FullName;
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         }

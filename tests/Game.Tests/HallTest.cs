@@ -19,16 +19,21 @@ namespace Game.Tests
             gear.MySprite.AddComponent<SpriteRenderer>();
             gear.MySprite.AddComponent<SpriteCustomRender>();
             if (gear is BodyEquipment) gear.MySprite.AddComponent<BodyEquipAnimEvent>();
-            if (gear is Weapon.BasicWeapon) gear.MySprite.AddComponent<WeaponAnimEvent>();
+            if (gear is Weapon.BasicWeapon weapon)
+            {
+                gear.MySprite.AddComponent<WeaponAnimEvent>();
+                weapon.CanFireDetectArea = Part<FirePositionDetect>(gear); // at the muzzle
+            }
             return gear.gameObject;
         }
 
-        // A part of a panel or prefab: a child object holding the component, its own references filled.
+        // A part of a panel or prefab: a child object holding the component, its own references filled, an interactive object's outline renderer.
         protected static T Part<T>(Component parent, int depth = 0, string name = null) where T : Component
         {
             var part = new GameObject(name ?? typeof(T).Name, typeof(RectTransform)).AddComponent<T>();
             part.transform.SetParent(parent.transform, false);
             Fill(part, depth);
+            if (part is InteractiveObj obj) obj.InteractAreaSprite.AddComponent<SpriteCustomRender>(); // its outline
             return part;
         }
 
