@@ -50,37 +50,6 @@ namespace Game.Tests
             Assert.Equal(3, TypeIcons());
         }
 
-        // The spawn effect of a room's wave plays: its clip's events spawn the enemy and end the effect.
-        static Enemy SpawnFromEffect(DungeonRoom room)
-        {
-            var effect = MainLevelScene.EffectPool.GetComponentsInChildren<EnemySpawnEffect>().Single(e => e.RelativeRoom == room);
-            effect.MyEffectAnimEvent.NoneParaFun01();
-            effect.MyEffectAnimEvent.OnAnimEnd();
-            return room.CurRoomAliveEnemyList.Single();
-        }
-
-        // Clearing the room after its last wave drops its loot near the player: that needs the installed robot.
-        [Fact]
-        public void EnteredRoomSpawnsItsWavesOneAfterTheOther()
-        {
-            LoadDungeon();
-            EnterLevel1();
-            var room = Gen.MainPath1RoomList[0];
-            room.OnPlayerEnterRoom();
-            Frames(10);
-            var first = SpawnFromEffect(room);
-            Assert.Equal(1102, first.EnermyID);
-            Assert.Equal(0, room.CurEnemyWaveIndex);
-            Frames(10);
-            Assert.Empty(MainLevelScene.EffectPool.GetComponentsInChildren<EnemySpawnEffect>());
-
-            first.GetHittedJudgement(room, BasicAvatar.TypeOfDmgOrHeal.OnlyStruct, 1000, Vector3.zero, false);
-            Frames(10);
-            Assert.Equal(1, room.CurEnemyWaveIndex);
-            Assert.NotSame(first, SpawnFromEffect(room));
-            Assert.False(room.IsCleared);
-        }
-
         [Fact]
         public void EngineerTalkInTheEventRoomStartsItsFacilityOnce()
         {

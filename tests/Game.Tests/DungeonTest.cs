@@ -15,17 +15,24 @@ namespace Game.Tests
         protected UIManager UI;
         protected DialogueContainer Box;
 
-        // A room prefab as the editor holds it: the four closed and the four opened door areas, the four door anchors.
+        // A room prefab as the editor holds it: the four closed and the four opened door areas (up, down, left, right of the
+        // centre; the opened one's exit trigger at the wall, its entry point inside), the four door anchors.
         protected static T RoomPrefab<T>(string name, int id, DungeonRoom.ClassOfRoom roomClass = DungeonRoom.ClassOfRoom.Null) where T : DungeonRoom
         {
             var room = EngineLoop.CreatePrefab(name, typeof(T)).GetComponent<T>();
             Fill(room, 0);
             room.DungRoomID = id;
             room.RoomClass = roomClass;
+            var sides = new[] { Vector3.up, Vector3.down, Vector3.left, Vector3.right };
             for (int i = 0; i < 4; i++)
             {
                 new GameObject("Ori" + i).AddComponent<ChangableRoomArea>().transform.SetParent(room.DoorOriAreaParent, false);
-                Part<RoomNewArea>(room.DoorNewAreaParent, name: "New" + i).NewAreaDir = (RoomNewArea.DirOfNewArea)i;
+                var area = Part<RoomNewArea>(room.DoorNewAreaParent, name: "New" + i);
+                area.NewAreaDir = (RoomNewArea.DirOfNewArea)i;
+                area.transform.localPosition = sides[i] * 10;
+                area.PosForEnterRoom.localPosition = sides[i] * -4;
+                area.ExitTriggerArea = Part<RoomExitTriggerArea>(area);
+                area.ExitTriggerArea.gameObject.AddComponent<BoxCollider>().isTrigger = true;
                 new GameObject("Door" + i).transform.SetParent(room.DoorTransParent, false);
             }
             return room;
@@ -44,18 +51,44 @@ namespace Game.Tests
             return room;
         }
 
-        // A fight room: two waves of one breaker (table ID 1102) each, at the wave's spawn point.
+        // A fight room: two waves of one breaker (table ID 1102) each at the wave's spawn point, and a third at wave level 2; its gear drop.
         protected static NormalDungRoom NormalRoomPrefab(int id)
         {
             var room = RoomPrefab<NormalDungRoom>("NormalRoom" + id, id);
-            for (int w = 0; w < 2; w++)
+            for (int w = 0; w < 3; w++)
             {
                 var wave = Part<RoomActions.SpawnSpecificWaveEnemy>(room, name: "Wave" + w);
+                wave.NeedOfCurWaveLv = w < 2 ? RoomActions.SpawnSpecificWaveEnemy.LevelOfWave.Lv1 : RoomActions.SpawnSpecificWaveEnemy.LevelOfWave.Lv2;
                 new GameObject("SpawnPos").transform.SetParent(wave.transform, false);
                 wave.BaseWaveEnemyInfoList.Add(new RoomActions.SpawnSpecificWaveEnemy.SpawnEnemyInfo { IfFixedEnemyPrefab = true, EnemyID = 1102 });
                 room.SpawnSpecWaveEActList.Add(wave);
             }
+            var gear = Part<RActSpawnLoot>(room, name: "GearLoot");
+            gear.OriginLootClass = LootManager.ClassOfLoot.Equipment;
+            room.RoomLootActList.Add(gear);
             return room;
+        }
+
+        // A loot box prefab: its trigger, outline, the hologram lock reference and its clip's event receiver.
+        protected static T LootBoxPrefab<T>() where T : RoomLootBox
+        {
+            var box = EngineLoop.CreatePrefab(typeof(T).Name, typeof(BoxCollider), typeof(T)).GetComponent<T>();
+            Fill(box, 0);
+            box.MainTrigger = box.GetComponent<BoxCollider>();
+            box.MainTrigger.isTrigger = true;
+            box.TriggerActType = InteractiveObj.TypeOfTriggerAct.ActiveTrigger;
+            box.IfPlayerInvincibleDuringOpen = false; // its buffs' prefabs aren't built here
+            box.InteractAreaSprite.AddComponent<SpriteCustomRender>();
+            box.LockEffectPre = new UnityEngine.AddressableAssets.AssetReferenceGameObject("LockEffect");
+            box.MainSpAnimator.gameObject.AddComponent<LootBoxAnimEvent>().RelativeBox = box;
+            return box;
+        }
+
+        static GameObject PosTip<T>() where T : GenPosTip
+        {
+            var tip = EngineLoop.CreatePrefab(typeof(T).Name, typeof(RectTransform), typeof(T)).GetComponent<T>();
+            Fill(tip, 0);
+            return tip.gameObject;
         }
 
         // An under room's portal, the animation event receiver on its sprite.
@@ -169,10 +202,57 @@ namespace Game.Tests
                 Make<LevelAdjuster>(depth: 0);
                 Object.FindObjectOfType<AudioManager>().BGM_LevelGroup = new GameObject[4];
                 Fill(Object.FindObjectOfType<LootManager>().LootInfoMng.GoodsPanel.AddComponent<GoodsSellPanel>(), 1);
+                var loot = Object.FindObjectOfType<LootManager>();
+                loot.ELootBoxPre = loot.GearBoxPre_WeaponOnly = loot.GearBoxPre_ExcludeWeapon = LootBoxPrefab<EquipmentLootBox>().gameObject;
+                loot.PAbLootBoxPre = LootBoxPrefab<PAbLootBox>().gameObject;
+                loot.CurrLootBoxPre = LootBoxPrefab<CurrencyLootBox>().gameObject;
+                foreach (var (act, currency) in new[] { (loot.AdditHELootAct, CurrencyMng.TypeOfCurrency.HammondEmblem), (loot.AdditSDLootAct, CurrencyMng.TypeOfCurrency.SecrectData), (loot.AdditSMLootAct, CurrencyMng.TypeOfCurrency.SyntheticMetal) })
+                {
+                    act.OriginLootClass = LootManager.ClassOfLoot.Currency;
+                    act.LootCurrencyList.Add(new RActSpawnLoot.LootCurrencyInfo { CurrencyType = currency });
+                }
+                loot.AdditGearLootAct.OriginLootClass = LootManager.ClassOfLoot.Equipment;
+                Make<PlayerExtraData>(depth: 0); // the title scene's, kept over the scene loads
+                var icons = Object.FindObjectOfType<IconManager>(); // the marks at the screen's edge pointing to enemies and doors
+                icons.EnemyPosMarkUI = PosTip<EnemyPosTip>();
+                icons.UpRoad = icons.DownRoad = icons.LeftRoad = icons.RightRoad = PosTip<GenPosTip>();
+                icons.BossUpRoad = icons.BossDownRoad = icons.BossLeftRoad = icons.BossRightRoad = icons.UpRoad;
+                var gain = EngineLoop.CreatePrefab("CurrencyInfo", typeof(RectTransform), typeof(CurrencyInfoTip)).GetComponent<CurrencyInfoTip>();
+                Fill(gain, 0);
+                Object.FindObjectOfType<BattleInfoShowMng>().CurrencyInfoPre = gain.gameObject; // the currency gained, shown where it came from
+                icons.InterKeyObj = EngineLoop.CreatePrefab("InterKey", typeof(RectTransform), typeof(UnityEngine.UI.Image)); // the interact key over an object
                 Box = Make<DialogueContainer>(depth: 0);
                 Box.gameObject.SetActive(false);
                 more?.Invoke();
             }, gear.Concat(new[] { Gear<TutorialWeapon>(GearData.OriginWeapon01), Gear<TutorialWeapon>(GearData.OriginWeapon02) }).ToArray());
+        }
+
+        // The robot walks onto the exit of the door between the rooms (its trigger sends it into the next room).
+        protected static void WalkThroughDoor(DungeonRoom from, DungeonRoom to)
+        {
+            Robot.AssignNewPosition(from.ActivedNewAreaList.Single(a => a.LinkedRoom == to).ExitTriggerArea.transform.position);
+            Frames(60);
+        }
+
+        // The spawn effect of a room's wave plays: its clip's events spawn the enemy and end the effect.
+        protected static Enemy SpawnFromEffect(DungeonRoom room)
+        {
+            var effect = MainLevelScene.EffectPool.GetComponentsInChildren<EnemySpawnEffect>().Single(e => e.RelativeRoom == room);
+            effect.MyEffectAnimEvent.NoneParaFun01();
+            effect.MyEffectAnimEvent.OnAnimEnd();
+            return room.CurRoomAliveEnemyList.Single();
+        }
+
+        // Each wave of the room spawned and killed in turn.
+        protected static void ClearWaves(DungeonRoom room)
+        {
+            while (MainLevelScene.EffectPool.GetComponentsInChildren<EnemySpawnEffect>().Any(e => e.RelativeRoom == room))
+            {
+                var enemy = SpawnFromEffect(room);
+                Frames(10);
+                enemy.GetHittedJudgement(room, BasicAvatar.TypeOfDmgOrHeal.OnlyStruct, 1000, Vector3.zero, false);
+                Frames(10);
+            }
         }
 
         // Level 1 launched from the hall as the rocket launches it; the drop cabin lands in the origin room (its clip's event)
@@ -185,6 +265,9 @@ namespace Game.Tests
             Frames(120);
             Gen.OriginDungRoom.PlayerCabin.BodyAnim.GetComponent<OriRoomCabinAnimEvent>().SpawnLandEffect();
             Frames(150);
+            // The robot frame's body and base point colliders, which the triggers of boxes and traps meet.
+            Robot.LogicCollider.AddComponent<CapsuleCollider>().isTrigger = true;
+            Robot.BasePoint.gameObject.AddComponent<SphereCollider>().isTrigger = true;
         }
     }
 }

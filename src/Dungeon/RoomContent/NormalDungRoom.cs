@@ -20,6 +20,10 @@ public class NormalDungRoom : DungeonRoom
 
     public override void OnPlayerEnterRoom()
     {
+        if (MainLevelScene.PlayerSc.RelativeDungRoom == this)
+        {
+            return;
+        }
         base.OnPlayerEnterRoom();
         //针对非通关状态进行敌人生成
         if (!IsCleared)
