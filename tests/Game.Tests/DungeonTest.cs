@@ -51,6 +51,28 @@ namespace Game.Tests
             return room;
         }
 
+        // The merchant's room: the merchant (three goods), his talk (goods shown unless sold out) and his lines.
+        static MerchantRoom MerchantRoomPrefab()
+        {
+            var room = RoomPrefab<MerchantRoom>("MerchantRoom", 2, DungeonRoom.ClassOfRoom.MerchantRoom);
+            var npc = room.MyMerchantNPC = Part<MerchantNPC>(room);
+            npc.MainTrigger = npc.gameObject.AddComponent<BoxCollider>();
+            npc.MainTrigger.isTrigger = true;
+            npc.TriggerActType = InteractiveObj.TypeOfTriggerAct.ActiveTrigger;
+            npc.EquipmentLootNum = 3;
+            var goods = Node<ReceiveNode>();
+            goods.EventName = "WelcomeOrSaleOut";
+            goods.Values = new List<ReceiveValueClass> { new ReceiveValueClass { NextNode = 1 }, new ReceiveValueClass { NextNode = 3 } };
+            var welcome = Node<DialogueNode>(2);
+            welcome.Dialogue.Add("Have a look.");
+            var show = Node<EventNode>();
+            show.EventName = "ShowGoods";
+            npc.RelDialogueGraph = Graph(goods, welcome, show, Talk("Sold out.").Nodes[0]);
+            npc.MerChantNPCArticle = System.Enum.GetValues(typeof(MerchantNPC.TypeOfArticle)).Cast<MerchantNPC.TypeOfArticle>()
+                .Select(a => new MerchantNPC.St_Arti_MerchantNPC { ArticleType = a, NodeIndexList = new List<DialogueGraph> { Talk(a.ToString()) } }).ToList();
+            return room;
+        }
+
         // A fight room: two waves of one breaker (table ID 1102) each at the wave's spawn point, and a third at wave level 2; its gear drop.
         protected static NormalDungRoom NormalRoomPrefab(int id)
         {
@@ -166,9 +188,7 @@ namespace Game.Tests
             DataPreLoad.DeadPieceList_BioSmall = DataPreLoad.DeadPieceList_BioLarge = new List<GameObject>();
             DataPreLoad.DeadPieceList_MacSmall = DataPreLoad.DeadPieceList_MacLarge = new List<GameObject>();
             DataPreLoad.OriginRoomPre = OriginRoomPrefab().gameObject;
-            var merchant = RoomPrefab<MerchantRoom>("MerchantRoom", 2, DungeonRoom.ClassOfRoom.MerchantRoom);
-            merchant.MyMerchantNPC = Part<MerchantNPC>(merchant);
-            DataPreLoad.MerchantRoomPre = merchant.gameObject;
+            DataPreLoad.MerchantRoomPre = MerchantRoomPrefab().gameObject;
             DataPreLoad.NormalRoomList = Enumerable.Range(100, 4).Select(i => NormalRoomPrefab(i).gameObject).ToList();
             var boss = RoomPrefab<BasicBossRoom>("BossRoom", 200, DungeonRoom.ClassOfRoom.BossRoom);
             boss.CabinToNextLv = Part<BossRoomCabin>(boss);
@@ -201,7 +221,10 @@ namespace Game.Tests
                 Map.LMRoomPre = lmRoom.gameObject;
                 Make<LevelAdjuster>(depth: 0);
                 Object.FindObjectOfType<AudioManager>().BGM_LevelGroup = new GameObject[4];
-                Fill(Object.FindObjectOfType<LootManager>().LootInfoMng.GoodsPanel.AddComponent<GoodsSellPanel>(), 1);
+                var goods = Object.FindObjectOfType<LootManager>().LootInfoMng.GoodsPanel; // the merchant's panel, hidden
+                Fill(goods.AddComponent<GoodsSellPanel>(), 1);
+                Labels(goods.GetComponent<GoodsSellPanel>());
+                goods.SetActive(false);
                 var loot = Object.FindObjectOfType<LootManager>();
                 loot.ELootBoxPre = loot.GearBoxPre_WeaponOnly = loot.GearBoxPre_ExcludeWeapon = LootBoxPrefab<EquipmentLootBox>().gameObject;
                 loot.PAbLootBoxPre = LootBoxPrefab<PAbLootBox>().gameObject;
@@ -231,7 +254,7 @@ namespace Game.Tests
         protected static void WalkThroughDoor(DungeonRoom from, DungeonRoom to)
         {
             Robot.AssignNewPosition(from.ActivedNewAreaList.Single(a => a.LinkedRoom == to).ExitTriggerArea.transform.position);
-            Frames(60);
+            Frames(90); // the curtain falls and rises, the robot is let go
         }
 
         // The spawn effect of a room's wave plays: its clip's events spawn the enemy and end the effect.

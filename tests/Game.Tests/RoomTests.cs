@@ -1,4 +1,4 @@
-// The dungeon's rooms on level 1 entered by the installed robot: waves and clearing, loot boxes, the merchant, traps.
+// The dungeon's rooms on level 1 entered by the installed robot: waves and clearing, loot boxes, the merchant, traps and crates.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -110,6 +110,149 @@ namespace Game.Tests
             Assert.Equal(price[1], CurrencyMng.CurrencyMngIns.SecDataNum);
             Assert.True(price[0] > 0 && price[1] > 0);
             Assert.False(Lab.EquipGearPanle.InventoryEBoxDict.ContainsKey(recycled));
+        }
+
+        // The goods panel's three goods buttons.
+        void GoodsPanel()
+        {
+            Info = Object.FindObjectOfType<LootManager>().LootInfoMng;
+            for (int i = 0; i < 3; i++) Info.GoodsButtonList.Add(Part<EGoodsButton>(Info.GoodsListNode));
+        }
+
+        [Fact]
+        public void MerchantSellsUnlockedGearForMetalRefusesTooLittleAndRefreshesForItsPrice()
+        {
+            LoadDungeon(GoodsPanel, DropTableGear());
+            EnterLevel1();
+            var shop = Gen.TheMerchantRoom;
+            WalkThroughDoor(shop.LinkedDungRoomArray.First(r => r && r.ActivedNewAreaList.Any(a => a.LinkedRoom == shop)), shop);
+            var merchant = shop.MyMerchantNPC;
+            var loot = LootManager.LootMngIns;
+            var droppable = loot.HasnotDropedEIDList.ToList(); // the unlocked gear (the chainsaw, glaive and charge blade are locked)
+            Assert.Equal(new[] { 1002720, 1002730, 1002820 }, loot.CurLockedEIDList.Intersect(loot.AllEIDList).OrderBy(id => id));
+            Assert.Equal(loot.AllEIDList.Except(loot.CurLockedEIDList).OrderBy(id => id), droppable.OrderBy(id => id));
+            Robot.AssignNewPosition(merchant.transform.position);
+            Frames(5);
+            Press("Interact");
+            Frames(2);
+            Assert.Equal("Have a look.", Box.Comment.text);
+            Press("Submit");
+            Info.MerchantUIEvent.OpenComplete(); // the panel's opening clip
+            var goods = merchant.LastTimeRemainedEIDList.ToList();
+            Assert.Equal(goods, Info.GoodsButtonList.Select(b => b.MyEquipmentID));
+            Assert.Equal(3, goods.Intersect(droppable).Count());
+            Assert.Empty(goods.Intersect(loot.HasnotDropedEIDList)); // on sale, they no longer drop
+
+            var first = Info.GoodsButtonList[0];
+            CurrencyMng.CurrencyMngIns.SynMetalNum = first.Cost - 1;
+            Click(first);
+            Frames(2);
+            Assert.Equal("NotEnoughCash", Box.Comment.text);
+            Press("Submit");
+            Assert.Equal(first.Cost - 1, CurrencyMng.CurrencyMngIns.SynMetalNum);
+            Assert.False(Lab.EquipGearPanle.InventoryEBoxDict.ContainsKey(goods[0]));
+
+            CurrencyMng.CurrencyMngIns.SynMetalNum = 1000;
+            int cost = first.Cost;
+            Click(first);
+            Assert.Equal(1000 - cost, CurrencyMng.CurrencyMngIns.SynMetalNum);
+            Assert.True(Lab.EquipGearPanle.InventoryEBoxDict.ContainsKey(goods[0]));
+            Assert.Equal(goods.Skip(1), merchant.LastTimeRemainedEIDList);
+
+            var panel = Info.GoodsSellPanelScript;
+            Click(panel.WeaponRefreshButton);
+            Assert.Equal(1000 - cost - CurrencyMng.CurrencyMngIns.GetGearRefreshPrice(Equipment.EquipmentType.Weapon), CurrencyMng.CurrencyMngIns.SynMetalNum);
+            panel.RefreshEvent.OpenComplete(); // the refresh clip's events
+            panel.RefreshEvent.Recycle();
+            Frames(2);
+            Assert.Equal("Refresh", Box.Comment.text);
+            Press("Submit");
+            var refreshed = merchant.LastTimeRemainedEIDList;
+            Assert.Equal(refreshed, Info.GoodsButtonList.Where(b => b.interactable).Select(b => b.MyEquipmentID));
+            Assert.All(refreshed, id => Assert.Equal(1, GearData.GetGearType(id)));
+            Assert.NotEqual(goods.Skip(1), refreshed);
+        }
+
+        // A hammer on the floor of each fight room, struck by what steps on it (its ability plays the strike, whose clip
+        // launches the blow), and a crate that three hits break (its breaking clip ends it).
+        void Traps()
+        {
+            var blow = EngineLoop.CreatePrefab("HammerBlow", typeof(BoxCollider), typeof(Projectile.BasicProjectile)).GetComponent<Projectile.BasicProjectile>();
+            Fill(blow, 0);
+            blow.MySprite.AddComponent<SpriteRenderer>();
+            blow.MySprite.AddComponent<ProjectileAnimEvent>();
+            blow.ExtraOriDmg = 30;
+            blow.ExtraOriProLifeTime = 1f;
+            blow.GetComponent<BoxCollider>().isTrigger = true;
+            blow.TriggerByHitTargetLayerList.Add(Part<Projectile.ProActOnHit>(blow)); // it hurts what it hits
+            blow.HitTargetObjEffectPre = null;
+            blow.OnceSFXPreOnSpawn = blow.LifeLoopSFXPre = blow.SpecificHitSFXPre = null; // a silent blow
+            foreach (var room in DataPreLoad.NormalRoomList.Select(r => r.GetComponent<NormalDungRoom>()))
+            {
+                var traps = new GameObject("Traps").transform;
+                traps.SetParent(room.transform, false);
+                room.TrapParentGroup.Add(traps);
+                var hammer = Part<StepOnHammer>(traps);
+                hammer.transform.localPosition = new Vector3(4, 0, 0);
+                hammer.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+                hammer.CheckPlayer = true;
+                var ability = Part<TrapAbility.BasicTrapAbility>(hammer);
+                ability.TargetAnimStateName = "Strike";
+                var launch = Part<AbActTrapLaunchProjectile>(ability);
+                launch.ProPre = blow.gameObject;
+                launch.LaunchEffectPre = launch.LaunchSFXPre = null; // no flash or sound
+                ability.TrapActions.Add(launch);
+                hammer.TrapAbilitiesList.Add(ability);
+                var strike = hammer.MyAnimator.gameObject.AddComponent<TrapAbility.TrapAnimEvent>();
+                strike.ActionList.Add(launch);
+                strike.AbilitiesList.Add(ability);
+                var crate = Part<BasicBreakableTrap>(traps);
+                crate.transform.localPosition = new Vector3(-4, 0, 0);
+                crate.GizmosTotalType = BasicGizmos.TotalTypeOfGiz.BreakableObstacle;
+                crate.DamageTakingType = BreakAbleGizmos.TypeOfDamageTaking.FixedTimes;
+                crate.MaxTakeTimes = 3;
+                crate.IfHasAnim = crate.IfHasBrokenProgress = true;
+                crate.MyAnimator.gameObject.AddComponent<TrapAbility.BreakableTrapAnimEvent>();
+            }
+        }
+
+        [Fact]
+        public void EnteringArmsTheRoomsTrapsAHammerStrikesWhatStepsOnItACrateBreaksAfterItsHits()
+        {
+            LoadDungeon(Traps);
+            EnterLevel1();
+            var room = Gen.MainPath1RoomList[0];
+            var hammer = room.RoomTrapList.OfType<StepOnHammer>().Single();
+            var crate = room.RoomTrapList.OfType<BasicBreakableTrap>().Single();
+            Assert.Equal(BasicTrap.StateOfTrap.Inactived, hammer.TrapState);
+            WalkThroughDoor(Gen.OriginDungRoom, room);
+            Assert.Equal(BasicTrap.StateOfTrap.Actived, hammer.TrapState);
+            Assert.Equal(BasicTrap.StateOfTrap.Actived, crate.TrapState);
+
+            var ability = (TrapAbility.BasicTrapAbility)hammer.TrapAbilitiesList[0];
+            var rubble = new GameObject("Rubble", typeof(Rigidbody), typeof(SphereCollider));
+            rubble.transform.position = hammer.transform.position;
+            Frames(5);
+            Assert.Equal(TrapAbility.BasicTrapAbility.StateOfTrapAb.Ready, ability.TrapAbState);
+
+            Robot.AssignNewPosition(hammer.transform.position);
+            Frames(5);
+            Assert.Equal(TrapAbility.BasicTrapAbility.StateOfTrapAb.Working, ability.TrapAbState);
+            Assert.True(hammer.MyAnimator.GetCurrentAnimatorStateInfo(0).IsName("Strike"));
+            int shield = Robot.ShieldValue;
+            hammer.MyAnimator.GetComponent<TrapAbility.TrapAnimEvent>().ExecuteAction(0); // the strike's clip
+            var blow = ((AbActTrapLaunchProjectile)ability.TrapActions[0]).SpawnedPro;
+            Assert.Same(hammer, blow.RelativeTrap);
+            Frames(5);
+            Assert.True(Robot.ShieldValue < shield);
+
+            for (int hit = 1; hit <= 3; hit++)
+            {
+                ((IBreakableObj)crate).TakeDamage(10); // a shot's hit on the crate
+                Assert.Equal(hit < 2 ? BreakAbleGizmos.StateOfBreak.Intact : hit < 3 ? BreakAbleGizmos.StateOfBreak.Broken : BreakAbleGizmos.StateOfBreak.Destroyed, crate.BreakState);
+            }
+            crate.MyAnimator.GetComponent<TrapAbility.BreakableTrapAnimEvent>().EnterDestroyedState(); // the breaking clip
+            Assert.Equal(20f, crate.transform.localPosition.z); // out of the shots' way
         }
     }
 }
