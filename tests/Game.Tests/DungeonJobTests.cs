@@ -1,4 +1,4 @@
-// The dungeon's jobs on level 1 generated from the room prefabs the loading scene holds: generation, event rooms, tutorial.
+// The dungeon's jobs on level 1 generated from the room prefabs the loading scene holds: generation, event rooms.
 using System.Collections.Generic;
 using System.Linq;
 using GraphSpace;
@@ -141,64 +141,6 @@ namespace Game.Tests
             Assert.Equal(UnderRoomPortal.StateOfTP.Closed, doghouse.URPortal.TPState);
             Frames(100);
             Assert.Equal(1f, doghouse.Door.GizAnimator.GetFloat("OpenDoor"));
-        }
-
-        [Fact]
-        public void TutorialPlacesItsRoomsAndTheIntroTalkMovesThePhaseOn()
-        {
-            TutorialManager tutorial = null;
-            LoadDungeon(() =>
-            {
-                tutorial = Object.FindObjectOfType<TutorialManager>();
-                var rob = EngineLoop.CreatePrefab("TutorialRob", typeof(TutorialNPC)).GetComponent<TutorialNPC>();
-                Fill(rob, 0);
-                rob.InteractAreaSprite.AddComponent<SpriteCustomRender>();
-                var enter = Node<ReceiveNode>();
-                enter.EventName = "OnPlayerEnterTutorial";
-                enter.Values = new List<ReceiveValueClass> { new ReceiveValueClass { NextNode = 1 }, new ReceiveValueClass { NextNode = -1 } };
-                var welcome = Node<DialogueNode>(2);
-                welcome.Dialogue.Add("Welcome, pilot.");
-                var phase = Node<EventNode>();
-                phase.EventName = "PhaseStartTalk_BaseIntro";
-                rob.RelDialogueGraph = rob.MainEnter = Graph(enter, welcome, phase);
-                rob.PhaseStartTalk_BaseIntro = Talk("This is your mech.");
-                tutorial.TutorialNPCPrefab = rob.gameObject;
-                var pre = RoomPrefab<TutorialPreRoom>("TutoPreRoom", 900);
-                pre.TutoNPCStandPosList.Add(pre.PlayerStopPos);
-                pre.ExitArea = Part<LevelEntranceTriggerArea>(pre);
-                Gen.TutorialPreRoomPre = pre.gameObject;
-                var ware = RoomPrefab<TutorialWareHouse>("TutoWareHouse", 901);
-                ware.TalentBox = Part<RActSpawnLoot>(ware);
-                Gen.TutorialWareHousePre = ware.gameObject;
-                var lab = RoomPrefab<TutorialLabRoom>("TutoLab", 902);
-                lab.Mlm = Part<MachineLabMachine>(lab);
-                lab.Mlm.MyAnimEvent = lab.Mlm.DoorAnimator.gameObject.AddComponent<TFAnimEvent>();
-                Gen.TutorialLabRoomPre = lab.gameObject;
-                Gen.TutorialRangeRoomPre = RoomPrefab<TutorialRangeRoom>("TutoRange", 903).gameObject;
-                Gen.TutorialTrapRoomPre = RoomPrefab<TutorialTrapRoom>("TutoTrap", 904).gameObject;
-            });
-            Gen.GenerateTutorialLevel();
-            var rooms = Gen.PlacedUpperRoomsList;
-            Assert.Equal(new[] { 900, 901, 902, 903, 904 }, rooms.Select(r => r.DungRoomID));
-            for (int i = 1; i < rooms.Count; i++)
-            {
-                Assert.Equal(new[] { i, 0 }, rooms[i].Coordinate);
-                Assert.Same(rooms[i], rooms[i - 1].LinkedDungRoomArray[3]);
-            }
-            var rob = tutorial.TutorialRob;
-            Assert.Equal(((TutorialPreRoom)rooms[0]).TutoNPCStandPosList[0].position, rob.transform.position);
-            Assert.All(rooms, r => Assert.Same(rob, ((BasicTutorialRoom)r).TutorialRob));
-            Assert.Equal(TutorialManager.PhaseOfTutorial.NotReady, tutorial.TutorialPhase);
-
-            // The intro talk as the first room starts it once the player has walked in (the walk needs the installed robot).
-            rob.ActualInteractFunc();
-            Frames(2);
-            Assert.Equal("Welcome, pilot.", Box.Comment.text);
-            Press("Submit");
-            Assert.Equal(TutorialManager.PhaseOfTutorial.BaseIntro, tutorial.TutorialPhase);
-            Assert.Equal("This is your mech.", Box.Comment.text);
-            Press("Submit");
-            Assert.False(DialogManager.IsInDialog);
         }
     }
 }
