@@ -17,6 +17,239 @@ namespace Game.Tests
             Frames(3);
         }
 
+        // The boss's prefab as the editor holds it (the Inquisitor's table ID): its body parts and collision detecters, its clip's event receiver.
+        static GameObject BossPrefab()
+        {
+            var prefab = EngineLoop.CreatePrefab("Boss", typeof(Rigidbody), typeof(BasicBoss));
+            var boss = prefab.GetComponent<BasicBoss>();
+            Fill(boss, 0);
+            boss.EnermyID = 3401;
+            boss.BodyStruct = BasicAvatar.StructOfBody.Whole;
+            foreach (var part in new[] { typeof(SpriteCustomRender), typeof(EnemyAnimEvent), typeof(Animator) })
+                boss.BaseSprite.gameObject.AddComponent(part);
+            boss.LogicCollider.AddComponent<AvaSelfCollDetecter>();
+            boss.BasePoint.gameObject.AddComponent<AvaSelfCollDetecter>();
+            return prefab;
+        }
+
+        // What a cleared room needs (the same content as branch i9b's dungeon fixture): the loot boxes, the loot manager's drop
+        // actions, the title scene's PlayerExtraData, the marks at the screen's edge pointing to the doors and enemies.
+        static void ClearedRoomContent()
+        {
+            var loot = Object.FindObjectOfType<LootManager>();
+            loot.ELootBoxPre = loot.GearBoxPre_WeaponOnly = loot.GearBoxPre_ExcludeWeapon = LootBox<EquipmentLootBox>();
+            loot.PAbLootBoxPre = LootBox<PAbLootBox>();
+            loot.CurrLootBoxPre = LootBox<CurrencyLootBox>();
+            foreach (var (act, currency) in new[] { (loot.AdditHELootAct, CurrencyMng.TypeOfCurrency.HammondEmblem), (loot.AdditSDLootAct, CurrencyMng.TypeOfCurrency.SecrectData), (loot.AdditSMLootAct, CurrencyMng.TypeOfCurrency.SyntheticMetal) })
+            {
+                act.OriginLootClass = LootManager.ClassOfLoot.Currency;
+                act.LootCurrencyList.Add(new RActSpawnLoot.LootCurrencyInfo { CurrencyType = currency });
+            }
+            loot.AdditGearLootAct.OriginLootClass = LootManager.ClassOfLoot.Equipment;
+            Make<PlayerExtraData>(depth: 0);
+            var tip = EngineLoop.CreatePrefab("GenPosTip", typeof(RectTransform), typeof(GenPosTip)).GetComponent<GenPosTip>();
+            Fill(tip, 0);
+            var icons = Object.FindObjectOfType<IconManager>();
+            icons.EnemyPosMarkUI = EngineLoop.CreatePrefab("EnemyPosTip", typeof(RectTransform), typeof(EnemyPosTip));
+            Fill(icons.EnemyPosMarkUI.GetComponent<EnemyPosTip>(), 0);
+            icons.UpRoad = icons.DownRoad = icons.LeftRoad = icons.RightRoad = tip.gameObject;
+            icons.BossUpRoad = icons.BossDownRoad = icons.BossLeftRoad = icons.BossRightRoad = tip.gameObject;
+        }
+
+        static GameObject LootBox<T>() where T : RoomLootBox
+        {
+            var box = EngineLoop.CreatePrefab(typeof(T).Name, typeof(BoxCollider), typeof(T)).GetComponent<T>();
+            Fill(box, 0);
+            box.IfPlayerInvincibleDuringOpen = false;
+            box.InteractAreaSprite.AddComponent<SpriteCustomRender>();
+            box.MainSpAnimator.gameObject.AddComponent<LootBoxAnimEvent>().RelativeBox = box;
+            return box.gameObject;
+        }
+
+        // A boss room prefab: its boss at its spawn point, the cabin to the next level (its clip's event receiver, its sounds).
+        static GameObject BossRoom<T>(int id, int nextLevel) where T : BasicBossRoom
+        {
+            var room = RoomPrefab<T>(typeof(T).Name, id, DungeonRoom.ClassOfRoom.BossRoom);
+            room.BossPrefab = BossPrefab();
+            room.NextLvIndex = nextLevel;
+            room.WaitingTimeOnEnterRoom = 0.2f;
+            room.BossStageShowCamMoveTime = 1f;
+            room.CabinToNextLv = Part<BossRoomCabin>(room);
+            room.CabinToNextLv.BodyAnim.gameObject.AddComponent<BossRoomCabinAnimEvent>().MyCabin = room.CabinToNextLv;
+            room.CabinFallingSEPre = room.CabinToNextLv.SE_CabinLand = Sound<SoundEffectObj>();
+            room.CabinToNextLv.gameObject.SetActive(false); // until it lands
+            return room.gameObject;
+        }
+
+        // The robot takes the portal to the boss room (the portal's interaction): the boss shows itself (a hit then is ignored)
+        // and fights; a lethal hit clears the room, the end of its death clip lands the cabin, whose landing (its clip's event) opens its door.
+        BossRoomCabin BeatTheBoss()
+        {
+            var room = Gen.CurBossRoom;
+            Gen.NRoomLinkedBossRoom.MyBossRoomPortal.ActualInteractFunc();
+            Frames(65);
+            Assert.Same(room, Robot.RelativeDungRoom);
+            var boss = Object.FindObjectOfType<BasicBoss>();
+            Assert.Same(room, boss.RelativeBossRoom);
+            Assert.Equal(BasicBossRoom.StateOfBossBattle.BossOnStageShow, room.BossBattleState);
+            boss.GetHittedJudgement(Robot, BasicAvatar.TypeOfDmgOrHeal.OnlyStruct, 100000, Vector3.zero, false);
+            Assert.False(room.IsCleared);
+            Frames(225);
+            Assert.Equal(BasicBossRoom.StateOfBossBattle.InBattle, room.BossBattleState);
+            boss.GetHittedJudgement(Robot, BasicAvatar.TypeOfDmgOrHeal.OnlyStruct, 100000, Vector3.zero, false);
+            Assert.True(room.IsCleared);
+            var cabin = room.CabinToNextLv;
+            Assert.False(cabin.gameObject.activeSelf);
+            boss.BaseSprite.GetComponent<EnemyAnimEvent>().OnEndDeath();
+            Frames(140);
+            Assert.True(cabin.gameObject.activeSelf);
+            Assert.Equal(BasicBossRoom.StateOfBossBattle.BattleFinished, room.BossBattleState);
+            cabin.BodyAnim.GetComponent<BossRoomCabinAnimEvent>().SpawnLandEffect();
+            Frames(125);
+            Assert.True(cabin.DoorAnim.gameObject.activeSelf);
+            Assert.Equal(-1, cabin.DoorSp.sortingOrder);
+            return cabin;
+        }
+
+        [Fact]
+        public void TheBossOpensTheCabinToTheNextLevelAndTheLastOnesToTheEnding()
+        {
+            LoadingScene();
+            LoadDungeon(() =>
+            {
+                DataPreLoad.BossRoomList = new List<GameObject> { BossRoom<BasicBossRoom>(200, 2) };
+                var audio = Object.FindObjectOfType<AudioManager>();
+                audio.BGM_Boss_Intro = audio.BGM_Boss_Loop = Sound<MusicObj>();
+                var bar = EngineLoop.CreatePrefab("BossStateBar", typeof(RectTransform), typeof(BossStateBar)).GetComponent<BossStateBar>();
+                Fill(bar, 0);
+                Object.FindObjectOfType<BattleInfoShowMng>().BossStateBarPre = bar.gameObject;
+                ClearedRoomContent();
+                Level.EndCG = EngineLoop.CreatePrefab("EndCG", typeof(UnityEngine.Video.VideoPlayer));
+                var curtain = Object.FindObjectOfType<SceneCurtainCtrl>();
+                curtain.CautionMask = Part<CautionMaskAnimEvent>(curtain);
+                curtain.CautionMask.gameObject.SetActive(false);
+                Make<MidwaySaveManager>(depth: 0);
+            });
+            // The special state buffs behind BuffPrefabBase's references (placeholder prefabs, answering for the buff's component).
+            ((GameObject)BuffPrefabBase.Instance.UnstopableBuff.Asset).GetComponent<SpecialStateBuff>().SpecialStateType = SpecialStateBuff.TypeOfSpecialState.UnStoppable;
+            ((GameObject)BuffPrefabBase.Instance.InviBuff_OT.Asset).GetComponent<SpecialStateBuff>();
+            EnterLevel1();
+            var firstRooms = Gen.PlacedUpperRoomsList.ToList();
+            var level2 = (DataPreLoad.OriginRoomPre, DataPreLoad.MerchantRoomPre, DataPreLoad.NormalRoomList.ToList(), DataPreLoad.NormalDoorGroup[0],
+                BossRoom<BossRoom_Inquisitor>(400, 10));
+            var cabin = BeatTheBoss();
+
+            // The cabin loads the next level's rooms and generates it; the robot lands in its origin room's cabin. (The stand-in's
+            // Addressables hold no asset under the level's labels: the level's lists are handed in as its labels would load them.)
+            cabin.ActualInteractFunc();
+            Frames(10);
+            (DataPreLoad.OriginRoomPre, DataPreLoad.MerchantRoomPre, DataPreLoad.NormalRoomList, DataPreLoad.NormalDoorGroup[0], var last) = level2;
+            DataPreLoad.BossRoomList = new List<GameObject> { last };
+            Frames(130);
+            Assert.Equal(2, Level.CurLevel);
+            Assert.Equal(MMDungeonGenerator.LevelOfDungeon.Factory, Gen.DungeonLevelType);
+            Assert.All(firstRooms, r => Assert.False(r.gameObject.activeSelf));
+            Assert.IsType<BossRoom_Inquisitor>(Gen.CurBossRoom);
+            var map = Map.OriginRoomPos.GetComponentsInChildren<LittleMapRoom>(); // the map holds only this level's rooms and type icons
+            Assert.Equal(Gen.PlacedUpperRoomsList.OrderBy(r => r.name), map.Select(m => m.RelativeDungRoom).OrderBy(r => r.name));
+            Assert.Equal(3, map.Sum(m => m.RoomTypeIconRootParent.childCount));
+            Assert.Same(Gen.OriginDungRoom, Robot.RelativeDungRoom); // its cabin falling
+
+            // The last level's boss room readies the end film; its cabin runs the ending: the caution mask, at its full (its
+            // clip's event) the film and the level counted as passed, at the film's end the run's metal cleared and the way back to the hall.
+            BeatTheBoss().ActualInteractFunc();
+            Frames(30);
+            var mask = SceneCurtainCtrl.CurtainCtrlIns.CautionMask;
+            Assert.True(mask.gameObject.activeSelf);
+            Assert.Equal(2, Level.CurLevel);
+            int passed = Level.PassLv;
+            CurrencyMng.CurrencyMngIns.SynMetalNum = 30;
+            mask.MaskFull();
+            Assert.Equal(passed + 1, Level.PassLv);
+            Frames(2);
+            Assert.Equal(0, CurrencyMng.CurrencyMngIns.SynMetalNum);
+        }
+
+        // A room's teleporter as the editor holds it: its pillar (render sorted), its bottom's clip event receiver, its arrival point.
+        static TransportMachine Teleporter(DungeonRoom room)
+        {
+            var tpm = Part<TransportMachine>(room);
+            tpm.PillarPart.AddComponent<BasicObj>();
+            tpm.BottomAnim.gameObject.AddComponent<TPMachineAnimEvent>();
+            tpm.TransportTrans.localPosition = new Vector3(3, 2, 0);
+            return tpm;
+        }
+
+        // Each wave of the room spawned (its effect's clip events) and killed in turn.
+        static void ClearTheWaves(DungeonRoom room)
+        {
+            EnemySpawnEffect effect;
+            while ((effect = MainLevelScene.EffectPool.GetComponentsInChildren<EnemySpawnEffect>().FirstOrDefault(e => e.RelativeRoom == room)) != null)
+            {
+                effect.MyEffectAnimEvent.NoneParaFun01();
+                effect.MyEffectAnimEvent.OnAnimEnd();
+                Frames(10);
+                room.CurRoomAliveEnemyList.Single().GetHittedJudgement(room, BasicAvatar.TypeOfDmgOrHeal.OnlyStruct, 1000, Vector3.zero, false);
+                Frames(10);
+            }
+        }
+
+        [Fact]
+        public void TheMapFollowsTheRoomsEnteredAndAnExploredRoomsTeleporterTakesTheRobotThere()
+        {
+            LoadDungeon(() =>
+            {
+                var origin = DataPreLoad.OriginRoomPre.GetComponent<OriginDungRoom>();
+                origin.MyTPM = Teleporter(origin);
+                origin.IfClearedAtBegin = true; // no fight in it
+                ClearedRoomContent();
+                UI.GeneralPureTextTipBox.gameObject.SetActive(false); // shown only with a tip
+            });
+            EnterLevel1();
+            var origin = Gen.OriginDungRoom;
+            var next = Gen.MainPath1RoomList[0];
+            var far = Gen.PlacedUpperRoomsList.First(r => r != origin && !origin.LinkedDungRoomArray.Contains(r) && !next.LinkedDungRoomArray.Contains(r));
+            LittleMapRoom Icon(DungeonRoom room) => Map.OriginRoomPos.GetComponentsInChildren<LittleMapRoom>(true).Single(m => m.RelativeDungRoom == room);
+            Assert.Equal(LittleMapRoom.StateOfRoom.PlayerInside, Icon(origin).RoomState);
+            Assert.Equal(LittleMapRoom.StateOfRoom.UnExplored, Icon(next).RoomState);
+            Assert.Equal(LittleMapRoom.StateOfRoom.HideAll, Icon(far).RoomState);
+            var teleporter = origin.MyTPM;
+            Assert.Equal(TransportMachine.StateOfTP.Opening, teleporter.TPState);
+            teleporter.BottomAnim.GetComponent<TPMachineAnimEvent>().EnterIdleState();
+
+            // Through the door into the next room: its fight closes the teleporters, a click on the origin's is ignored.
+            var door = origin.ActivedNewAreaList.Single(a => a.LinkedRoom == next);
+            door.StartCoroutine(door.TransportIntoLinkedRoom(Robot)); // as the door's exit trigger starts it
+            Frames(90); // the curtain falls and rises, the robot is let go
+            Assert.Same(next, Robot.RelativeDungRoom);
+            Assert.Equal(LittleMapRoom.StateOfRoom.PlayerInside, Icon(next).RoomState);
+            Assert.Equal(LittleMapRoom.StateOfRoom.Normal, Icon(origin).RoomState);
+            Assert.Equal(TransportMachine.StateOfTP.Closed, teleporter.TPState);
+            Icon(origin).MyLMTransfer.Button_OnClick();
+            Frames(80);
+            Assert.Same(next, Robot.RelativeDungRoom);
+
+            // The room cleared, the origin's teleporter opens again (its clip's event); clicking it on the map takes the robot there.
+            ClearTheWaves(next);
+            Assert.True(next.IsCleared);
+            Assert.Equal(TransportMachine.StateOfTP.Opening, teleporter.TPState);
+            teleporter.BottomAnim.GetComponent<TPMachineAnimEvent>().EnterIdleState();
+            Press("Map");
+            Assert.True(Map.HasShownMap);
+            Icon(origin).MyLMTransfer.Button_OnClick();
+            Assert.False(Map.HasShownMap);
+            Frames(80);
+            Assert.Same(origin, Robot.RelativeDungRoom);
+            Assert.Equal(teleporter.TransportTrans.position, Robot.transform.position);
+            Assert.Equal(LittleMapRoom.StateOfRoom.PlayerInside, Icon(origin).RoomState);
+            Assert.Equal(LittleMapRoom.StateOfRoom.Normal, Icon(next).RoomState);
+
+            // The next room has no teleporter: its click is ignored.
+            Icon(next).MyLMTransfer.Button_OnClick();
+            Frames(80);
+            Assert.Same(origin, Robot.RelativeDungRoom);
+        }
+
         [Fact]
         public void EnteringTheTutorialWalksTheRobotInAndTheIntroTalkMovesThePhaseOn()
         {
@@ -47,7 +280,7 @@ namespace Game.Tests
                 var tip = EngineLoop.CreatePrefab("ObjectiveTip", typeof(RectTransform), typeof(TutorialObjectiveTip)).GetComponent<TutorialObjectiveTip>();
                 Fill(tip, 0);
                 Set(tutorial, "m_objectiveTipPre", tip.gameObject);
-                var book = Object.FindObjectOfType<UIManager>().TutorBookMng; // the tutorial book: its first tag (the base intro) and its page
+                var book = UI.TutorBookMng; // the tutorial book: its first tag (the base intro) and its page
                 book.TagButtonList.Add(Part<TutorialBookTag>(book));
                 book.DetailScrollRectList.Add(Part<UnityEngine.UI.ScrollRect>(book));
                 book.Btn_Quit = Part<EventSingleButton>(book);
