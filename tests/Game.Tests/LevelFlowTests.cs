@@ -78,6 +78,7 @@ namespace Game.Tests
             room.CabinToNextLv.BodyAnim.gameObject.AddComponent<BossRoomCabinAnimEvent>().MyCabin = room.CabinToNextLv;
             room.CabinFallingSEPre = room.CabinToNextLv.SE_CabinLand = Sound<SoundEffectObj>();
             room.CabinToNextLv.gameObject.SetActive(false); // until it lands
+            room.CabinToNextLv.ToNextLevelTip.SetActive(false);
             return room.gameObject;
         }
 
@@ -108,6 +109,8 @@ namespace Game.Tests
             Frames(125);
             Assert.True(cabin.DoorAnim.gameObject.activeSelf);
             Assert.Equal(-1, cabin.DoorSp.sortingOrder);
+            cabin.BodyAnim.GetComponent<BossRoomCabinAnimEvent>().OnDoorOpenComplete();
+            Assert.True(cabin.ToNextLevelTip.activeSelf);
             return cabin;
         }
 
