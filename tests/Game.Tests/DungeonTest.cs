@@ -42,6 +42,7 @@ namespace Game.Tests
         static OriginDungRoom OriginRoomPrefab()
         {
             var room = RoomPrefab<OriginDungRoom>("OriginRoom", 1);
+            room.IfClearedAtBegin = true; // no fight in it
             room.PlayerCabin = Part<OriRoomCabin>(room);
             room.PlayerCabin.MyOriRoom = room;
             room.PlayerCabin.PlayerBornTrans.localPosition = new Vector3(-2, -1, 0);
@@ -285,6 +286,12 @@ namespace Game.Tests
             TotalMMManager.TotalMMMng.EnemyHPBarDisplayType = TotalMMManager.ENEMY_HP_BAR_DISPLAY_TYPE.ALWAYS_TURN_OFF;
             BattleInfoShowMng.BIMInstance.IfShowBattleInforBySetting = false;
             Level.StartLevel();
+            LandCabin();
+        }
+
+        // The drop cabin lands in the origin room (its clip's event) and opens, the robot in it.
+        protected void LandCabin()
+        {
             Frames(120);
             Gen.OriginDungRoom.PlayerCabin.BodyAnim.GetComponent<OriRoomCabinAnimEvent>().SpawnLandEffect();
             Frames(150);

@@ -101,6 +101,18 @@ namespace Game.Tests
             pool.TalentHoldSFXPre = pool.TalentAddSFXPre = pool.TalentRemoveSFXPre = Sound<SoundEffectObj>();
         }
 
+        // A fixed talent's box in the talent pool's general group.
+        protected BasicTalentPAbBoxUI FixedTalent(int id)
+        {
+            var pool = Lab.TalentPoolManager;
+            var group = new GameObject("FixGroup_General", typeof(RectTransform)).GetComponent<RectTransform>();
+            group.SetParent(pool.transform, false);
+            pool.FixPAbGroupList.Add(group);
+            var talent = Part<BasicTalentPAbBoxUI>(group);
+            talent.RelativePAbID = id;
+            return talent;
+        }
+
         // The long-term progress saved on an earlier run (MMArchiveManager's file).
         protected static void SaveArchive(MMArchiveData data) => IOHelper.SetData(Application.persistentDataPath + "/Save/MMArchive.sav", data);
 

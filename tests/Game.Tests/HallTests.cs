@@ -222,13 +222,9 @@ namespace Game.Tests
             LoadHall(() =>
             {
                 TalentPoolContent(10001);
-                var pool = Lab.TalentPoolManager;
-                var group = new GameObject("FixGroup_General", typeof(RectTransform)).GetComponent<RectTransform>();
-                group.SetParent(pool.transform, false);
-                pool.FixPAbGroupList.Add(group);
-                talent = Part<BasicTalentPAbBoxUI>(group);
-                talent.RelativePAbID = 10001;
+                talent = FixedTalent(10001);
                 talent.PAbInstallType = BasicTalentPAbBoxUI.TypeOfPAbInstall.ByLevelUpdate;
+                var pool = Lab.TalentPoolManager;
                 Clickable(pool.RefreshButton).GetComponent<UnityEngine.UI.Button>().onClick.AddListener(pool.RandomUpdateTalent);
             });
             UIManager.UIMInstance.OpenMachineLabByBackpack();
