@@ -82,32 +82,25 @@ namespace Game.Tests
         {
             LoadHall(Gear<BasicArmor>(GearData.OriginArmor_Ninja), Gear<BasicEngine>(GearData.OriginEngine_Ninja));
             var unlockedTalents = TalentData.Ins.CurAllUnlockedTalentIDList;
-            try
-            {
-                LootManager.UnlockEquipment(ChargeBlade);
-                unlockedTalents.Add(20002);
-                TechUpgradeManager.TechUpgradeManagerIns.UnlockedStyleList.Add("1007");
-                TechUpgradeManager.TechUpgradeManagerIns.CurWorkingStyle = "1007";
-                CurrencyMng.CurrencyMngIns.SynMetalNum = 120;
-                CurrencyMng.CurrencyMngIns.SecDataNum = 34;
-                CurrencyMng.CurrencyMngIns.HammondEmblemNum = 5;
-                Level.PassLv = 2;
-                EngineLoop.Shutdown();
-                EngineLoop.Reset();
-                unlockedTalents.Clear();
+            LootManager.UnlockEquipment(ChargeBlade);
+            unlockedTalents.Add(20002);
+            TechUpgradeManager.TechUpgradeManagerIns.UnlockedStyleList.Add("1007");
+            TechUpgradeManager.TechUpgradeManagerIns.CurWorkingStyle = "1007";
+            CurrencyMng.CurrencyMngIns.SynMetalNum = 120;
+            CurrencyMng.CurrencyMngIns.SecDataNum = 34;
+            CurrencyMng.CurrencyMngIns.HammondEmblemNum = 5;
+            Level.PassLv = 2;
+            EngineLoop.Shutdown();
+            EngineLoop.Reset();
+            unlockedTalents.Clear();
 
-                LoadHall(Gear<BasicArmor>(GearData.OriginArmor_Ninja), Gear<BasicEngine>(GearData.OriginEngine_Ninja));
-                Assert.Contains(ChargeBlade, LootManager.LootMngIns.CurUnlockedEIDList);
-                Assert.Equal(new[] { 20002 }, unlockedTalents);
-                Assert.Contains("1007", TechUpgradeManager.TechUpgradeManagerIns.UnlockedStyleList);
-                Assert.Equal(GearData.OriginArmor_Ninja, Robot.ArmorMode.EquipmentID);
-                Assert.Equal((120, 34, 5), (CurrencyMng.CurrencyMngIns.SynMetalNum, CurrencyMng.CurrencyMngIns.SecDataNum, CurrencyMng.CurrencyMngIns.HammondEmblemNum));
-                Assert.Equal(2, Level.PassLv);
-            }
-            finally
-            {
-                unlockedTalents.Clear();
-            }
+            LoadHall(Gear<BasicArmor>(GearData.OriginArmor_Ninja), Gear<BasicEngine>(GearData.OriginEngine_Ninja));
+            Assert.Contains(ChargeBlade, LootManager.LootMngIns.CurUnlockedEIDList);
+            Assert.Equal(new[] { 20002 }, unlockedTalents);
+            Assert.Contains("1007", TechUpgradeManager.TechUpgradeManagerIns.UnlockedStyleList);
+            Assert.Equal(GearData.OriginArmor_Ninja, Robot.ArmorMode.EquipmentID);
+            Assert.Equal((120, 34, 5), (CurrencyMng.CurrencyMngIns.SynMetalNum, CurrencyMng.CurrencyMngIns.SecDataNum, CurrencyMng.CurrencyMngIns.HammondEmblemNum));
+            Assert.Equal(2, Level.PassLv);
         }
 
         [Fact]
@@ -304,39 +297,30 @@ namespace Game.Tests
         {
             EnhanceModulePanel panel = null;
             EnhanceModuleAssets();
-            try
+            LoadHall(() =>
             {
-                LoadHall(() =>
-                {
-                    panel = Make<EnhanceModulePanel>(depth: 1);
-                    Set(panel, "m_TagBtnList", new System.Collections.Generic.List<EnhanceModuleTagBtn> { Part<EnhanceModuleTagBtn>(panel) });
-                    Set(panel, "m_BakImgGroup", new[] { new Sprite() });
-                });
-                EnhanceModulePanel.OpenPanel(); // the enhance module NPC's interaction
-                Frames(30);
-                var nodes = panel.GetComponentsInChildren<EnhanceModuleNodeBtn>();
-                Assert.Equal(3, nodes.Length);
-                var first = nodes.Single(n => n.TreeData == Vector3Int.zero);
-                Assert.False(EnhanceModuleManager.IsLevelUnlocked(0, 1));
+                panel = Make<EnhanceModulePanel>(depth: 1);
+                Set(panel, "m_TagBtnList", new System.Collections.Generic.List<EnhanceModuleTagBtn> { Part<EnhanceModuleTagBtn>(panel) });
+                Set(panel, "m_BakImgGroup", new[] { new Sprite() });
+            });
+            EnhanceModulePanel.OpenPanel(); // the enhance module NPC's interaction
+            Frames(30);
+            var nodes = panel.GetComponentsInChildren<EnhanceModuleNodeBtn>();
+            Assert.Equal(3, nodes.Length);
+            var first = nodes.Single(n => n.TreeData == Vector3Int.zero);
+            Assert.False(EnhanceModuleManager.IsLevelUnlocked(0, 1));
 
-                CurrencyMng.CurrencyMngIns.HammondEmblemNum = 2;
-                Hold(first, 30);
-                Assert.Equal(0, EnhanceModuleManager.GetNodeUnlockCount(0, 0, 0));
-                Assert.Equal(2, CurrencyMng.CurrencyMngIns.HammondEmblemNum);
-                Click(UIManager.UIMInstance.GeneralPureTextTipBox.ExitButton);
+            CurrencyMng.CurrencyMngIns.HammondEmblemNum = 2;
+            Hold(first, 30);
+            Assert.Equal(0, EnhanceModuleManager.GetNodeUnlockCount(0, 0, 0));
+            Assert.Equal(2, CurrencyMng.CurrencyMngIns.HammondEmblemNum);
+            Click(UIManager.UIMInstance.GeneralPureTextTipBox.ExitButton);
 
-                CurrencyMng.CurrencyMngIns.HammondEmblemNum = 10;
-                Hold(first, 30);
-                Assert.Equal(1, EnhanceModuleManager.GetNodeUnlockCount(0, 0, 0));
-                Assert.Equal(7, CurrencyMng.CurrencyMngIns.HammondEmblemNum);
-                Assert.True(EnhanceModuleManager.IsLevelUnlocked(0, 1));
-            }
-            finally
-            {
-                DataPreLoad.EnhanModuleData = null;
-                DataPreLoad.EnhanceUIRes = null;
-                EnhanceModuleManager.TreeUnlockState = new System.Collections.Generic.List<System.Collections.Generic.List<TreeDataInLevel>>();
-            }
+            CurrencyMng.CurrencyMngIns.HammondEmblemNum = 10;
+            Hold(first, 30);
+            Assert.Equal(1, EnhanceModuleManager.GetNodeUnlockCount(0, 0, 0));
+            Assert.Equal(7, CurrencyMng.CurrencyMngIns.HammondEmblemNum);
+            Assert.True(EnhanceModuleManager.IsLevelUnlocked(0, 1));
         }
     }
 }

@@ -21,17 +21,10 @@ namespace Game.Tests
             ReInput.SetButton("Fire", false, ControllerType.Joystick);
 
             InputManager.AbleToChangeInputGearType = false;
-            try
-            {
-                ReInput.SetAxis("Horizontal", 1f, ControllerType.Keyboard);
-                Frames(1);
-                Assert.Equal(InputManager.TypeOfInputEquipment.Controller, input.InputEquipmentType);
-            }
-            finally
-            {
-                InputManager.AbleToChangeInputGearType = true;
-                ReInput.SetAxis("Horizontal", 0f, ControllerType.Keyboard);
-            }
+            ReInput.SetAxis("Horizontal", 1f, ControllerType.Keyboard);
+            Frames(1);
+            Assert.Equal(InputManager.TypeOfInputEquipment.Controller, input.InputEquipmentType);
+            InputManager.AbleToChangeInputGearType = true;
             Frames(1);
             Assert.Equal(InputManager.TypeOfInputEquipment.KeyboardAndMouse, input.InputEquipmentType);
             Assert.Equal(2, changes);

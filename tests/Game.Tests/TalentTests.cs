@@ -11,26 +11,19 @@ namespace Game.Tests
             TalentUnlockPanel panel = null;
             LoadMainLevel(() => panel = Make<TalentUnlockPanel>(depth: 0));
             var unlocked = TalentData.Ins.CurAllUnlockedTalentIDList;
-            try
-            {
-                TalentData.UpdateTalentUnlockSitu();
-                Assert.DoesNotContain(20002, LootManager.LootMngIns.GeneralPAbIDList);
+            TalentData.UpdateTalentUnlockSitu();
+            Assert.DoesNotContain(20002, LootManager.LootMngIns.GeneralPAbIDList);
 
-                panel.UnlockATalent(20002);
-                panel.UnlockATalent(20002);
-                Assert.Equal(new[] { 20002 }, unlocked);
-                Assert.Contains(20002, LootManager.LootMngIns.GeneralPAbIDList);
+            panel.UnlockATalent(20002);
+            panel.UnlockATalent(20002);
+            Assert.Equal(new[] { 20002 }, unlocked);
+            Assert.Contains(20002, LootManager.LootMngIns.GeneralPAbIDList);
 
-                unlocked.Clear();
-                MMArchiveManager.ArchiveMngIns.ReadArchive();
-                Assert.Equal(new[] { 20002 }, unlocked);
-                TalentData.UpdateTalentUnlockSitu();
-                Assert.Contains(20002, LootManager.LootMngIns.GeneralPAbIDList);
-            }
-            finally
-            {
-                unlocked.Clear();
-            }
+            unlocked.Clear();
+            MMArchiveManager.ArchiveMngIns.ReadArchive();
+            Assert.Equal(new[] { 20002 }, unlocked);
+            TalentData.UpdateTalentUnlockSitu();
+            Assert.Contains(20002, LootManager.LootMngIns.GeneralPAbIDList);
         }
     }
 }
