@@ -1,7 +1,6 @@
 // An NPC's dialogue graph walked by DialogManager: a receive node asks the NPC's listener, which picks the branch shown.
 using System.Collections.Generic;
 using GraphSpace;
-using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -10,13 +9,6 @@ namespace Game.Tests
 {
     public class DialogueTests : LevelTest
     {
-        static T Node<T>(int next = -1) where T : DialogueBaseNode
-        {
-            var n = ScriptableObject.CreateInstance<T>();
-            n.NextNode = next;
-            return n;
-        }
-
         [Fact]
         public void BlacksmithDialogueBranchesOnTheCashItsListenerChecks()
         {
@@ -31,12 +23,7 @@ namespace Game.Tests
             var ask = Node<ReceiveNode>();
             ask.EventName = "NPCShieldBlackSmithCheckCash";
             ask.Values = new List<ReceiveValueClass> { new ReceiveValueClass { Value = "True", NextNode = 1 }, new ReceiveValueClass { Value = "False", NextNode = 2 } };
-            var deal = Node<DialogueNode>();
-            deal.Dialogue.Add("Deal.");
-            var broke = Node<DialogueNode>();
-            broke.Dialogue.Add("Come back with 50 metal.");
-            smith.RelDialogueGraph = ScriptableObject.CreateInstance<DialogueGraph>();
-            smith.RelDialogueGraph.Nodes.AddRange(new DialogueBaseNode[] { ask, deal, broke });
+            smith.RelDialogueGraph = Graph(ask, Talk("Deal.").Nodes[0], Talk("Come back with 50 metal.").Nodes[0]);
             Set(smith, "m_CurrencyType", CurrencyMng.TypeOfCurrency.SyntheticMetal);
             Set(smith, "m_Cost", 50);
             currency.SynMetalNum = 10;
@@ -48,10 +35,7 @@ namespace Game.Tests
             Assert.Equal("Come back with 50 metal.", box.Comment.text);
             Assert.Equal("Blacksmith", box.TalkerName.text);
 
-            ReInput.SetButton("Submit", true);
-            Frames(1);
-            ReInput.SetButton("Submit", false);
-            Frames(1);
+            Press("Submit");
             Assert.False(DialogManager.IsInDialog);
             Assert.Equal("", box.Comment.text);
 
@@ -59,9 +43,7 @@ namespace Game.Tests
             smith.StartMyDialogue();
             Frames(2);
             Assert.Equal("Deal.", box.Comment.text);
-            ReInput.SetButton("Interact", true);
-            Frames(1);
-            ReInput.SetButton("Interact", false);
+            Press("Interact");
             Assert.False(DialogManager.IsInDialog);
         }
 
@@ -88,12 +70,7 @@ namespace Game.Tests
             var ask = Node<OptionNode>();
             ask.Options.Add(new OptionNode.Option { Text = "Buy", NextNode = 1 });
             ask.Options.Add(new OptionNode.Option { Text = "Leave", NextNode = 2 });
-            var deal = Node<DialogueNode>();
-            deal.Dialogue.Add("Deal.");
-            var bye = Node<DialogueNode>();
-            bye.Dialogue.Add("Bye.");
-            vendor.RelDialogueGraph = ScriptableObject.CreateInstance<DialogueGraph>();
-            vendor.RelDialogueGraph.Nodes.AddRange(new DialogueBaseNode[] { ask, deal, bye });
+            vendor.RelDialogueGraph = Graph(ask, Talk("Deal.").Nodes[0], Talk("Bye.").Nodes[0]);
 
             vendor.StartMyDialogue();
             Frames(2);
@@ -101,15 +78,10 @@ namespace Game.Tests
             Assert.Equal("Buy", choices[0].RelText.text);
             Assert.Equal("Leave", choices[1].RelText.text);
             Assert.False(choices[2].gameObject.activeSelf);
-            ReInput.SetButton("Submit", true);
-            Frames(1);
-            ReInput.SetButton("Submit", false);
-            Frames(1);
+            Press("Submit");
             Assert.Equal("Deal.", box.Comment.text);
             Assert.False(choices[0].gameObject.activeSelf);
-            ReInput.SetButton("Submit", true);
-            Frames(1);
-            ReInput.SetButton("Submit", false);
+            Press("Submit");
             Assert.False(box.gameObject.activeSelf);
 
             vendor.StartMyDialogue();
@@ -117,9 +89,7 @@ namespace Game.Tests
             ExecuteEvents.Execute(choices[1].gameObject, new PointerEventData(null) { button = PointerEventData.InputButton.Left }, ExecuteEvents.pointerClickHandler);
             Frames(1);
             Assert.Equal("Bye.", box.Comment.text);
-            ReInput.SetButton("Submit", true);
-            Frames(1);
-            ReInput.SetButton("Submit", false);
+            Press("Submit");
             Assert.False(DialogManager.IsInDialog);
         }
     }

@@ -158,27 +158,6 @@ namespace Game.Tests
             return room;
         }
 
-        protected static T Node<T>(int next = -1) where T : DialogueBaseNode
-        {
-            var n = ScriptableObject.CreateInstance<T>();
-            n.NextNode = next;
-            return n;
-        }
-
-        protected static DialogueGraph Graph(params DialogueBaseNode[] nodes)
-        {
-            var graph = ScriptableObject.CreateInstance<DialogueGraph>();
-            graph.Nodes.AddRange(nodes);
-            return graph;
-        }
-
-        protected static DialogueGraph Talk(string line)
-        {
-            var node = Node<DialogueNode>();
-            node.Dialogue.Add(line);
-            return Graph(node);
-        }
-
         // The hall with the loading scene's dungeon lists (rooms, doors, portals, enemies) and the dungeon's managers, the
         // hidden dialogue box among them; the rookie weapons among the gear.
         protected void LoadDungeon(System.Action more = null, params GameObject[] gear)

@@ -78,15 +78,6 @@ namespace Game.Tests
             Frames(1);
         }
 
-        // A key held down for one frame, as the player presses it.
-        protected static void Press(string action)
-        {
-            Rewired.ReInput.SetButton(action, true);
-            Frames(1);
-            Rewired.ReInput.SetButton(action, false);
-            Frames(1);
-        }
-
         // The talent pool's texts (the talent text asset, with the given talents), its info box, tags and sounds.
         protected void TalentPoolContent(params int[] talents)
         {

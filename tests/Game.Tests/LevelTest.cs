@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using GraphSpace;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -56,6 +57,37 @@ namespace Game.Tests
             weapon.GetMyOwner(player.gameObject);
             weapon.BeEquippedByMechanical(1);
             return weapon;
+        }
+
+        // A key held down for one frame, as the player presses it.
+        protected static void Press(string action)
+        {
+            Rewired.ReInput.SetButton(action, true);
+            Frames(1);
+            Rewired.ReInput.SetButton(action, false);
+            Frames(1);
+        }
+
+        // A dialogue graph's node, its graph, a talk of one line (as the graph editor holds them).
+        protected static T Node<T>(int next = -1) where T : DialogueBaseNode
+        {
+            var n = ScriptableObject.CreateInstance<T>();
+            n.NextNode = next;
+            return n;
+        }
+
+        protected static DialogueGraph Graph(params DialogueBaseNode[] nodes)
+        {
+            var graph = ScriptableObject.CreateInstance<DialogueGraph>();
+            graph.Nodes.AddRange(nodes);
+            return graph;
+        }
+
+        protected static DialogueGraph Talk(string line)
+        {
+            var node = Node<DialogueNode>();
+            node.Dialogue.Add(line);
+            return Graph(node);
         }
 
         // A serialized field the inspector sets.
