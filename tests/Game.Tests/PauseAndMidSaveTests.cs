@@ -131,7 +131,6 @@ namespace Game.Tests
 
             // A save of another version is not continued: the run starts afresh.
             Continue("2");
-            Frames(60);
             Assert.Equal(0, Level.CurSelectLv);
             Assert.Equal(GearData.OriginWeapon02, Robot.Weapon02.EquipmentID);
             Assert.Equal(0, m_Talent.CurPAbLevel);
