@@ -42,6 +42,7 @@ namespace Game.Tests
         static OriginDungRoom OriginRoomPrefab()
         {
             var room = RoomPrefab<OriginDungRoom>("OriginRoom", 1);
+            room.IfClearedAtBegin = true; // no fight in it
             room.PlayerCabin = Part<OriRoomCabin>(room);
             room.PlayerCabin.MyOriRoom = room;
             room.PlayerCabin.PlayerBornTrans.localPosition = new Vector3(-2, -1, 0);
@@ -157,27 +158,6 @@ namespace Game.Tests
             return room;
         }
 
-        protected static T Node<T>(int next = -1) where T : DialogueBaseNode
-        {
-            var n = ScriptableObject.CreateInstance<T>();
-            n.NextNode = next;
-            return n;
-        }
-
-        protected static DialogueGraph Graph(params DialogueBaseNode[] nodes)
-        {
-            var graph = ScriptableObject.CreateInstance<DialogueGraph>();
-            graph.Nodes.AddRange(nodes);
-            return graph;
-        }
-
-        protected static DialogueGraph Talk(string line)
-        {
-            var node = Node<DialogueNode>();
-            node.Dialogue.Add(line);
-            return Graph(node);
-        }
-
         // The hall with the loading scene's dungeon lists (rooms, doors, portals, enemies) and the dungeon's managers, the
         // hidden dialogue box among them; the rookie weapons among the gear.
         protected void LoadDungeon(System.Action more = null, params GameObject[] gear)
@@ -285,6 +265,12 @@ namespace Game.Tests
             TotalMMManager.TotalMMMng.EnemyHPBarDisplayType = TotalMMManager.ENEMY_HP_BAR_DISPLAY_TYPE.ALWAYS_TURN_OFF;
             BattleInfoShowMng.BIMInstance.IfShowBattleInforBySetting = false;
             Level.StartLevel();
+            LandCabin();
+        }
+
+        // The drop cabin lands in the origin room (its clip's event) and opens, the robot in it.
+        protected void LandCabin()
+        {
             Frames(120);
             Gen.OriginDungRoom.PlayerCabin.BodyAnim.GetComponent<OriRoomCabinAnimEvent>().SpawnLandEffect();
             Frames(150);

@@ -78,15 +78,6 @@ namespace Game.Tests
             Frames(1);
         }
 
-        // A key held down for one frame, as the player presses it.
-        protected static void Press(string action)
-        {
-            Rewired.ReInput.SetButton(action, true);
-            Frames(1);
-            Rewired.ReInput.SetButton(action, false);
-            Frames(1);
-        }
-
         // The talent pool's texts (the talent text asset, with the given talents), its info box, tags and sounds.
         protected void TalentPoolContent(params int[] talents)
         {
@@ -99,6 +90,18 @@ namespace Game.Tests
             for (int i = 0; i < 4; i++) pool.PAbInfoBox.TextBoxList.Add(Part<UnityEngine.UI.Text>(pool.PAbInfoBox));
             for (int i = 0; i < 3; i++) pool.TotalTagManager.TagButtonList.Add(Part<BasicTagButton>(pool.TotalTagManager));
             pool.TalentHoldSFXPre = pool.TalentAddSFXPre = pool.TalentRemoveSFXPre = Sound<SoundEffectObj>();
+        }
+
+        // A fixed talent's box in the talent pool's general group.
+        protected BasicTalentPAbBoxUI FixedTalent(int id)
+        {
+            var pool = Lab.TalentPoolManager;
+            var group = new GameObject("FixGroup_General", typeof(RectTransform)).GetComponent<RectTransform>();
+            group.SetParent(pool.transform, false);
+            pool.FixPAbGroupList.Add(group);
+            var talent = Part<BasicTalentPAbBoxUI>(group);
+            talent.RelativePAbID = id;
+            return talent;
         }
 
         // The long-term progress saved on an earlier run (MMArchiveManager's file).
