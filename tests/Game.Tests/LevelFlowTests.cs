@@ -32,40 +32,6 @@ namespace Game.Tests
             return prefab;
         }
 
-        // What a cleared room needs (the same content as branch i9b's dungeon fixture): the loot boxes, the loot manager's drop
-        // actions, the title scene's PlayerExtraData, the marks at the screen's edge pointing to the doors and enemies.
-        static void ClearedRoomContent()
-        {
-            var loot = Object.FindObjectOfType<LootManager>();
-            loot.ELootBoxPre = loot.GearBoxPre_WeaponOnly = loot.GearBoxPre_ExcludeWeapon = LootBox<EquipmentLootBox>();
-            loot.PAbLootBoxPre = LootBox<PAbLootBox>();
-            loot.CurrLootBoxPre = LootBox<CurrencyLootBox>();
-            foreach (var (act, currency) in new[] { (loot.AdditHELootAct, CurrencyMng.TypeOfCurrency.HammondEmblem), (loot.AdditSDLootAct, CurrencyMng.TypeOfCurrency.SecrectData), (loot.AdditSMLootAct, CurrencyMng.TypeOfCurrency.SyntheticMetal) })
-            {
-                act.OriginLootClass = LootManager.ClassOfLoot.Currency;
-                act.LootCurrencyList.Add(new RActSpawnLoot.LootCurrencyInfo { CurrencyType = currency });
-            }
-            loot.AdditGearLootAct.OriginLootClass = LootManager.ClassOfLoot.Equipment;
-            Make<PlayerExtraData>(depth: 0);
-            var tip = EngineLoop.CreatePrefab("GenPosTip", typeof(RectTransform), typeof(GenPosTip)).GetComponent<GenPosTip>();
-            Fill(tip, 0);
-            var icons = Object.FindObjectOfType<IconManager>();
-            icons.EnemyPosMarkUI = EngineLoop.CreatePrefab("EnemyPosTip", typeof(RectTransform), typeof(EnemyPosTip));
-            Fill(icons.EnemyPosMarkUI.GetComponent<EnemyPosTip>(), 0);
-            icons.UpRoad = icons.DownRoad = icons.LeftRoad = icons.RightRoad = tip.gameObject;
-            icons.BossUpRoad = icons.BossDownRoad = icons.BossLeftRoad = icons.BossRightRoad = tip.gameObject;
-        }
-
-        static GameObject LootBox<T>() where T : RoomLootBox
-        {
-            var box = EngineLoop.CreatePrefab(typeof(T).Name, typeof(BoxCollider), typeof(T)).GetComponent<T>();
-            Fill(box, 0);
-            box.IfPlayerInvincibleDuringOpen = false;
-            box.InteractAreaSprite.AddComponent<SpriteCustomRender>();
-            box.MainSpAnimator.gameObject.AddComponent<LootBoxAnimEvent>().RelativeBox = box;
-            return box.gameObject;
-        }
-
         // A boss room prefab: its boss at its spawn point, the cabin to the next level (its clip's event receiver, its sounds).
         static GameObject BossRoom<T>(int id, int nextLevel) where T : BasicBossRoom
         {
@@ -126,7 +92,6 @@ namespace Game.Tests
                 var bar = EngineLoop.CreatePrefab("BossStateBar", typeof(RectTransform), typeof(BossStateBar)).GetComponent<BossStateBar>();
                 Fill(bar, 0);
                 Object.FindObjectOfType<BattleInfoShowMng>().BossStateBarPre = bar.gameObject;
-                ClearedRoomContent();
                 Level.EndCG = EngineLoop.CreatePrefab("EndCG", typeof(UnityEngine.Video.VideoPlayer));
                 var curtain = Object.FindObjectOfType<SceneCurtainCtrl>();
                 curtain.CautionMask = Part<CautionMaskAnimEvent>(curtain);
@@ -183,20 +148,6 @@ namespace Game.Tests
             return tpm;
         }
 
-        // Each wave of the room spawned (its effect's clip events) and killed in turn.
-        static void ClearTheWaves(DungeonRoom room)
-        {
-            EnemySpawnEffect effect;
-            while ((effect = MainLevelScene.EffectPool.GetComponentsInChildren<EnemySpawnEffect>().FirstOrDefault(e => e.RelativeRoom == room)) != null)
-            {
-                effect.MyEffectAnimEvent.NoneParaFun01();
-                effect.MyEffectAnimEvent.OnAnimEnd();
-                Frames(10);
-                room.CurRoomAliveEnemyList.Single().GetHittedJudgement(room, BasicAvatar.TypeOfDmgOrHeal.OnlyStruct, 1000, Vector3.zero, false);
-                Frames(10);
-            }
-        }
-
         [Fact]
         public void TheMapFollowsTheRoomsEnteredAndAnExploredRoomsTeleporterTakesTheRobotThere()
         {
@@ -204,8 +155,6 @@ namespace Game.Tests
             {
                 var origin = DataPreLoad.OriginRoomPre.GetComponent<OriginDungRoom>();
                 origin.MyTPM = Teleporter(origin);
-                origin.IfClearedAtBegin = true; // no fight in it
-                ClearedRoomContent();
                 UI.GeneralPureTextTipBox.gameObject.SetActive(false); // shown only with a tip
             });
             EnterLevel1();
@@ -221,9 +170,7 @@ namespace Game.Tests
             teleporter.BottomAnim.GetComponent<TPMachineAnimEvent>().EnterIdleState();
 
             // Through the door into the next room: its fight closes the teleporters, a click on the origin's is ignored.
-            var door = origin.ActivedNewAreaList.Single(a => a.LinkedRoom == next);
-            door.StartCoroutine(door.TransportIntoLinkedRoom(Robot)); // as the door's exit trigger starts it
-            Frames(90); // the curtain falls and rises, the robot is let go
+            WalkThroughDoor(origin, next);
             Assert.Same(next, Robot.RelativeDungRoom);
             Assert.Equal(LittleMapRoom.StateOfRoom.PlayerInside, Icon(next).RoomState);
             Assert.Equal(LittleMapRoom.StateOfRoom.Normal, Icon(origin).RoomState);
@@ -233,7 +180,7 @@ namespace Game.Tests
             Assert.Same(next, Robot.RelativeDungRoom);
 
             // The room cleared, the origin's teleporter opens again (its clip's event); clicking it on the map takes the robot there.
-            ClearTheWaves(next);
+            ClearWaves(next);
             Assert.True(next.IsCleared);
             Assert.Equal(TransportMachine.StateOfTP.Opening, teleporter.TPState);
             teleporter.BottomAnim.GetComponent<TPMachineAnimEvent>().EnterIdleState();
