@@ -109,17 +109,20 @@ namespace Game.Tests
         }
 
         // The breaker enemy's prefab (table ID 1102) as the editor holds it: its body parts and their collision detecters.
-        protected static GameObject BreakerPrefab()
+        protected static GameObject BreakerPrefab() => EnemyPrefab<Enemy>("Breaker", 1102);
+
+        // An enemy's prefab as the editor holds it: its table ID, its body parts and their collision detecters.
+        protected static GameObject EnemyPrefab<T>(string name, int id) where T : Enemy
         {
-            var prefab = EngineLoop.CreatePrefab("Breaker", typeof(Rigidbody), typeof(Enemy));
-            var breaker = prefab.GetComponent<Enemy>();
-            Fill(breaker, 0);
-            breaker.EnermyID = 1102;
-            breaker.BodyStruct = BasicAvatar.StructOfBody.Whole;
+            var prefab = EngineLoop.CreatePrefab(name, typeof(Rigidbody), typeof(T));
+            var enemy = prefab.GetComponent<T>();
+            Fill(enemy, 0);
+            enemy.EnermyID = id;
+            enemy.BodyStruct = BasicAvatar.StructOfBody.Whole;
             foreach (var part in new[] { typeof(SpriteCustomRender), typeof(EnemyAnimEvent), typeof(Animator) })
-                breaker.BaseSprite.gameObject.AddComponent(part);
-            breaker.LogicCollider.AddComponent<AvaSelfCollDetecter>();
-            breaker.BasePoint.gameObject.AddComponent<AvaSelfCollDetecter>();
+                enemy.BaseSprite.gameObject.AddComponent(part);
+            enemy.LogicCollider.AddComponent<AvaSelfCollDetecter>();
+            enemy.BasePoint.gameObject.AddComponent<AvaSelfCollDetecter>();
             return prefab;
         }
 

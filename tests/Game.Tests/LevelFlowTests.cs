@@ -17,26 +17,11 @@ namespace Game.Tests
             Frames(3);
         }
 
-        // The boss's prefab as the editor holds it (the Inquisitor's table ID): its body parts and collision detecters, its clip's event receiver.
-        static GameObject BossPrefab()
-        {
-            var prefab = EngineLoop.CreatePrefab("Boss", typeof(Rigidbody), typeof(BasicBoss));
-            var boss = prefab.GetComponent<BasicBoss>();
-            Fill(boss, 0);
-            boss.EnermyID = 3401;
-            boss.BodyStruct = BasicAvatar.StructOfBody.Whole;
-            foreach (var part in new[] { typeof(SpriteCustomRender), typeof(EnemyAnimEvent), typeof(Animator) })
-                boss.BaseSprite.gameObject.AddComponent(part);
-            boss.LogicCollider.AddComponent<AvaSelfCollDetecter>();
-            boss.BasePoint.gameObject.AddComponent<AvaSelfCollDetecter>();
-            return prefab;
-        }
-
         // A boss room prefab: its boss at its spawn point, the cabin to the next level (its clip's event receiver, its sounds).
         static GameObject BossRoom<T>(int id, int nextLevel) where T : BasicBossRoom
         {
             var room = RoomPrefab<T>(typeof(T).Name, id, DungeonRoom.ClassOfRoom.BossRoom);
-            room.BossPrefab = BossPrefab();
+            room.BossPrefab = EnemyPrefab<BasicBoss>("Boss", 3401); // the Inquisitor's table ID
             room.NextLvIndex = nextLevel;
             room.WaitingTimeOnEnterRoom = 0.2f;
             room.BossStageShowCamMoveTime = 1f;
