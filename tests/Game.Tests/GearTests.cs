@@ -15,6 +15,11 @@ namespace Game.Tests
         {
             var weapon = EquipRifle();
             Assert.True(weapon.AbleToFire());
+            // The robot's overheat smoke and the rifle's point it comes out of.
+            var smoke = new GameObject("OHSmoke");
+            smoke.SetActive(false);
+            MainLevelScene.PlayerSc.OHSmokeParticleList = new System.Collections.Generic.List<GameObject> { smoke };
+            weapon.OHEffectPointList.Add(new GameObject("OHPoint").transform);
 
             for (int i = 0; i < 19; i++) weapon.IncreaseHeat();
             Assert.Equal(95f, weapon.CurHeatValue, 3);
@@ -23,6 +28,8 @@ namespace Game.Tests
             weapon.IncreaseHeat();
             Assert.Equal(BasicWeapon.StateOfHeat.OverHeat, weapon.HeatState);
             Assert.False(weapon.AbleToFire());
+            Assert.True(smoke.activeSelf);
+            Assert.Same(weapon.OHEffectPointList[0], smoke.transform.parent);
             weapon.IncreaseHeat();
             Assert.Equal(100f, weapon.CurHeatValue);
             Assert.Equal(1f, HeatPin());
@@ -32,6 +39,7 @@ namespace Game.Tests
             Frames(20);
             Assert.Equal(BasicWeapon.StateOfHeat.Recovering, weapon.HeatState);
             Assert.Equal(weapon.CurHeatValue / 100f, HeatPin(), 3);
+            Assert.False(smoke.activeSelf);
             Frames(125);
             Assert.Equal(BasicWeapon.StateOfHeat.Normal, weapon.HeatState);
             Assert.Equal(0f, weapon.CurHeatValue);

@@ -189,6 +189,12 @@ namespace Game.Tests
             Assert.Equal(BasicAvatar.CharacterToward.Right, Robot.CharaToward);
             Assert.Equal(Robot.AimTargetDir.normalized, Robot.WeaponAimDir.normalized);
 
+            // the weapon rotation debuff of an overheat (BuffPrefabBase's prefab, a weapon rotation speed property buff)
+            var debuff = ((GameObject)BuffPrefabBase.Instance.WRotSpdDebuffPreInOH.Asset).GetComponent<PropertyBuff>();
+            (debuff.PropertyType, debuff.ValueType) = (PropertyBuff.TypeOfProperty.WRotSpeed, PropertyBuff.TypeOfValue.Negative);
+            (debuff.BuffTotalType, debuff.DurationType) = (Buff.TotalTypeOfBuff.PropertyBuff, Buff.TypeOfDuration.Forever);
+            Assert.Equal(1f, Robot.GlobalWRotateSpeedRate);
+
             // held Fire plays the fire clip, whose events launch the bullet and end the shot; the table's heat a shot
             var clip = blade.MySprite.GetComponent<WeaponAnimEvent>();
             Rewired.ReInput.SetButton("Fire", true);
@@ -208,6 +214,7 @@ namespace Game.Tests
                 Frames(1);
             }
             Assert.Equal(BasicWeapon.StateOfHeat.OverHeat, blade.HeatState);
+            Assert.Equal(1f - BuffPrefabBase.Instance.OHWRotDebuffValue, Robot.GlobalWRotateSpeedRate, 4);
             int shots = Shots();
             Frames(10);
             Assert.Equal(BasicWeaponFireAb.WorkStateOfFire.NotWorking, blade.MyFireAb.FireWorkState);

@@ -352,6 +352,17 @@ namespace Weapon
                 HeatState = StateOfHeat.OverHeat;
                 m_OHPassedTime = 0;
                 FuncOnEnterOverHeat();
+                UpdatePlayerOHState();
+            }
+        }
+
+        //过热状态改变后刷新玩家的过热减益与冒烟效果
+        protected void UpdatePlayerOHState()
+        {
+            if (RelativePlayer && RelativePlayer.CurrentWeapon == this)
+            {
+                RelativePlayer.CheckDebuffWhenOverHeat();
+                RelativePlayer.CheckAndToggleOHParticle();
             }
         }
 
@@ -416,6 +427,7 @@ namespace Weapon
                         HeatState = StateOfHeat.Recovering;
                         m_RecoverPassedTime = 0;
                         FuncOnExitOverHeat();
+                        UpdatePlayerOHState();
                     }
                     break;
                 case StateOfHeat.Recovering:
@@ -444,6 +456,7 @@ namespace Weapon
                 HeatState = StateOfHeat.Normal;
                 CurHeatValue = 0;
                 UpdateHeatBar(false);
+                UpdatePlayerOHState();
             }
         }
 
