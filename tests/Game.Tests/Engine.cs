@@ -114,16 +114,23 @@ namespace Game.Tests
         // An enemy's prefab as the editor holds it: its table ID, its body parts and their collision detecters.
         protected static GameObject EnemyPrefab<T>(string name, int id) where T : Enemy
         {
-            var prefab = EngineLoop.CreatePrefab(name, typeof(Rigidbody), typeof(T));
-            var enemy = prefab.GetComponent<T>();
-            Fill(enemy, 0);
+            var enemy = AvatarPrefab<T>(name, typeof(EnemyAnimEvent));
             enemy.EnermyID = id;
             enemy.BodyStruct = BasicAvatar.StructOfBody.Whole;
-            foreach (var part in new[] { typeof(SpriteCustomRender), typeof(EnemyAnimEvent), typeof(Animator) })
-                enemy.BaseSprite.gameObject.AddComponent(part);
-            enemy.LogicCollider.AddComponent<AvaSelfCollDetecter>();
-            enemy.BasePoint.gameObject.AddComponent<AvaSelfCollDetecter>();
-            return prefab;
+            return enemy.gameObject;
+        }
+
+        // An avatar's prefab: its body sprite's parts (the custom render, the given part, its animator) and the collision
+        // detecters of its hit box and base point.
+        protected static T AvatarPrefab<T>(string name, Type spritePart) where T : BasicAvatar
+        {
+            var avatar = EngineLoop.CreatePrefab(name, typeof(Rigidbody), typeof(T)).GetComponent<T>();
+            Fill(avatar, 0);
+            foreach (var part in new[] { typeof(SpriteCustomRender), spritePart, typeof(Animator) })
+                avatar.BaseSprite.gameObject.AddComponent(part);
+            avatar.LogicCollider.AddComponent<AvaSelfCollDetecter>();
+            avatar.BasePoint.gameObject.AddComponent<AvaSelfCollDetecter>();
+            return avatar;
         }
 
         // An engine widget's own parts (a dropdown's caption and item labels).

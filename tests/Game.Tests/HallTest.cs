@@ -113,13 +113,8 @@ namespace Game.Tests
         // The same, with what a test's scene adds.
         protected void LoadHall(System.Action more, params GameObject[] gear)
         {
-            var frame = EngineLoop.CreatePrefab("PlayerRobotFrame", typeof(Rigidbody), typeof(Player));
-            var player = frame.GetComponent<Player>();
-            Fill(player, 0);
-            foreach (var part in new[] { typeof(SpriteRenderer), typeof(SpriteCustomRender), typeof(Animator) })
-                player.BaseSprite.gameObject.AddComponent(part);
-            player.LogicCollider.AddComponent<AvaSelfCollDetecter>();
-            player.BasePoint.gameObject.AddComponent<AvaSelfCollDetecter>();
+            var player = AvatarPrefab<Player>("PlayerRobotFrame", typeof(SpriteRenderer));
+            var frame = player.gameObject;
             player.MyRadar = Part<RadarDetecter>(player);
             player.MyRadar.SearchCollider = player.MyRadar.gameObject.AddComponent<SphereCollider>();
             DataPreLoad.UAVPreList = new List<GameObject>(System.Array.FindAll(gear, g => g.GetComponent<Automata>())); // the automaton prefabs among them

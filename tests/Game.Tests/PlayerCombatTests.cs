@@ -128,16 +128,11 @@ namespace Game.Tests
         // An automaton prefab (its table ID): its body parts, hit boxes and agent as the breaker's.
         static GameObject Drone(int id)
         {
-            var prefab = EngineLoop.CreatePrefab("Drone" + id, typeof(Rigidbody), typeof(Automata));
-            var drone = prefab.GetComponent<Automata>();
-            Fill(drone, 0);
+            var drone = AvatarPrefab<Automata>("Drone" + id, typeof(AutomataAnimEvent));
+            var prefab = drone.gameObject;
             drone.AutomataID = id;
             drone.AmTotalClass = Automata.TotalClassOfAutomata.Entity;
             drone.BodyStruct = BasicAvatar.StructOfBody.Whole;
-            foreach (var part in new[] { typeof(SpriteCustomRender), typeof(AutomataAnimEvent), typeof(Animator) })
-                drone.BaseSprite.gameObject.AddComponent(part);
-            drone.LogicCollider.AddComponent<AvaSelfCollDetecter>();
-            drone.BasePoint.gameObject.AddComponent<AvaSelfCollDetecter>();
             Object.DestroyImmediate(drone.MyAgent.gameObject);
             drone.MyAgent = prefab.AddComponent<UnityEngine.AI.NavMeshAgent>();
             return prefab;
