@@ -35,6 +35,9 @@ namespace Host
         // The scenes' wiring that the code needs: a reference to another of the scene's objects.
         static readonly (string Field, string Target)[] s_Wiring = { ("MainLevelScene.MainCamera", "CameraController") };
 
+        // The values a scene holds that the code reads before it sets them: MainLevel holds AbleToContinue true.
+        static readonly (string Field, object Value)[] s_Values = { ("MainLevelScene.AbleToContinue", true) };
+
         // References that a scene's content leaves empty: the title's settings page has no HP-display dropdown.
         static readonly (string Scene, string Field)[] s_Empty = { (TotalMMManager.GameBaseScene.TitleScene.ToString(), "GamePlaySetting.HPDisplaySelector") };
 
@@ -137,6 +140,12 @@ namespace Host
                 if (s_Shared.TryGetValue(s_Game.GetType(owner), out var from) && s_Shared.TryGetValue(s_Game.GetType(target), out var to))
                     info.SetValue(from, info.FieldType == typeof(GameObject) ? to.gameObject : to);
             }
+            foreach (var (field, value) in s_Values)
+            {
+                string owner = field.Substring(0, field.IndexOf('.'));
+                if (s_Shared.TryGetValue(s_Game.GetType(owner), out var on))
+                    on.GetType().GetField(field.Substring(owner.Length + 1)).SetValue(on, value);
+            }
             foreach (var component in s_Shared.Values.ToList())
                 if (component.GetType().Assembly == s_Game) FillSerializedFields(component, component.transform, 0);
             Console.WriteLine($"Host: scene '{SceneManager.GetActiveScene().name}' loaded: {string.Join(", ", objects)}.");
@@ -144,12 +153,12 @@ namespace Host
 
         // The scene's content is not written: each empty serialized reference gets a blank placeholder of its type, whose own
         // references are filled the same way, a few levels deep. Of the UI stand-ins, the references a scene wires (a dropdown's
-        // item text...) too.
+        // item text...) too. A [HideInInspector] field is left as the code sets it; an object holding UI objects is a RectTransform.
         static void FillSerializedFields(object owner, Transform parent, int depth)
         {
             for (Type t = owner.GetType(); t != null && t.Assembly == s_Game; t = t.BaseType)
                 foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && (field.Attributes & FieldAttributes.NotSerialized) == 0 && !field.IsInitOnly && IsEmpty(field.GetValue(owner))
+                    if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsDefined(typeof(HideInInspector)) && (field.Attributes & FieldAttributes.NotSerialized) == 0 && !field.IsInitOnly && IsEmpty(field.GetValue(owner))
                         && Array.IndexOf(s_Empty, (SceneManager.GetActiveScene().name, t.Name + "." + field.Name)) < 0)
                     {
                         object value = Placeholder(field.FieldType, field.Name, parent, depth);
@@ -160,6 +169,8 @@ namespace Host
                     if (property.CanWrite && property.GetIndexParameters().Length == 0 && typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(property.DeclaringType)
                         && typeof(Component).IsAssignableFrom(property.PropertyType) && IsEmpty(property.GetValue(owner)))
                         property.SetValue(owner, Placeholder(property.PropertyType, property.Name, parent, depth));
+            if (owner is Component c && c.transform.Cast<Transform>().Any(child => child is RectTransform))
+                c.gameObject.AddComponent<RectTransform>();
         }
 
         static bool IsEmpty(object value) => value == null || value is Object o && o == null;

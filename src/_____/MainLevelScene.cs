@@ -943,6 +943,10 @@ public class MainLevelScene : MonoBehaviour
                                 defArmor = GenerateEquipmentByID(GearData.OriginArmor_Ultraheat);
                                     defEngine = GenerateEquipmentByID(GearData.OriginEngine_Ultraheat);
                                     break;
+                                case "1008"://战士
+                                defArmor = GenerateEquipmentByID(GearData.OriginArmor_Warrior);
+                                    defEngine = GenerateEquipmentByID(GearData.OriginEngine_Warrior);
+                                    break;
 
                             }   
                             GenerateOriginE(defArmor,defEngine);

@@ -77,6 +77,11 @@ public class DeathLoopManager : MonoBehaviour, IMidwaySaveable
         Instance = this;
     }
 
+    private void Start()
+    {
+        MainLevelScene.Instance.OnEnterBornPlace += GiveBackKeptPAb;
+    }
+
     /// <summary>
     /// 玩家机体生成完毕：挂上死亡/通关统计，装回上一局保留的随机改造
     /// </summary>
@@ -94,12 +99,19 @@ public class DeathLoopManager : MonoBehaviour, IMidwaySaveable
         Instance.m_Player = MainLevelScene.PlayerSc;
         Instance.m_Player.OnPlayerDead += Instance.CountOneDeath;
         Instance.m_Player.OnPlayerCompleteGame += Instance.ResetDeathCount;
+        Instance.GiveBackKeptPAb();
+    }
 
-        foreach (var _pair in Instance.m_KeptPAbIdToLv)
+    /// <summary>
+    /// 装回保留的随机改造（机体生成时，或死亡后回到出生地时），装回一次后清空
+    /// </summary>
+    protected void GiveBackKeptPAb()
+    {
+        foreach (var _pair in m_KeptPAbIdToLv)
         {
             MachineLabUI.Instance.TalentPoolManager.ActiveRandomTalent(_pair.Key, Mathf.Max(1, _pair.Value));
         }
-        Instance.m_KeptPAbIdToLv.Clear();
+        m_KeptPAbIdToLv.Clear();
     }
 
     /// <summary>

@@ -101,7 +101,7 @@ namespace UnityEngine.AI
             }
         }
 
-        // Straight towards the destination at speed, stopping at the stopping distance.
+        // Straight towards the destination at speed, stopping once inside the stopping distance (never past the destination).
         void Step(float dt)
         {
             if (!m_HasPath || isStopped)
@@ -110,12 +110,12 @@ namespace UnityEngine.AI
             }
             Vector3 to = m_Destination - transform.position;
             float dist = to.magnitude;
-            if (dist <= stoppingDistance || dist < 1e-4f)
+            if (dist < stoppingDistance || dist < 1e-4f)
             {
                 velocity = new Vector3(0f, 0f, 0f);
                 return;
             }
-            float step = System.MathF.Min(speed * dt, dist - stoppingDistance);
+            float step = System.MathF.Min(speed * dt, dist);
             velocity = to / dist * speed;
             transform.position += to / dist * step;
         }
