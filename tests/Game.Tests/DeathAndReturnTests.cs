@@ -72,6 +72,10 @@ namespace Game.Tests
             Assert.Equal(MainLevelScene.PartOfGame.AtBornPlace, Level.GamePart);
             Assert.Equal(MainLevelScene.GameTotalState.Ongoing, Level.GameState);
             Assert.Equal(new Vector3(3, -2, 0), Robot.transform.position);
+            // back in the hall, the kept talent is installed again at its level, once
+            var back = Assert.Single(Lab.TalentPoolManager.InstalledRandomPAbList);
+            Assert.Equal((21001, kept[21001]), (back.RelativePAbID, back.CurPAbLevel));
+            Assert.Empty(DeathLoopManager.Instance.ExtractMidway().Unbox<DeathLoopManager.DeathLoopSaveData>().KeptPAbIdToLv);
         }
     }
 }

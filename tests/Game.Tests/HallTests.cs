@@ -109,8 +109,11 @@ namespace Game.Tests
             var text = ScriptableObject.CreateInstance<CentralModuleTextData>();
             text.data = new System.Collections.Generic.Dictionary<string, CentralModuleTextData.CentralModuleTextContainer[]>();
             (TechUpgradeUIData.InsTechData ?? new TechUpgradeUIData()).InitData(text); // as the title scene leaves it
-            LoadHall(Gear<BasicArmor>(GearData.OriginArmor_Ninja), Gear<BasicEngine>(GearData.OriginEngine_Ninja));
+            SaveArchive(new MMArchiveData { WorkingStyle = "1008", UnlockedStyleList = { "1000", "1008" } });
+            LoadHall(Gear<BasicArmor>(GearData.OriginArmor_Ninja), Gear<BasicEngine>(GearData.OriginEngine_Ninja),
+                Gear<BasicArmor>(GearData.OriginArmor_Warrior), Gear<BasicEngine>(GearData.OriginEngine_Warrior));
             var tech = TechUpgradeManager.TechUpgradeManagerIns;
+            Assert.Equal((GearData.OriginArmor_Warrior, GearData.OriginEngine_Warrior), (Robot.ArmorMode.EquipmentID, Robot.EngineMode.EquipmentID));
             var ninja = tech.StyleBoxRoot.GetComponentsInChildren<BtnStyleUpgrade>().Single(b => b.StrID == "1007");
             Assert.Equal(150, ninja.UnlockCost);
             tech.OpenUnlockPanel();
@@ -125,7 +128,7 @@ namespace Game.Tests
             Assert.Equal(BtnStyleUpgrade.StateOfUnlock.Unlocked, ninja.UnlockState);
             Assert.Contains("1007", tech.UnlockedStyleList);
             Assert.Equal(50, CurrencyMng.CurrencyMngIns.HammondEmblemNum);
-            Assert.Equal("1000", tech.CurWorkingStyle);
+            Assert.Equal("1008", tech.CurWorkingStyle);
 
             Frames(40);
             Hold(ninja, 2);
