@@ -125,7 +125,8 @@ namespace Game.Tests
             return bullet;
         }
 
-        // An automaton prefab (its table ID): its body parts, hit boxes and agent as the breaker's.
+        // An automaton prefab (its table ID): its body parts, hit boxes and agent as the breaker's; an attack ability, and its tree
+        // follows its master until inside its stopping distance, then runs the attack (the tree's variables as the asset declares them).
         static GameObject Drone(int id)
         {
             var drone = AvatarPrefab<Automata>("Drone" + id, typeof(AutomataAnimEvent));
@@ -135,6 +136,10 @@ namespace Game.Tests
             drone.BodyStruct = BasicAvatar.StructOfBody.Whole;
             Object.DestroyImmediate(drone.MyAgent.gameObject);
             drone.MyAgent = prefab.AddComponent<UnityEngine.AI.NavMeshAgent>();
+            drone.MyAbilityList.Add(Part<AutomataAbility.BasicAmAbility>(drone, name: "AmAb_Attack"));
+            drone.MyBT.SetVariable("SearchedObjList", new SharedGameObjectList());
+            var follow = new BtActMoveToTarget { TargetDecideType = BtActMoveToTarget.DecideTypeOfTarget.MasterOfMyAm, ChasePurpose = BtActMoveToTarget.PurposeOfChase.ForArrive };
+            drone.MyBT.Tasks.AddRange(new Task[] { follow, new ExeAmAbility() });
             return prefab;
         }
 
@@ -373,6 +378,15 @@ namespace Game.Tests
             Assert.Equal(int.Parse(table.GetAmDataByID(101)[11]), am.ShieldValue);
             Assert.Equal(int.Parse(table.GetAmDataByID(101)[12]), am.StructValue);
             Assert.Contains(am, Robot.EntityAmList);
+
+            // set down away from the robot, the drone's tree walks it to the robot, stops inside its stopping distance and attacks
+            Rewired.ReInput.SetButton("Fire", false);
+            float stop = float.Parse(table.GetAmDataByID(101)[7]);
+            am.PlaceMeAtAPos(Robot.transform.position + new Vector3(stop + 3f, 0f, 0f));
+            var attack = am.MyAbilityList[0];
+            for (int i = 0; i < 120 && attack.AmAbState != AutomataAbility.BasicAmAbility.StateOfAmAb.Working; i++) Frames(1);
+            Assert.Equal(AutomataAbility.BasicAmAbility.StateOfAmAb.Working, attack.AmAbState);
+            Assert.InRange(Vector3.Distance(am.transform.position, Robot.transform.position), stop - 0.2f, stop);
 
             // the summoning effect lands the automaton of its ID, and none for an ID the table lacks
             var effectPre = EngineLoop.CreatePrefab("AmSummonEffect", typeof(AmSummonEffect)).GetComponent<AmSummonEffect>();
