@@ -15,6 +15,13 @@ namespace Game.Tests
         protected UIManager UI;
         protected DialogueContainer Box;
 
+        // The loading scene, which the title loads before the main level: its DataPreLoad, kept over the scene loads.
+        protected static void LoadingScene()
+        {
+            LoadScene(() => Make<DataPreLoad>(depth: 0));
+            Frames(3);
+        }
+
         // A room prefab as the editor holds it: the four closed and the four opened door areas (up, down, left, right of the
         // centre; the opened one's exit trigger at the wall, its entry point inside), the four door anchors.
         protected static T RoomPrefab<T>(string name, int id, DungeonRoom.ClassOfRoom roomClass = DungeonRoom.ClassOfRoom.Null) where T : DungeonRoom
@@ -259,13 +266,19 @@ namespace Game.Tests
         }
 
         // Level 1 launched from the hall as the rocket launches it; the drop cabin lands in the origin room (its clip's event)
-        // and opens; the settings that hide enemy HP bars and damage numbers (their UI isn't built here).
+        // and opens.
         protected void EnterLevel1()
+        {
+            HideBattleInfo();
+            Level.StartLevel();
+            LandCabin();
+        }
+
+        // The settings that hide enemy HP bars and damage numbers (their UI isn't built here).
+        protected static void HideBattleInfo()
         {
             TotalMMManager.TotalMMMng.EnemyHPBarDisplayType = TotalMMManager.ENEMY_HP_BAR_DISPLAY_TYPE.ALWAYS_TURN_OFF;
             BattleInfoShowMng.BIMInstance.IfShowBattleInforBySetting = false;
-            Level.StartLevel();
-            LandCabin();
         }
 
         // The drop cabin lands in the origin room (its clip's event) and opens, the robot in it.

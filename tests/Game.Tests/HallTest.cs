@@ -9,6 +9,8 @@ namespace Game.Tests
     {
         protected static Player Robot => MainLevelScene.PlayerSc;
         protected MachineLabUI Lab;
+        // The frames the hall's load runs: the robot installed at the born place (a test that steps in on the way runs fewer).
+        protected int HallFrames = 250;
 
         // A gear prefab of the gear prefabs (DataPreLoad.EquipmentPreList): its component with the table ID.
         protected static GameObject Gear<T>(int id) where T : Equipment
@@ -196,7 +198,7 @@ namespace Game.Tests
                 Level.MainCamera = Make<CameraController>(depth: 0).gameObject;
                 more?.Invoke();
             }, prefabs.ToArray());
-            Frames(250);
+            Frames(HallFrames);
         }
     }
 }

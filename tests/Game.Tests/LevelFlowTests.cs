@@ -10,13 +10,6 @@ namespace Game.Tests
 {
     public class LevelFlowTests : DungeonTest
     {
-        // The loading scene, which the title loads before the main level: its DataPreLoad, kept over the scene loads.
-        static void LoadingScene()
-        {
-            LoadScene(() => Make<DataPreLoad>(depth: 0));
-            Frames(3);
-        }
-
         // A boss room prefab: its boss at its spawn point, the cabin to the next level (its clip's event receiver, its sounds).
         static GameObject BossRoom<T>(int id, int nextLevel) where T : BasicBossRoom
         {

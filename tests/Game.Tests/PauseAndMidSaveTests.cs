@@ -1,5 +1,7 @@
 // A run in the first level: the pause menu (MainPauseMenu, UIManager, TutorialBookMng) and the mid-run save continued from the title (MidwaySaveManager, MainLevelScene).
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -41,18 +43,28 @@ namespace Game.Tests
             });
         }
 
-        // The game started again and continued from the title: StartByContinue on the TotalMMManager the title hands on;
-        // the game's midway save version the run was saved under ("") or another.
+        // The game started again and continued from the title: the loading scene, then StartByContinue on the TotalMMManager the
+        // title hands on; the game's midway save version the run was saved under ("") or another. The hall launches the saved run,
+        // which loads its level's rooms under their labels and builds the saved dungeon from them. (The stand-in's Addressables hold
+        // no asset under the labels: once loaded, the level's lists are handed in as its labels would load them.)
         void Continue(string saveVersion = "")
         {
             EngineLoop.Reset();
+            LoadingScene();
+            (GameObject Origin, GameObject Merchant, List<GameObject> Normal, List<GameObject> Boss) level = default;
+            HallFrames = 200; // short of the hall's launch, which comes once the robot stands in it
             LoadRun(() =>
             {
                 var total = Object.FindObjectOfType<TotalMMManager>();
                 total.MidwaySaveVersion = saveVersion;
                 Set(total, "m_StartByContinue", true);
                 Level.AbleToContinue = true; // as the scene holds it: nothing else sets it before the first launch
+                level = (DataPreLoad.OriginRoomPre, DataPreLoad.MerchantRoomPre, DataPreLoad.NormalRoomList, DataPreLoad.BossRoomList);
             });
+            for (int i = 0; i < 50 && (!DataPreLoad.OriginRoomPre || DataPreLoad.OriginRoomPre == level.Origin); i++)
+                Frames(1); // until a blank stands for the origin room (a fresh run loads none)
+            (DataPreLoad.OriginRoomPre, DataPreLoad.MerchantRoomPre, DataPreLoad.NormalRoomList, DataPreLoad.BossRoomList) = level;
+            Frames(1); // the saved run's dungeon built from them
         }
 
         [Fact]
@@ -98,12 +110,20 @@ namespace Game.Tests
             Assert.True(EngineLoop.QuitRequested);
         }
 
+        // The dungeon's rooms: their IDs, coordinates and whether they are cleared.
+        List<(int, int, int, bool)> Rooms() => Gen.PlacedUpperRoomsList.Select(r => (r.DungRoomID, r.Coordinate[0], r.Coordinate[1], r.IsCleared)).OrderBy(r => r).ToList();
+
         [Fact]
         public void ARunSavedAndContinuedComesBackWithItsLevelGearCurrenciesAndTalents()
         {
             LoadRun();
+            HideBattleInfo();
             Click(m_Select.Btn_Hard); // the launch on the Hard difficulty
             LandCabin();
+            var cleared = Gen.MainPath1RoomList[0];
+            WalkThroughDoor(Gen.OriginDungRoom, cleared);
+            ClearWaves(cleared);
+            Assert.True(cleared.IsCleared);
             UIManager.UIMInstance.OpenMachineLabByBackpack();
             Frames(30);
             Lab.EquipGearPanle.EquippedWpBox02.OnPointerEnter(new PointerEventData(EventSystem.current));
@@ -117,8 +137,13 @@ namespace Game.Tests
             Assert.Equal(1, m_Talent.CurPAbLevel);
             MidwaySaveManager.Instance.Save(); // as save-and-quit does
             int data = currency.SecDataNum;
+            var rooms = Rooms();
 
+            // The dungeon rebuilt from the save: its rooms at their coordinates, cleared as they were; the robot lands in its origin room.
             Continue();
+            Assert.Equal(rooms, Rooms());
+            LandCabin();
+            Assert.Same(Gen.OriginDungRoom, Robot.RelativeDungRoom);
             Assert.Equal(1, Level.CurSelectLv);
             Assert.Equal(1, LevelAdjuster.InsLevelAdjuster.CurHardLevel);
             Assert.Equal(1, MMDungeonGenerator.MMDGIns.CurLevelIndex);
