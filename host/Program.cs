@@ -133,18 +133,15 @@ namespace Host
                     s_Shared[component.GetType()] = component;
                 }
             }
-            foreach (var (field, target) in s_Wiring)
+            // The wiring (to the scene's object of the target type, where it holds one) and the values, each on its owner "Type.Field".
+            foreach (var (field, value) in s_Wiring.Select(w => (w.Field, (object)s_Shared.GetValueOrDefault(s_Game.GetType(w.Target)))).Concat(s_Values))
             {
                 string owner = field.Substring(0, field.IndexOf('.'));
-                var info = s_Game.GetType(owner).GetField(field.Substring(owner.Length + 1));
-                if (s_Shared.TryGetValue(s_Game.GetType(owner), out var from) && s_Shared.TryGetValue(s_Game.GetType(target), out var to))
-                    info.SetValue(from, info.FieldType == typeof(GameObject) ? to.gameObject : to);
-            }
-            foreach (var (field, value) in s_Values)
-            {
-                string owner = field.Substring(0, field.IndexOf('.'));
-                if (s_Shared.TryGetValue(s_Game.GetType(owner), out var on))
-                    on.GetType().GetField(field.Substring(owner.Length + 1)).SetValue(on, value);
+                if (value != null && s_Shared.TryGetValue(s_Game.GetType(owner), out var on))
+                {
+                    var info = on.GetType().GetField(field.Substring(owner.Length + 1));
+                    info.SetValue(on, value is Component to && info.FieldType == typeof(GameObject) ? to.gameObject : value);
+                }
             }
             foreach (var component in s_Shared.Values.ToList())
                 if (component.GetType().Assembly == s_Game) FillSerializedFields(component, component.transform, 0);
