@@ -629,7 +629,10 @@ public class Automata : BehavAvatar
 
         for (int i = 0; i < MyAbilityList.Count; i++)
         {
-            MyAbilityList[i].OnMyAmOwnerDie();
+            if (MyAbilityList[i])
+            {
+                MyAbilityList[i].OnMyAmOwnerDie();
+            }
         }
 
         if(RelativePlayer)
