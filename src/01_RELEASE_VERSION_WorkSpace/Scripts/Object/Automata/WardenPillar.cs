@@ -67,6 +67,7 @@ public class WardenPillar : Automata
         if (WpWhichILink)
         {
             DespawnCurrentPro();
+            if (WpWhichILink.WpWhichLinkMe == this) WpWhichILink.WpWhichLinkMe = null;
             WpWhichILink = null;
         }
         if (WpWhichLinkMe)
