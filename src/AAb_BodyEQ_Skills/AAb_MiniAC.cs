@@ -70,7 +70,7 @@ namespace BodyEqAAb
         {
             spawnedFvThisTime = KeepSummonFvAct.SpawnedAMThisTime.GetComponent<MiniACFlyingVehicle>();
             MyActivedFVList.Add(spawnedFvThisTime);
-            spawnedFvNum = MyActivedFVList.Count;
+            spawnedFvNum++;
 
             if (TargetObj)
             {
@@ -91,6 +91,7 @@ namespace BodyEqAAb
                 AllFvHasReleased = true;
                 BroadcastNewTargetToAllFv();
                 MyRecycledFVList.Clear();
+                spawnedFvNum = MyActivedFVList.Count;
             }
             else
             {
