@@ -177,7 +177,7 @@ namespace AutomataAbility
 
             AdjustForward();
             
-            MyAutomataOwner.transform.position += CurForwardVec *Time.deltaTime * FlySpeed_ToFlag;
+            MyAutomataOwner.transform.position += CurForwardVec *Time.deltaTime * FlySpeed_Surround;
 
             // 无人机朝向方向
             MyAutomataOwner.ChangeVirtualAmTowardVec(CurForwardVec);    
