@@ -194,6 +194,20 @@ public class AbActJumpMove : BasicAbAction
         {
             StopCoroutine(m_MoveCoro);
             m_MoveCoro = null;
+
+            if (MyEnemy)
+            {
+                MyEnemy.ToggleSelfLogicCollider(true);
+                MyEnemy.ToggleSelfRigiCollider(true);
+                MyEnemy.ToggleSelfBasePointCollider(true);
+                MyEnemy.MyAgent.enabled = true;
+            }
+
+            for (int i = 0; i < NeedYOffsetList.Count; i++)
+            {
+                NeedYOffsetList[i].transform.localPosition = m_OriPosForYOffset[i];
+            }
+            ShadowPart.localPosition = m_OriShadownPos;
         }
 
         if (m_SpawnedInviBuff && MyEnemy && MyEnemy.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive)
