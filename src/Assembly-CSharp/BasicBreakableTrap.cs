@@ -502,6 +502,7 @@ public class BasicBreakableTrap : BasicTrap, IBreakableObj
             ShadowSprite.gameObject.SetActive(true);
         }
         BaseSprite.gameObject.SetActive(true);
+        MyAnimator.enabled = true;
         MyAnimator.Rebind();
         MyAnimator.SetBool(BreakDownBoolName, false);
         MyAnimator.SetBool(BreakProg01BoolName, false);
