@@ -16,6 +16,7 @@ public class GKK36Wreckage : BasicGizmos
             public Transform DrK36StandPos;
         
             protected bool hasDecidedMoveTime;
+            private float? baseMoveTime;
         
             protected Transform TargetBaseTrans;
             protected Vector3 TargetPosition;
@@ -65,7 +66,10 @@ public class GKK36Wreckage : BasicGizmos
                 else if (distanceMultiRatio > 2) {
                 	distanceMultiRatio = 2;
                 }
-                MoveTime *= distanceMultiRatio;
+                if (baseMoveTime == null) {
+                    baseMoveTime = MoveTime;
+                }
+                MoveTime = baseMoveTime.Value * distanceMultiRatio;
                 
                 transform.DOMove(TargetPosition, MoveTime).OnComplete(() => {
                     GizAnimator.SetBool("Stop", true);
