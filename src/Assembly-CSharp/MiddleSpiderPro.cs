@@ -65,14 +65,14 @@ public class MiddleSpiderPro : PiecesGizmos
 				m_LandPos = MainLevelScene.PlayerSc.transform.position;
 				break;
 			case LAND_POS_SELECTER.NEAR_PLAYER_POS:
-				LandPosTran.transform.position = MainLevelScene.PlayerSc.transform.position + new Vector3(Random.Range(MinRange, MaxRange),Random.Range(MinRange, MaxRange), 0);
+				LandPosTran.transform.position = MainLevelScene.PlayerSc.transform.position + Quaternion.Euler(0, 0, Random.Range(0f, 360f)) * Vector3.right * Random.Range(MinRange, MaxRange);
 				// 获取落点前针对是否合法做出预测 不合法循环4次尝试重新随机落点
 				for (int i = 0; i < 4; i++) {
 					if (MainLevelScene.PlayerSc.RelativeDungRoom.IsRoomPosAvailable(LandPosTran.position, 0.1f)) {
 						break;
 					}
 					else {
-						LandPosTran.transform.position = MainLevelScene.PlayerSc.transform.position + new Vector3(Random.Range(MinRange, MaxRange),Random.Range(MinRange, MaxRange), 0);
+						LandPosTran.transform.position = MainLevelScene.PlayerSc.transform.position + Quaternion.Euler(0, 0, Random.Range(0f, 360f)) * Vector3.right * Random.Range(MinRange, MaxRange);
 					}
 				}
 				if (MainLevelScene.PlayerSc.RelativeDungRoom.IsRoomPosAvailable(LandPosTran.position, 0.1f)) {
