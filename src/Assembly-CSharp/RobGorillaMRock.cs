@@ -84,6 +84,9 @@ public class RobGorillaMRock : BreakAbleGizmos
 	}
 
 	protected void StopAndGetReady() {
+		if (MRockState == StateOfMRock.Static) {
+			return;
+		}
 		FlyTw.Pause();
 		FlyTw = null;
 
