@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 public class GearData 
@@ -44,6 +45,8 @@ public class GearData
 
     private byte _quality = 4;
     private byte _mass = 5;
+    private byte[] _typeQuality = new byte[4];
+    private byte[] _typeMass = new byte[4];
 
 
     #region 武器
@@ -615,6 +618,8 @@ public class GearData
         }
 
 
+        _typeQuality[(int)readType] = _quality;
+        _typeMass[(int)readType] = _mass;
         for (int rowI = 1; rowI < ELineArray.Length - 1; rowI++)
         {
             EDataArray[rowI] = ELineArray[rowI].Split('|');
@@ -687,19 +692,19 @@ public class GearData
 
     private void AnaDataAsWeapon(string[] dataStr, ref WeaponData weaponData)
     {
-        weaponData.Mass = int.Parse(dataStr[(int)_mass]);
+        weaponData.Mass = int.Parse(dataStr[(int)_typeMass[(int)READ_TYPE.WEAPON]]);
         weaponData.Dmg = dataStr[(int)_weaponDamage];
         string[] dmgSplit = dataStr[(int)_weaponDamage].Split(DmgSplitChar[0]);
         weaponData.MaxDmg = int.Parse(dmgSplit.Length > 1 ? dmgSplit[1] : dmgSplit[0]);
-        weaponData.AtkSpd = float.Parse(dataStr[(int)_weaponAtkRate]);
-        weaponData.CritChance = float.Parse(dataStr[(int)_weaponCritChance]);
-        weaponData.HeatIncr = float.Parse(dataStr[(int)_weaponHeatIncrease]);
-        weaponData.HeatTime = float.Parse(dataStr[(int)_weaponOverHeatTime]);
-        weaponData.RotateSpeed = float.Parse(dataStr[(int)_weaponRotate]);
-        weaponData.Quality = int.Parse(dataStr[(int)_quality]);
+        weaponData.AtkSpd = float.Parse(dataStr[(int)_weaponAtkRate], CultureInfo.InvariantCulture);
+        weaponData.CritChance = float.Parse(dataStr[(int)_weaponCritChance], CultureInfo.InvariantCulture);
+        weaponData.HeatIncr = float.Parse(dataStr[(int)_weaponHeatIncrease], CultureInfo.InvariantCulture);
+        weaponData.HeatTime = float.Parse(dataStr[(int)_weaponOverHeatTime], CultureInfo.InvariantCulture);
+        weaponData.RotateSpeed = float.Parse(dataStr[(int)_weaponRotate], CultureInfo.InvariantCulture);
+        weaponData.Quality = int.Parse(dataStr[(int)_typeQuality[(int)READ_TYPE.WEAPON]]);
         weaponData.NeedUnlock = dataStr[(int)_weaponNeedUnlock] != string.Empty;
         weaponData.Automatic = int.Parse(dataStr[(int)_weaponAutomatic]);
-        weaponData.SuperHeatCoolTime = float.Parse(dataStr[(int)_weaponSuperHeatCoolDownTime]);
+        weaponData.SuperHeatCoolTime = float.Parse(dataStr[(int)_weaponSuperHeatCoolDownTime], CultureInfo.InvariantCulture);
         switch (int.Parse(dataStr[(int)_weaponAutomatic]))
         {
             case 0:
@@ -722,9 +727,9 @@ public class GearData
     /// <param name="dataStr"></param>
     private void AnaDataAsArmor(string[] dataStr, ref ArmorData armorData)
     {
-        armorData.Mass = int.Parse(dataStr[(int)_mass]);
-        armorData.Quality = int.Parse(dataStr[(int)_quality]);
-        armorData.VoidDamageRate = float.Parse(dataStr[(int)_armorDmgVoidRate]);
+        armorData.Mass = int.Parse(dataStr[(int)_typeMass[(int)READ_TYPE.ARMOR]]);
+        armorData.Quality = int.Parse(dataStr[(int)_typeQuality[(int)READ_TYPE.ARMOR]]);
+        armorData.VoidDamageRate = float.Parse(dataStr[(int)_armorDmgVoidRate], CultureInfo.InvariantCulture);
         armorData.MaxSieldValue = int.Parse(dataStr[(int)_armorMaxShiled]);
         armorData.MaxStructValue = int.Parse(dataStr[(int)_armorMaxMaxStruct]);
         armorData.NeedUnlock = dataStr[(int)_armorNeedUnlock] != string.Empty;
@@ -735,20 +740,20 @@ public class GearData
     /// <param name="dataStr"></param>
     private void AnaDataAsEngine(string[] dataStr, ref EngineData engineData)
     {
-        engineData.Mass = int.Parse(dataStr[(int)_mass]);
-        engineData.Quality = int.Parse(dataStr[(int)_quality]);
+        engineData.Mass = int.Parse(dataStr[(int)_typeMass[(int)READ_TYPE.ENGINE]]);
+        engineData.Quality = int.Parse(dataStr[(int)_typeQuality[(int)READ_TYPE.ENGINE]]);
         engineData.CarryWeight = int.Parse(dataStr[(int)_engineMaxCarryWeight]);
-        engineData.MaxSpeed = float.Parse(dataStr[(int)_engineMaxSpeed]);
-        engineData.MinSpeed = float.Parse(dataStr[(int)_engineMinSpeed]);
+        engineData.MaxSpeed = float.Parse(dataStr[(int)_engineMaxSpeed], CultureInfo.InvariantCulture);
+        engineData.MinSpeed = float.Parse(dataStr[(int)_engineMinSpeed], CultureInfo.InvariantCulture);
         engineData.NeedUnlock = dataStr[(int)_engineNeedUnlock] != string.Empty;
     }
 
     private void AnaDataAsCore(string[] dataStr, ref CoreData coreData)
     {
-        coreData.Mass = int.Parse(dataStr[(int)_mass]);
-        coreData.Quality = int.Parse(dataStr[(int)_quality]);
-        coreData.ElecLimDelta = float.Parse(dataStr[(int)_coreElectricMaxLim]);
-        coreData.ElecRecover = float.Parse(dataStr[(int)_coreElectricRecover]);
+        coreData.Mass = int.Parse(dataStr[(int)_typeMass[(int)READ_TYPE.CORE]]);
+        coreData.Quality = int.Parse(dataStr[(int)_typeQuality[(int)READ_TYPE.CORE]]);
+        coreData.ElecLimDelta = float.Parse(dataStr[(int)_coreElectricMaxLim], CultureInfo.InvariantCulture);
+        coreData.ElecRecover = float.Parse(dataStr[(int)_coreElectricRecover], CultureInfo.InvariantCulture);
         coreData.NeedUnlock = dataStr[(int)_coreNeedUnlock] != string.Empty;
 
     }
