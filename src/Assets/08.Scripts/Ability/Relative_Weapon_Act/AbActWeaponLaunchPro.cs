@@ -466,7 +466,7 @@ public class AbActWeaponLaunchPro : BasicAbAction
             //1.方向vec首先要与baseVec对齐，即大概范围的正中央
             tempBaseVec = Quaternion.AngleAxis(perAngle * i, Vector3.forward) * baseScatterVec1;
             //2.随机正负百分灵敏度角度范围影响
-            float tempOffsetAngle = perAngle * i / 2;
+            float tempOffsetAngle = perAngle / 2;
             float tempOffsetRandomRate
                 = Random.Range(1 - tempAngleRateLimit, 1 + tempAngleRateLimit);
             tempVec = Quaternion.AngleAxis(tempOffsetAngle * tempOffsetRandomRate, Vector3.forward) * tempBaseVec;
