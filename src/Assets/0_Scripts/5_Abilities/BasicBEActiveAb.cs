@@ -820,6 +820,13 @@ public class BasicBEActiveAb : BasicAbility
     {
         GeneralFuncOnSkillEnd();
         SkillReleaseState = StateOfSkillRelease.NotWorking;
+        if (SwitchAnimState == StateOfSwitchAnim.SwitchedState || SwitchAnimState == StateOfSwitchAnim.NegativeSwitch)
+        {
+            if (!CanWalkAfterSwitch) MyPlayerOwner.RecoverCanMoveByGo(this.gameObject);
+            if (!CanRotWAfterSwitch) MyPlayerOwner.RecoverRotWByGo(this.gameObject);
+            if (!CanFlipBodyAfterSwitch) MyPlayerOwner.RecoverFlipBodyByGo(this.gameObject);
+            if (!CanAtkAfterSwitch) MyPlayerOwner.RecoverCanFireByGo(this.gameObject);
+        }
         SwitchAnimState = StateOfSwitchAnim.Origin;
 
         if (PosSwitchAnimStateName != "" && NegSwitchAnimStateName != "")//有才进行替换
