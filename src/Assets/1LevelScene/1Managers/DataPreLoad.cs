@@ -339,6 +339,7 @@ public class DataPreLoad : MonoBehaviour
 			Addressables.Release(m_merchantRoomLoader);
 		}
 
+		EnemyPreList = null;
 		if (m_enemyLoader.IsValid())
 		{
 			Addressables.Release(m_enemyLoader);
@@ -627,7 +628,7 @@ public class DataPreLoad : MonoBehaviour
 	{
 		var styleIconLoader = Addressables.LoadAssetsAsync<Sprite>(
 			//这个List一旦被Assign，它就再也不变了
-			new[] {m_LabSprite, m_LabStyleIcon}
+			new[] {m_LabSprite, m_LabGrayStyleIcon}
 				.AsEnumerable(),
 			obj => { }, Addressables.MergeMode.Union
 		);
