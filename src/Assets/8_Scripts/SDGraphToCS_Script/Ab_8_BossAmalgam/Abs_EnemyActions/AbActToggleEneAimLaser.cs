@@ -27,7 +27,14 @@ public class AbActToggleEneAimLaser : BasicAbAction
     protected override void ExecuteAction()
     {
 
-        MyEnemy.IndieWeaponObj.StartAimLaser();
+        if (TargetToggle)
+        {
+            MyEnemy.IndieWeaponObj.StartAimLaser();
+        }
+        else
+        {
+            MyEnemy.IndieWeaponObj.CancleAimLaser();
+        }
 
     }
 
