@@ -47,6 +47,7 @@ public class AbActSpawnAirStrikeGiz : AbActSpawnGizmos
                 break;
         }
 
+        m_StartPos = m_spawnedPos;
         return Flag;
 
         

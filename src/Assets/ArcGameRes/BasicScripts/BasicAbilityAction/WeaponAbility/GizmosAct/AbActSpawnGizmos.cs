@@ -53,6 +53,7 @@ public class AbActSpawnGizmos : BasicAbAction
 
     //位置相关
     protected Vector3 m_spawnedPos;
+    protected Vector3 m_StartPos;
 
     //Giz相关
     protected List<BasicGizmos> m_SpawnedGizList = new List<BasicGizmos>();
@@ -172,6 +173,7 @@ public class AbActSpawnGizmos : BasicAbAction
         {
             if(MyAvaOwner.RelativeDungRoom)
             {
+                m_StartPos = m_spawnedPos;
                 m_spawnedPos = MyAvaOwner.RelativeDungRoom.RandomGetRoomGroundPos(m_spawnedPos, RandomRadius, 0f);
             }
             else
@@ -223,6 +225,7 @@ public class AbActSpawnGizmos : BasicAbAction
         {
             if (MyAvaOwner.RelativeDungRoom)
             {
+                m_StartPos = m_spawnedPos;
                 m_spawnedPos = MyAvaOwner.RelativeDungRoom.RandomGetRoomGroundPos(m_spawnedPos, RandomRadius, 0f);
             }
         }
@@ -384,7 +387,7 @@ public class AbActSpawnGizmos : BasicAbAction
         {
             if (MyAvaOwner.RelativeDungRoom)
             {
-                m_spawnedPos = MyAvaOwner.RelativeDungRoom.RandomGetRoomGroundPos(m_spawnedPos, RandomRadius, 0f);
+                m_spawnedPos = MyAvaOwner.RelativeDungRoom.RandomGetRoomGroundPos(m_StartPos, RandomRadius, 0f);
             }
             else
             {
