@@ -169,11 +169,11 @@ public class SettingMenu : MonoBehaviour
             MainPauseMenu.InsMenu.OnMenuLevelChange(MainPauseMenu.LEVEL_OF_MENU.Third);
         else
             TitleInterfaceMng.TitleInfMngIns.CurTitleInterfaceModule = TitleInterfaceMng.ModuleOfTitleInterface.OptionDetail;
-        if (m_LastSingleButton != Btn_GameSetting)
+        if (m_LastSingleButton != Btn_GameSetting || CheckEndEvent != null)
         {
             if(!m_LastPage.CheckCanDireQuit(false))
             {
-                CheckEndEvent += ShowGameSetting;
+                CheckEndEvent = ShowGameSetting;
                 m_LastSingleButton = Btn_GameSetting;
                 return;
             }
@@ -203,11 +203,11 @@ public class SettingMenu : MonoBehaviour
             MainPauseMenu.InsMenu.OnMenuLevelChange(MainPauseMenu.LEVEL_OF_MENU.Third);
         else
             TitleInterfaceMng.TitleInfMngIns.CurTitleInterfaceModule = TitleInterfaceMng.ModuleOfTitleInterface.OptionDetail;
-        if (m_LastSingleButton != Btn_GraphSetting)
+        if (m_LastSingleButton != Btn_GraphSetting || CheckEndEvent != null)
         {
             if (!m_LastPage.CheckCanDireQuit(false))
             {
-                CheckEndEvent += ShowGraphSetting;
+                CheckEndEvent = ShowGraphSetting;
                 m_LastSingleButton = Btn_GraphSetting;
                 return;
             }
@@ -237,11 +237,11 @@ public class SettingMenu : MonoBehaviour
             MainPauseMenu.InsMenu.OnMenuLevelChange(MainPauseMenu.LEVEL_OF_MENU.Third);
         else
             TitleInterfaceMng.TitleInfMngIns.CurTitleInterfaceModule = TitleInterfaceMng.ModuleOfTitleInterface.OptionDetail;
-        if (m_LastSingleButton != Btn_SoundSetting)
+        if (m_LastSingleButton != Btn_SoundSetting || CheckEndEvent != null)
         {
             if (!m_LastPage.CheckCanDireQuit(false))
             {
-                CheckEndEvent += ShowSoundSetting;
+                CheckEndEvent = ShowSoundSetting;
                 m_LastSingleButton = Btn_SoundSetting;
                 return;
             }
@@ -271,11 +271,11 @@ public class SettingMenu : MonoBehaviour
             MainPauseMenu.InsMenu.OnMenuLevelChange(MainPauseMenu.LEVEL_OF_MENU.Third);
         else
             TitleInterfaceMng.TitleInfMngIns.CurTitleInterfaceModule = TitleInterfaceMng.ModuleOfTitleInterface.OptionDetail;
-        if (m_LastSingleButton != Btn_KeyBind)
+        if (m_LastSingleButton != Btn_KeyBind || CheckEndEvent != null)
         {
             if (!m_LastPage.CheckCanDireQuit(false))
             {
-                CheckEndEvent += ShowKeySetting;
+                CheckEndEvent = ShowKeySetting;
                 m_LastSingleButton = Btn_KeyBind;
                 return;
             }
@@ -295,8 +295,9 @@ public class SettingMenu : MonoBehaviour
     {
         if (CheckEndEvent != null)
         {
-            CheckEndEvent();
+            CheckEndHandle handler = CheckEndEvent;
             CheckEndEvent = null;
+            handler();
         }
     }
     public void UseDefValue()
