@@ -362,7 +362,7 @@ public class AbAct_EngineTurningDash : BodyEqAbAction
                 break;
             case TypeOfDashOriginVec.NotBehind:
                 //基于前进方向判断：如果没有前进输入，则前进方向即为dash方向
-                if(Vector3.Dot(MyEngine.InputMoveVec,m_curFrontVec) >= 0f)
+                if(MyEngine.InputMoveVec.sqrMagnitude > 0f && Vector3.Dot(MyEngine.InputMoveVec,m_curFrontVec) >= 0f)
                 {
                     m_InputDashVec = MyEngine.InputMoveVec;
                 }
@@ -582,7 +582,7 @@ public class AbAct_EngineTurningDash : BodyEqAbAction
             m_InputDashVec = MyEngine.VirtualInputVec;
         }
 
-        m_CurDashVec = Vector3.RotateTowards(m_CurDashVec, m_InputDashVec, OriDashRotateSpd*Time.deltaTime, 0);
+        m_CurDashVec = Vector3.RotateTowards(m_CurDashVec, m_InputDashVec, DashRotateSpd*Time.deltaTime, 0);
     }
 
     protected virtual void EnterBrakeStage()
