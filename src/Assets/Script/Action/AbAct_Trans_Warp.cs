@@ -154,11 +154,12 @@ public class AbActBodyEq_Trans_Warp : BodyEqAbAction
     /// </summary>
     protected void CheckWarpWithRay(float addDis)
     {
+        float requestedDis = m_ActuTransportDis;
         m_crossRight = Vector3.Cross(m_CurTransVec, Vector3.forward).normalized * m_RelCollider.radius;
         m_startPosArr[0] = MyPlayer.transform.position;
         m_startPosArr[1] = MyPlayer.transform.position + m_crossRight;
         m_startPosArr[2] = MyPlayer.transform.position - m_crossRight;
-        m_actuWorkDis = MaxTransportDis + addDis;
+        m_actuWorkDis = requestedDis + addDis;
         float m_diss = m_actuWorkDis + 100f;
         int rayGetTheMaxDisId = -1;
 
@@ -180,7 +181,7 @@ public class AbActBodyEq_Trans_Warp : BodyEqAbAction
             }
         }
 
-        m_ActuTransportDis = rayGetTheMaxDisId != -1 ? m_ActuTransportDis :  MaxTransportDis;
+        m_ActuTransportDis = rayGetTheMaxDisId != -1 ? m_ActuTransportDis :  requestedDis;
         if (rayGetTheMaxDisId != -1)
         {
             if (m_ActuTransportDis > m_RelCollider.radius + 0.1f)
@@ -195,7 +196,7 @@ public class AbActBodyEq_Trans_Warp : BodyEqAbAction
         }
         else
         {
-            m_ActuTransportDis = MaxTransportDis;
+            m_ActuTransportDis = requestedDis;
         }
 
         m_endPos = MyPlayer.transform.position + m_ActuTransportDis * m_CurTransVec +
