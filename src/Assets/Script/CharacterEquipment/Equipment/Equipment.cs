@@ -475,6 +475,8 @@ public class Equipment : BasicObj
         OnProHitAvaLocPAbList.Clear();
         OnDmgEnemyLocPAbList.Clear();
         OnKillEnermyLocPAbList.Clear();
+        OnProHitAandOPAbList.Clear();
+        OnProRecyclePAbList.Clear();
 
         OnStoreWeaponLocPAbList.Clear();
         OnOpenWeaponLocPAbList.Clear();
