@@ -398,8 +398,8 @@ public class PiecesGizmos : BasicGizmos
             m_ExpectGroundHeight = centerPosition.y + UnityEngine.Random.Range(CurGizmovementOption.MinHeight, CurGizmovementOption.MaxHeight);
             m_SpdOfG = Vector3.Project(m_CurrentOri, Vector3.up).y;
             m_CurrentOri = Vector3.Project(m_CurrentOri, Vector3.right);
-            m_TargetMoveTime = UnityEngine.Random.Range(CurGizmovementOption.MinMoveTime, CurGizmovementOption.MaxMoveTime);
         }
+        m_TargetMoveTime = UnityEngine.Random.Range(CurGizmovementOption.MinMoveTime, CurGizmovementOption.MaxMoveTime);
 
         BaseSprite.sortingOrder = -5;
     }
@@ -420,6 +420,7 @@ public class PiecesGizmos : BasicGizmos
         m_CurrentOri = transform.up * m_CurSpd;
         m_SpdOfG = Vector3.Project(m_CurrentOri, Vector3.up).y;
         m_CurrentOri = Vector3.Project(m_CurrentOri, Vector3.right);
+        m_TargetMoveTime = UnityEngine.Random.Range(CurGizmovementOption.MinMoveTime, CurGizmovementOption.MaxMoveTime);
         BaseSprite.sortingOrder = baseObj.BaseSprite.GetComponent<SpriteRenderer>().sortingOrder + 1;
     }
 
