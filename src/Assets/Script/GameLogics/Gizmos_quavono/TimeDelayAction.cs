@@ -20,6 +20,8 @@ public class TimeDelayActionGiz : BreakAbleGizmos
     /// </summary>
     protected bool startTimingFlag = true;
 
+    private Coroutine delayActCoroutine;
+
     /// <summary>
     /// 判断是否通过动画
     /// </summary>
@@ -43,7 +45,7 @@ public class TimeDelayActionGiz : BreakAbleGizmos
         base.InitialGizOnSpawned();
         ThePAb.InitAsLocPAbByPrefab<BasicAvatar>(MyOwner);
         if(startTimingFlag)
-            StartCoroutine(DelayAct());
+            delayActCoroutine = StartCoroutine(DelayAct());
     }
 
     protected virtual IEnumerator DelayAct()
@@ -63,7 +65,7 @@ public class TimeDelayActionGiz : BreakAbleGizmos
     protected override void OnBreakDown()
     {
         base.OnBreakDown();
-        StopCoroutine(DelayAct());
+        if (delayActCoroutine != null) StopCoroutine(delayActCoroutine);
     }
 
     public override void SpecialAnimAction()
