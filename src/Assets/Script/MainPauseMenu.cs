@@ -357,6 +357,11 @@ public class MainPauseMenu : MonoBehaviour, IUIModuleSwitcher
     }
     protected void BtnAction_GiveUp_RejectBtn()
     {
+        if (m_InputCheckInGiveUpConfirmPanel != null)
+        {
+            StopCoroutine(m_InputCheckInGiveUpConfirmPanel);
+            m_InputCheckInGiveUpConfirmPanel = null;
+        }
         InsMenu.m_curMenuLevel = LEVEL_OF_MENU.Primary;
         if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.Controller)
         {
@@ -461,6 +466,11 @@ public class MainPauseMenu : MonoBehaviour, IUIModuleSwitcher
     }
     protected void BtnAct_Quit_Reject()
     {
+        if (_inputCoroInQuit != null)
+        {
+            StopCoroutine(_inputCoroInQuit);
+            _inputCoroInQuit = null;
+        }
         InsMenu.m_curMenuLevel = LEVEL_OF_MENU.Primary;
         if (InputManager.Ins.InputEquipmentType == InputManager.TypeOfInputEquipment.Controller)
         {
