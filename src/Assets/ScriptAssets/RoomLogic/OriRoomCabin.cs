@@ -121,7 +121,6 @@ public class OriRoomCabin : BasicGizmos
         BodyAnim.SetTrigger("OpenDoor");
         DoorAnim.gameObject.SetActive(true);
         StartCoroutine(WaitForDoorOpened());
-        MainLevelScene.Instance.OnCompletePlayerStage(MainLevelScene.PartOfGame.InDungeon, MMDungeonGenerator.MMDGIns.CurLevelIndex == 1, true);
         MyOriRoom.PlayPreHeatBGM();
     }
     #endregion
