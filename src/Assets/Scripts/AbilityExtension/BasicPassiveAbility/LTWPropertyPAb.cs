@@ -222,6 +222,8 @@ public class LTWPropertyPAb : BasicPassiveAbility
                 //按照 实例 移除buff
                 MyAvaOwner.RemoveBuffByIns(m_SpawnedBuffList[i], Buff.TypeOfEnding.NaturalEnding);
             }
+
+            m_SpawnedBuffList.Clear();
         }
     }
 
