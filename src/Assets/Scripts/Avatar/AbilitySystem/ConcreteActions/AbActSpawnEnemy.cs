@@ -179,8 +179,6 @@ public class AbActSpawnEnemy : BasicAbAction
                     /*房间点吸附过去*/
                     m_ActuSpawnPos = MyEnemy.RelativeDungRoom.RandomGetRoomGroundPos(MyEnemy.transform.position,5,TargetRadius);
                 }
-
-                m_ActuSpawnPos = SpawnTrans.position;
             }
             /*多点召唤*/
             else
