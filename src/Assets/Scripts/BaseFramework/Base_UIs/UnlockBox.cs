@@ -209,7 +209,8 @@ public class UnlockBox : CustomButton, ICancelHandler
                 break;
             }
 
-            _passedHoldTime += Time.deltaTime;
+            _passedHoldTime += Time.unscaledDeltaTime;
+            yield return null;
         }
 
         if (!m_IsInTimeBreak && m_ClickFromHere && InterEffectByLockState && UnlockState == StateOfUnlock.Locked
@@ -245,7 +246,8 @@ public class UnlockBox : CustomButton, ICancelHandler
                 break;
             }
 
-            _passedHoldTime += Time.deltaTime;
+            _passedHoldTime += Time.unscaledDeltaTime;
+            yield return null;
         }
 
         do
