@@ -399,7 +399,7 @@ public class RActSpawnLoot : RoomActions.BasicRoomAction
         {
             ChooseLootDropPos();
         }
-        Vector3 dropPos = LootBoxDropPos.position;
+        Vector3 dropPos = LootBoxDropPos ? LootBoxDropPos.position : Vector3.zero;
         if (IsBossType)
         {
             dropPos += new Vector3(UnityEngine.Random.Range(-2, 2), UnityEngine.Random.Range(-2, 2), 0f);
@@ -474,13 +474,13 @@ public class RActSpawnLoot : RoomActions.BasicRoomAction
             LootCurrencyInfo tempLootCurrencyInfo = new LootCurrencyInfo();
             if (Random.value >= 0.5f)
             {
-                tempLootLimitInfo = NRoomSMLootBaseValueList[tempLevel];
+                tempLootLimitInfo = NRoomSMLootBaseValueList[Mathf.Min(tempLevel, NRoomSMLootBaseValueList.Count - 1)];
                 tempLootCurrencyInfo.CurrencyNum = Mathf.RoundToInt(Random.Range(tempLootLimitInfo.LowerLim, tempLootLimitInfo.UpperLim) * 1.5f);
                 tempLootCurrencyInfo.CurrencyType = CurrencyMng.TypeOfCurrency.SyntheticMetal;
             }
             else
             {
-                tempLootLimitInfo = NRoomSDLootBaseValueList[tempLevel];
+                tempLootLimitInfo = NRoomSDLootBaseValueList[Mathf.Min(tempLevel, NRoomSDLootBaseValueList.Count - 1)];
                 tempLootCurrencyInfo.CurrencyNum = Mathf.RoundToInt(Random.Range(tempLootLimitInfo.LowerLim, tempLootLimitInfo.UpperLim) * 1.5f);
                 tempLootCurrencyInfo.CurrencyType = CurrencyMng.TypeOfCurrency.SecrectData;
             }
