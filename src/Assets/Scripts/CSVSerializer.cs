@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -8,7 +9,12 @@ public class CSVSerializer : MonoBehaviour
 {
     public static object[] Deserialize(string text, Type _type, char separator = ',')
     {
-        return (object[])CreateArray(_type, ParseCSV(text, separator));
+        Array arr = (Array)CreateArray(_type, ParseCSV(text, separator));
+        if (arr is object[] objs)
+            return objs;
+        object[] result = new object[arr.Length];
+        Array.Copy(arr, result, arr.Length);
+        return result;
     }
 
     private static object CreateArray(Type type, List<string[]> rows)
@@ -93,7 +99,7 @@ public class CSVSerializer : MonoBehaviour
                     }
                     else
                     {
-                        seVal = Convert.ChangeType(spArray[i], classType);
+                        seVal = Convert.ChangeType(spArray[i], classType, CultureInfo.InvariantCulture);
                     }
                     values.SetValue(seVal, i);
                 }
@@ -112,7 +118,7 @@ public class CSVSerializer : MonoBehaviour
                     fieldinfo.FieldType == typeof(long) ||
                     fieldinfo.FieldType == typeof(short))
                 {
-                    float v2 = (float)Convert.ChangeType(value, typeof(float));
+                    float v2 = (float)Convert.ChangeType(value, typeof(float), CultureInfo.InvariantCulture);
                     fieldinfo.SetValue(v, Convert.ChangeType(v2, fieldinfo.FieldType));
                     return;
                 }
@@ -141,7 +147,7 @@ public class CSVSerializer : MonoBehaviour
                 fieldinfo.SetValue(v, value ?? string.Empty);
             }
             else
-                fieldinfo.SetValue(v, Convert.ChangeType(value, fieldinfo.FieldType));
+                fieldinfo.SetValue(v, Convert.ChangeType(value, fieldinfo.FieldType, CultureInfo.InvariantCulture));
         }
     }
 
