@@ -513,7 +513,7 @@ public class BasicAbAction : MonoBehaviour
 
         // 检测是否拥有者存活
         bool ifNeedOwnerAlive = true;
-        if(ifHasAvaOwner && IfNeedOwnerAlive)
+        if(ifHasAvaOwner && IfNeedOwnerAlive && MyAvaOwner != null)
         {
             if (MyAvaOwner.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Dead)
             {
