@@ -100,7 +100,7 @@ public class ShieldAction : BasicUI
                 }
                 else if(index >= MainLevelScene.PlayerSc.MaxShieldValue)
                 {
-                    index = MainLevelScene.PlayerSc.MaxShieldValue;
+                    index = MainLevelScene.PlayerSc.ShieldValue;
                 }
                 else if(index >= MainLevelScene.PlayerSc.ShieldValue)
                 {
