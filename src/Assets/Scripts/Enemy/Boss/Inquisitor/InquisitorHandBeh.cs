@@ -40,7 +40,7 @@ public class InquisitorHand_ElectricHand : InquisitorHand
 
         do
         {
-            passedTime += Time.fixedDeltaTime;
+            passedTime += Time.deltaTime;
             yield return null;
         } while (passedTime < m_WorkTime);
 
@@ -131,10 +131,8 @@ public class InquisitorHand_Drill : InquisitorHand
     }
     public override void ActiveAndGetReady()
     {
-        CellAct.OnSummonComplete += () =>
-        {
-            m_RelInquisitor.WaveActionComplete(HandSide, CellAct.DestroyBreak, true);
-        };
+        CellAct.OnSummonComplete -= OnCellSummonComplete;
+        CellAct.OnSummonComplete += OnCellSummonComplete;
 
         switch (HandSide)
         {
@@ -147,6 +145,10 @@ public class InquisitorHand_Drill : InquisitorHand
         }
 
         base.ActiveAndGetReady();
+    }
+    private void OnCellSummonComplete()
+    {
+        m_RelInquisitor.WaveActionComplete(HandSide, CellAct.DestroyBreak, true);
     }
 }
 //宗教裁判长同步击杀手臂
@@ -499,6 +501,9 @@ public class InquisitorHand_PunchHand : BossBodyPartEnemy
         }
         m_CoroShutdown = null;
 
+        m_TurnEndMarkEvent.StandbyActionGroup.Remove(MarkOneTurnComplete);
+        m_TurnEndMarkEvent.StandbyActionGroup.Remove(SyncAtkComplete);
+
         AbleToSpawnDmg = true;
         SyncState = SYNC_STATE.NORMAL;
         StartSyncAtk = false;
@@ -745,6 +750,7 @@ public class Inquisitor_Drill : Enemy
         LogicCollider.SetActive(true);
 
         RemoveBuffByIns(m_SpawnedInviBuff, Buff.TypeOfEnding.NaturalEnding);
+        m_SpawnedInviBuff = null;
     }
 
     protected override void OnDespawned()
