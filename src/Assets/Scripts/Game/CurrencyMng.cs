@@ -188,20 +188,20 @@ public class CurrencyMng : MonoBehaviour, IMidwaySaveable
         switch (type)
         {
             case EquipmentType.Weapon: //武器
-                              Mathf.RoundToInt(RefreshGearBasePrice * WeaponParam);
+                finalPrice = Mathf.RoundToInt(RefreshGearBasePrice * WeaponParam);
                 break;
             case EquipmentType.Armor: //装甲
-                Mathf.RoundToInt(RefreshGearBasePrice * ArmorParam);
+                finalPrice = Mathf.RoundToInt(RefreshGearBasePrice * ArmorParam);
                 break;
             case EquipmentType.Engine: //引擎
-                Mathf.RoundToInt(RefreshGearBasePrice * EngineParam);
+                finalPrice = Mathf.RoundToInt(RefreshGearBasePrice * EngineParam);
                 break;
             case EquipmentType.Core: //核心
-                Mathf.RoundToInt(RefreshGearBasePrice * CoreParam);
+                finalPrice = Mathf.RoundToInt(RefreshGearBasePrice * CoreParam);
                 break;
         }
 
-        return 500;
+        return finalPrice;
     }
 
     //回收装备可以获得的货币数量
