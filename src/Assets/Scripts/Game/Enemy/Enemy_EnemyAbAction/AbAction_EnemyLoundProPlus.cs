@@ -46,7 +46,7 @@ namespace EnemyAbility
                 LaunchPos = LaunchPosList[m_CurLaunchPosIndex];
                 AssignedLaunchPos = LaunchPos;
                 //Spawn用位置
-                if (LaunchEffectPre)
+                if (LaunchEffectPre && EffectPosList.Length > m_CurLaunchPosIndex)
                 {
                     EffectSpawnTrans = EffectPosList[m_CurLaunchPosIndex];
                 }
