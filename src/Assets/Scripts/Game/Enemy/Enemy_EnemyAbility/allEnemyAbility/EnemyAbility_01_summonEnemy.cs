@@ -149,17 +149,17 @@ namespace EnemyAbility
                 {
                     m_TempEnemy.Remove(theEnemy);
                 }
-                if (HasSummonedAliveEnemyList.Contains(theEnemy))
-                    HasSummonedAliveEnemyList.Remove(theEnemy);
-                if (OnSummonedEnemyDead != null)
+            }
+            if (HasSummonedAliveEnemyList.Contains(theEnemy))
+                HasSummonedAliveEnemyList.Remove(theEnemy);
+            if (OnSummonedEnemyDead != null)
+            {
+                OnSummonedEnemyDead(theEnemy);
+                
+                //是否激活后清除后续订阅事件
+                if (ClearEndEventAfterExeIt)
                 {
-                    OnSummonedEnemyDead(theEnemy);
-                    
-                    //是否激活后清除后续订阅事件
-                    if (ClearEndEventAfterExeIt)
-                    {
-                        OnSummonedEnemyDead = null;
-                    }
+                    OnSummonedEnemyDead = null;
                 }
             }
         }
