@@ -62,7 +62,10 @@ public class AbActChangeElecV : BasicAbAction
                 default:
                     if (IfNeedEnoughElec)
                     {
-                        if (MyPlayer.ElectricityValue < MyPlayer.CurElecMaxLim * DeltaElecV)
+                        var needElec = DeltaElecType == TypeOfDeltaV.ByFixedValue ? DeltaElecV
+                            : DeltaElecType == TypeOfDeltaV.BySkillElecCostValue ? SkillElecCost
+                            : MyPlayer.CurElecMaxLim * DeltaElecV;
+                        if (MyPlayer.ElectricityValue < needElec)
                         {
                             isMeet = false;
                         }
