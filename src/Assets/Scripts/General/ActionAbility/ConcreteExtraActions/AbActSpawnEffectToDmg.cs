@@ -129,6 +129,8 @@ public class AbActSpawnEffectToDmg : BasicAbAction
     {
         base.ExecuteAction();
 
+        FinalHpRateV = RateAboutDmg;
+
         if (TheTaretAva.ClassType == BasicAvatar.TypeOfClass.Enemy)
         {
             switch ((TheTaretAva as Enemy).EnemyTotalClass)
