@@ -60,7 +60,7 @@ public class AbActDespawnEnemy : BasicAbAction
 
     protected override bool CheckSpecificExtraCond()
     {
-        if(!EnemyListSource && !TargetEnemy)
+        if(RecycleSource != RECYCLE_SOURCE.BEHAVIOUR_TREE && !EnemyListSource && !TargetEnemy)
         {
             return false;
         }
@@ -96,11 +96,11 @@ public class AbActDespawnEnemy : BasicAbAction
                                 switch (AdditEffectSortOrder)
                                 {
                                     case ADDIT_EFFECT_SORT_ORDER.COVER_ENEMY:
-                                        effInst.AssignSpriteRenderSort(EnemyListSource.HasSummonedAliveEnemyList[0].BaseSprite.sortingOrder + 5);
+                                        effInst.AssignSpriteRenderSort(EnemyListSource.HasSummonedAliveEnemyList[i].BaseSprite.sortingOrder + 5);
                                             
                                         break;
                                     case ADDIT_EFFECT_SORT_ORDER.UNDER_ENEMY:
-                                        effInst.AssignSpriteRenderSort(EnemyListSource.HasSummonedAliveEnemyList[0].BaseSprite.sortingOrder - 5);
+                                        effInst.AssignSpriteRenderSort(EnemyListSource.HasSummonedAliveEnemyList[i].BaseSprite.sortingOrder - 5);
                                             
                                         break;
                                     case ADDIT_EFFECT_SORT_ORDER.FIXED:
@@ -108,7 +108,7 @@ public class AbActDespawnEnemy : BasicAbAction
                                             
                                         break;
                                 }
-                                effInst.transform.position = EnemyListSource.HasSummonedAliveEnemyList[0].transform.position;
+                                effInst.transform.position = EnemyListSource.HasSummonedAliveEnemyList[i].transform.position;
                             }
 
                             EnemyListSource.HasSummonedAliveEnemyList[i].RecycleByRecycleAction(m_DirectDespawn);
@@ -201,11 +201,11 @@ public class AbActDespawnEnemy : BasicAbAction
                                 switch (AdditEffectSortOrder)
                                 {
                                     case ADDIT_EFFECT_SORT_ORDER.COVER_ENEMY:
-                                        effInst.AssignSpriteRenderSort(BTspawnList[0].BaseSprite.sortingOrder + 5);
+                                        effInst.AssignSpriteRenderSort(BTspawnList[i].BaseSprite.sortingOrder + 5);
                                             
                                         break;
                                     case ADDIT_EFFECT_SORT_ORDER.UNDER_ENEMY:
-                                        effInst.AssignSpriteRenderSort(BTspawnList[0].BaseSprite.sortingOrder - 5);
+                                        effInst.AssignSpriteRenderSort(BTspawnList[i].BaseSprite.sortingOrder - 5);
                                             
                                         break;
                                     case ADDIT_EFFECT_SORT_ORDER.FIXED:
@@ -213,7 +213,7 @@ public class AbActDespawnEnemy : BasicAbAction
                                             
                                         break;
                                 }
-                                effInst.transform.position = BTspawnList[0].transform.position;
+                                effInst.transform.position = BTspawnList[i].transform.position;
                             }
 
                             BTspawnList[i].RecycleByRecycleAction(m_DirectDespawn);
@@ -368,6 +368,32 @@ public class AbActDespawnEnemy : BasicAbAction
             else
             {
                 TargetEnemy.RecycleByRecycleAction(m_DirectDespawn);
+            }
+        }
+
+        if(RecycleSource == RECYCLE_SOURCE.BEHAVIOUR_TREE)
+        {
+            var BTspawnList = MyEnemy.MyBT.GetVariable(BTreeListName).GetValue() as List<Enemy>;
+            if(IsRecycleByEnemyEffect || !ByRecycleActionWithDely)
+            {
+                while(BTspawnList.Count != 0)
+                {
+                    if(IsRecycleByEnemyEffect)
+                    {
+                        BTspawnList[0].DespawnByTransportEffect();
+                    }
+                    else
+                    {
+                        BTspawnList[0].RecycleByRecycleAction(m_DirectDespawn);
+                    }
+                }
+            }
+            else
+            {
+                for (int i = 0; i < BTspawnList.Count; i++)
+                {
+                    BTspawnList[i].RecycleByRecycleAction(m_DirectDespawn);
+                }
             }
         }
 
