@@ -368,6 +368,10 @@ public class UIManager : MonoBehaviour
             {
                 m_WorkingModuleList.Last.Value.OnEnterThisModule();
             }
+            else
+            {
+                VirtualCursorManager.VCursorMngIns.LeaveUIModule();
+            }
         }
         if (m_WorkingModuleList.Count == 0)
         {
