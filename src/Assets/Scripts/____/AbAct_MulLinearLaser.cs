@@ -451,7 +451,7 @@ public class AbActMulLinearLaser : AbActEnemyLaunchPro
             Vector3.Distance(LaserEffectStartPos.position, LinePropertyList[index].GroundHitPos.position),
             LaserWidth);
 
-        while (_curSpawnedProDisList[index] <= _curDisList[index])
+        while (GroundProSpawnBreak > 0f && _curSpawnedProDisList[index] <= _curDisList[index])
         {
             TheProPre = MainPartObj;
             AssignedLaunchPos.position =
