@@ -315,6 +315,10 @@ public class AbActSummonAm : BasicAbAction
             {
                 SummonedAndAliveAmList[0].Death();
             }
+            else
+            {
+                SummonedAndAliveAmList.RemoveAt(0);
+            }
         }
 
         this.SummonedAndAliveAmList.Clear();
