@@ -25,7 +25,7 @@ public class SpecialStateBuff : Buff
             SpecialStateType = sourceSBuff.SpecialStateType;
             DurationTime = sourceSBuff.DurationTime;
         }
-        if (durationTime <= 0f) { DurationTime = 0.5f; }
+        if (DurationTime <= 0f) { DurationTime = 0.5f; }
     }
 
     public override void StartTheBuff() {
