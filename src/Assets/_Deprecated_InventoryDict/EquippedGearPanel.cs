@@ -769,7 +769,8 @@ public class EquippedGearPanel : MonoBehaviour, IUIModuleSwitcher, IMidwaySaveab
         {
             EquippedGearDetailPanel.ShowEqDetailInfo(0, Equipment.EquipmentType.Weapon);
             EquippedGearDetailPanel.ClearRecycleInfor();
-            MachineLabUI.PayloadChange(MainLevelScene.PlayerSc.TotalMass + CurSelectedInvenBox.StoredEquipment.Mass, m_expectMaxPayload);
+            if (CurSelectedInvenBox)
+                MachineLabUI.PayloadChange(MainLevelScene.PlayerSc.TotalMass + CurSelectedInvenBox.StoredEquipment.Mass, m_expectMaxPayload);
         }
         else
         {
