@@ -58,6 +58,7 @@ public class MusicObj : BasicAudioObj
 
 		PassedTimeInOneLoop = 0f;
 		RemainTimeInOneLoop = CorrectedLoopTime;
+		WaitForLoopEndFlag = false;
 	}
 
 	#region Update
