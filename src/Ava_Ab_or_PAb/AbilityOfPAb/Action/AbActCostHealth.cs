@@ -28,9 +28,10 @@ public class AbActCostHealth : BasicAbAction
     protected override bool CheckSpecificExtraCond()
     {
         bool returnBool = true;
-        m_ShieldV = Mathf.CeilToInt(MyAvaOwner.MaxShieldValue * ShieldRate);
-        m_StructV = Mathf.CeilToInt(MyAvaOwner.MaxStructValue * StructRate);
-        m_TotalV = Mathf.CeilToInt((MyAvaOwner.MaxShieldValue + MyAvaOwner.MaxStructValue) * TotalHPRate);
+        bool byFixed = ValueType == TypeOfValue.ByFixedValue;
+        m_ShieldV = Mathf.CeilToInt(byFixed ? ShieldRate : MyAvaOwner.MaxShieldValue * ShieldRate);
+        m_StructV = Mathf.CeilToInt(byFixed ? StructRate : MyAvaOwner.MaxStructValue * StructRate);
+        m_TotalV = Mathf.CeilToInt(byFixed ? TotalHPRate : (MyAvaOwner.MaxShieldValue + MyAvaOwner.MaxStructValue) * TotalHPRate);
         switch (CostHealthType)
         {
             case BasicAvatar.TypeOfDmgOrHeal.OnlyShield:
