@@ -331,7 +331,7 @@ public class BasicArmor : BodyEquipment
             RelativePlayer.CalculateMoveSpeedPunishment();
             OnShieldHurt();
             StructHurt<T>(sourceObj, delta);
-            RelativePlayer.TriggerOnShieldHurtPAb<T>(sourceObj, BasicAvatar.TypeOfDmgOrHeal.OnlyShield, RelativePlayer.ShieldValue);
+            RelativePlayer.TriggerOnShieldHurtPAb<T>(sourceObj, BasicAvatar.TypeOfDmgOrHeal.OnlyShield, damageV - delta);
         }
 
         RelativePlayer.CalculateHPRate();
