@@ -56,6 +56,11 @@ public class BasicEnemyUI : BasicUI
     public override void OnDespawned()
     {
         base.OnDespawned();
+        if (m_Timer != null)
+        {
+            StopCoroutine(m_Timer);
+            m_Timer = null;
+        }
     }
 
     /// <summary>
