@@ -54,7 +54,8 @@ public class AbActMoveToTargetPos : BasicAbAction
     public override void FailureAction()
     {
         base.FailureAction();
-        TranToMove.position = m_OriPos;
+        if (ResetPosOnFailOrSus)
+            TranToMove.position = m_OriPos;
         if (m_MoveCoro != null)
         {
             StopCoroutine(m_MoveCoro);
@@ -65,7 +66,8 @@ public class AbActMoveToTargetPos : BasicAbAction
     public override void SuspendAction()
     {
         base.SuspendAction();
-        TranToMove.position = m_OriPos;
+        if (ResetPosOnFailOrSus)
+            TranToMove.position = m_OriPos;
         if (m_MoveCoro != null)
         {
             StopCoroutine(m_MoveCoro);
