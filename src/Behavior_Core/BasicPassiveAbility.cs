@@ -744,7 +744,9 @@ public class BasicPassiveAbility : BasicAbility
                 break;
             case TypeOfTriggerAction.OnOwnerGetHeal:
             case TypeOfTriggerAction.OnOwnerProEliPro:
+                break;
             case TypeOfTriggerAction.OnPlayerWeaponCharge:
+                MyPlayerOwner.RemoveOnWeaponChargePAb(this);
                 break;
             case TypeOfTriggerAction.OnRoomInBattle:
                 MyPlayerOwner.RemoveOnMyRoomInBattlePAb(this);
