@@ -129,7 +129,7 @@ public class AbActMoveToPlayerPos : BasicAbAction
 
 
 
-                if (shouldBe > playerAngel && shouldBe * angelAddon >= 0)//addon过大并位于同一侧
+                if (Mathf.Abs(angelAddon) > Mathf.Abs(playerAngel))//addon过大并位于同一侧
                 {
                     angelAddon = playerAngel;
                 }
@@ -420,19 +420,35 @@ public class AbActMoveToPlayerPos : BasicAbAction
     public override void FailureAction()
     {
         base.FailureAction();
+        if (m_CoroTriggerDely != null)
+        {
+            StopCoroutine(m_CoroTriggerDely);
+            m_CoroTriggerDely = null;
+            MyEnemy.MyAgent.enabled = true;
+        }
         if (m_CoroActuWork != null)
         {
             StopCoroutine(m_CoroActuWork);
             m_CoroActuWork = null;
+            m_PassedTime = 0;
+            MyEnemy.MyAgent.enabled = true;
         }
     }
     public override void SuspendAction()
     {
         base.SuspendAction();
+        if (m_CoroTriggerDely != null)
+        {
+            StopCoroutine(m_CoroTriggerDely);
+            m_CoroTriggerDely = null;
+            MyEnemy.MyAgent.enabled = true;
+        }
         if (m_CoroActuWork != null)
         {
             StopCoroutine(m_CoroActuWork);
             m_CoroActuWork = null;
+            m_PassedTime = 0;
+            MyEnemy.MyAgent.enabled = true;
         }
     }
     public void UpdatePosInfor(Transform leftTop, Transform rightBottom)
