@@ -73,6 +73,10 @@ public class AbActMoveToTargetTransform : BasicAbAction
                 {
                     MyAvaOwner.transform.position = m_PathCarrier.corners[m_CurIndex];
                     m_CurIndex++;
+                    if (m_CurIndex < m_PathCarrier.corners.Length)
+                    {
+                        m_MoveDir = (m_PathCarrier.corners[m_CurIndex] - MyAvaOwner.transform.position).normalized;
+                    }
                 }
                 else
                 {
@@ -89,6 +93,10 @@ public class AbActMoveToTargetTransform : BasicAbAction
             direction = direction.normalized;
             while (Vector3.Distance(MyAvaOwner.transform.position, TargetTran.position) > 0.1f)
             {
+                if (UseOwnerMoveSpeed)
+                {
+                    m_ActuMoveSpd = MyAvaOwner.CurMoveSpeed;
+                }
                 m_MoveDisThisTime = m_ActuMoveSpd * direction * Time.deltaTime;
                 MyAvaOwner.transform.position += m_MoveDisThisTime;
                 Vector3 tempV3 = TargetTran.position - MyAvaOwner.transform.position;
