@@ -730,6 +730,9 @@ namespace Projectile
                     }
                     else
                     {
+                        endPos = rayStartPositon + rayOrient * RayMaxDistance;
+                        CurrentImpactInfor.ContinueBouncy = false;
+                        CurrentImpactInfor.EndPosition = endPos;
                         if (!CanThrough)//如果可以穿透则不需要
                         {
                             curAvaDis = Vector3.Distance(rayStartPositon, tAvaPos);
@@ -767,6 +770,12 @@ namespace Projectile
                     {
                         isCorrectImpact = true;
                         endPos = transform.position + rayOrient * 0.1f;
+                        CurrentImpactInfor.ContinueBouncy = false;
+                        CurrentImpactInfor.EndPosition = endPos;
+                    }
+                    else if (!isCorrectImpact)
+                    {
+                        endPos = rayStartPositon + rayOrient * RayMaxDistance;
                         CurrentImpactInfor.ContinueBouncy = false;
                         CurrentImpactInfor.EndPosition = endPos;
                     }
