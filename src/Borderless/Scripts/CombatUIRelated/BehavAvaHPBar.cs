@@ -144,8 +144,8 @@ public class BehavAvaHPBar : BasicBattleInfoUI
 
         ShieldBar.fillAmount = MaxShieldV == 0 ? 0 : (float)MyBehavAva.ShieldValue / (float)MaxShieldV;
         StructBar.fillAmount = MaxStructV == 0 ? 0 : (float)MyBehavAva.StructValue / (float)MaxStructV;
-        StructEffectBar.fillAmount = StructBar.fillAmount;
-        ShieldEffectBar.fillAmount = ShieldBar.fillAmount;
+        if (StructEffectBar) StructEffectBar.fillAmount = StructBar.fillAmount;
+        if (ShieldEffectBar) ShieldEffectBar.fillAmount = ShieldBar.fillAmount;
     }
 
     public void SetHPBarInvisible() {
