@@ -683,7 +683,7 @@ public class AbActAmLaunchPro : BasicAbAction
             tempOriToward = Quaternion.AngleAxis(ProSpreadAngle * i, Vector3.forward) * dirMin;
 
             //每次随机至少保证每个射线在自己应该的区域内
-            float tempAngleToEdge = ProSpreadAngle * i / 2.0f;
+            float tempAngleToEdge = ProSpreadAngle / 2.0f;
             float randomOffsetRate = Random.Range(1f - maxOffset, 1f + maxOffset);
             tempSpreadVec = Quaternion.AngleAxis(tempAngleToEdge * randomOffsetRate, Vector3.forward) * tempOriToward;
 
