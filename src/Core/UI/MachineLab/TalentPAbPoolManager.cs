@@ -725,6 +725,11 @@ public class TalentPAbPoolManager : MonoBehaviour, IUIModuleSwitcher, IMidwaySav
             newPAbBoxCom.InitOutsideData(MyPlayer);
             newPAbBoxCom.PAbBoxType = BasicTalentPAbBoxUI.TypeOfPAbBox.RandomPoolBox;
             newPAbBoxCom.InitPAbBoxData();
+            CurSpawnedRandomPAbList.Add(newPAbBoxCom);
+            if (!RemainRandomPAbBoxList.Contains(newPAbBoxCom))
+            {
+                RemainRandomPAbBoxList.Add(newPAbBoxCom);
+            }
             PAbInfoBox.ClearAllBoxInfo();
         }
         else
@@ -1137,14 +1142,14 @@ public class TalentPAbPoolManager : MonoBehaviour, IUIModuleSwitcher, IMidwaySav
         _range = EquipedChipPAbList.Count;
         for (int i = 0; i < _range; i++)
         {
-            _targetIndex = i - 1;
-            _btnNav.selectOnLeft = _targetIndex > -1 ? EquipedChipPAbList[_targetIndex] : null;
-            _targetIndex         = i + 1;
-            _btnNav.selectOnRight = _targetIndex < (_range) ? EquipedChipPAbList[_targetIndex] : null;
-            _targetIndex = i + 3;
-            _btnNav.selectOnDown = _targetIndex < (_range) ? EquipedChipPAbList[_targetIndex] : null;
-            _targetIndex = i - 3;
-            _btnNav.selectOnUp = _targetIndex > -1 ? EquipedChipPAbList[_targetIndex] : null;
+            _tempIndex = i - 1;
+            _btnNav.selectOnLeft = _tempIndex > -1 ? EquipedChipPAbList[_tempIndex] : null;
+            _tempIndex         = i + 1;
+            _btnNav.selectOnRight = _tempIndex < (_range) ? EquipedChipPAbList[_tempIndex] : null;
+            _tempIndex = i + 3;
+            _btnNav.selectOnDown = _tempIndex < (_range) ? EquipedChipPAbList[_tempIndex] : null;
+            _tempIndex = i - 3;
+            _btnNav.selectOnUp = _tempIndex > -1 ? EquipedChipPAbList[_tempIndex] : null;
             _btnNav.mode = Navigation.Mode.Explicit;
             EquipedChipPAbList[i].navigation = _btnNav;
         }
