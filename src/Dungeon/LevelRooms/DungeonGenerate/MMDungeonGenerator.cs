@@ -129,7 +129,7 @@ public class MMDungeonGenerator : MonoBehaviour,IMidwaySaveable
                 saveData.UnderRoomPAbDic[key].EffectLayer);
         }
 
-        if (saveData.UnderRoomPAbIdToReaminCount.Count != 0)
+        if (saveData.UnderRoomPAbIdToReaminCount.Count != 0 && saveData.UnderRoomPAbDic.Count == 0)
         {
             WorkingURoomPAbList = saveData.UnderRoomPAbIdToReaminCount.Select(n =>
             {
