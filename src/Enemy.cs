@@ -119,6 +119,10 @@ public class Enemy : BehavAvatar
         }
 
         BehavAvaWorkState = WorkStateOfBehavAva.Inactive;
+        if (m_CoroActive != null)
+            StopCoroutine(m_CoroActive);
+        m_CoroActive = null;
+        m_PassedTime = 0;
     }
 
     public override void InitAvatar()
@@ -388,7 +392,8 @@ public class Enemy : BehavAvatar
 
         for (int index = 0; index < MyAbilityList.Count; index++)
         {
-            MyAbilityList[index].OnMyEnemyDie();
+            if (MyAbilityList[index])
+                MyAbilityList[index].OnMyEnemyDie();
         }
 
         PlayerAimPos.instance?.TryToRemoveEnemyWhenItDead(this);
@@ -448,7 +453,8 @@ public class Enemy : BehavAvatar
 
         for (int index = 0; index < MyAbilityList.Count; index++)
         {
-            MyAbilityList[index].SuspendAbility();
+            if (MyAbilityList[index])
+                MyAbilityList[index].SuspendAbility();
         }
     }
 
