@@ -30,8 +30,12 @@ namespace EnemyAbility
 
         public override void ExecuteAssignedMyAct(BasicAbAction theAct)
         {
-            base.ExecuteAssignedMyAct(theAct);
             var actSummon = theAct.GetComponent<AbActSummonAm>();
+            if (actSummon && SpawnAmActList.Contains(actSummon) && m_CurNum >= TargetMaxSpawnNum)
+            {
+                return;
+            }
+            base.ExecuteAssignedMyAct(theAct);
             if (actSummon && SpawnAmActList.Contains(actSummon))
             {
                 if (m_CurNum >= TargetMaxSpawnNum)
