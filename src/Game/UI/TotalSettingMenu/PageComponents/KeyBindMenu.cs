@@ -171,6 +171,11 @@ public class KeyBindMenu : BasicSettingPage
         _inputMapperMouse.Stop();
         StopAllCoroutines();
         _passedTime = 0f;
+        _CoroListening = null;
+        _coroDelyHide = null;
+        WaitInputTip.SetActive(false);
+        _ableToQuit = true;
+        foreach (Row r in _rows) { r.CButton.interactable = true; }
         _inputMapperKeyboard.RemoveAllEventListeners();
         _inputMapperMouse.RemoveAllEventListeners();
 
