@@ -79,7 +79,10 @@ public class BossRoomCabin : InteractiveObj
         BottomSprite.SetActive(true);
         yield return new WaitForSeconds(1.2f);
         BodyAnim.SetTrigger("OpenDoor");
-        DoorAnim.gameObject.SetActive(true);
+        if (DoorAnim)
+        {
+            DoorAnim.gameObject.SetActive(true);
+        }
         StartCoroutine(WaitForDoorOpened());
     }
     /// <summary>
@@ -89,7 +92,10 @@ public class BossRoomCabin : InteractiveObj
     public IEnumerator WaitForDoorOpened()
     {
         yield return new WaitForSeconds(0.8f);
-        DoorSp.sortingOrder = -1;
+        if (DoorSp)
+        {
+            DoorSp.sortingOrder = -1;
+        }
         MainLevelScene.Instance.OnCompletePlayerStage(MainLevelScene.PartOfGame.InDungeon, false, RecoverToBest);
     }
 
