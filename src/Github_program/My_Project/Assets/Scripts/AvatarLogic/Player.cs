@@ -30,7 +30,7 @@ public class Player : AvaWithIndeWeapon, IMidwaySaveable
         {
             TakenAwayEquipment(ArmorMode);
         }
-        if (_data.ArmorId != GearData.OriginArmor)
+        if (_data.ArmorId != _data.OriginArmorID)
         {
             Equip(GenerateEquipment(_data.ArmorId));
         }
@@ -40,7 +40,7 @@ public class Player : AvaWithIndeWeapon, IMidwaySaveable
         {
             TakenAwayEquipment(EngineMode);
         }
-        if (_data.EngineId != GearData.OriginEngine)
+        if (_data.EngineId != _data.OriginEngineID)
         {
             Equip(GenerateEquipment(_data.EngineId));
         }
@@ -2771,8 +2771,8 @@ public class Player : AvaWithIndeWeapon, IMidwaySaveable
         {
             // 此情况下会发生超载
             int _deltaMass = tempTotalMass - CurMaxCarryWeight;
-            _onceShieldNum = _onceShieldNum -
-                             _deltaMass;
+            _onceShieldNum = Mathf.Max(0, _onceShieldNum -
+                             (_deltaMass + PerShieldMass - 1) / PerShieldMass);
         }
         else
         {
@@ -2914,7 +2914,10 @@ public class Player : AvaWithIndeWeapon, IMidwaySaveable
     public override void UpdateAtkPropertyByEffect()
     {
         base.UpdateAtkPropertyByEffect();
-        UpdateNewWRotSpd(CurrentWeapon.OriRotateSpeed);
+        if (CurrentWeapon)
+        {
+            UpdateNewWRotSpd(CurrentWeapon.OriRotateSpeed);
+        }
     }
     
     // 天赋池相关逻辑
@@ -2989,7 +2992,7 @@ public class Player : AvaWithIndeWeapon, IMidwaySaveable
                 else
                 {
                     effectValue += 1;
-                    lastEffectValue = effectValue + 1;
+                    lastEffectValue += 1;
                 }
                 break;
         }
