@@ -304,12 +304,16 @@ public class IndeWeaponLikePart : IndependentPartComp
                 if (angle_right > MaxAngleLimWithRightV)
                 {
                     HasEnterLimArea = true;
+                    HasEnterUpperLimArea = dotResult_v >= 0;
+                    HasEnterLowerLimArea = dotResult_v < 0;
                 }
                 break;
             case BasicAvatar.CharacterToward.Left:
                 if (angle_right < 180f - MaxAngleLimWithRightV)
                 {
                     HasEnterLimArea = true;
+                    HasEnterUpperLimArea = dotResult_v >= 0;
+                    HasEnterLowerLimArea = dotResult_v < 0;
                 }
                 break;
         }
