@@ -58,7 +58,7 @@ public class AbActRotateATrans : BasicAbAction
 
     protected void CheckClockToward()
     {
-        if(MyAvaOwner)
+        if(MyAvaOwner && IfChangeClockTowardByAvaFace)
         {
             switch (MyAvaOwner.CharaToward)
             {
