@@ -272,6 +272,7 @@ public class BasicNPC : InteractiveObj,IMidwaySaveable
 
     protected virtual void ChangeStartDialog(int id)
     {
+        if (DialogGroup == null || id < 0 || id >= DialogGroup.Length) return;
         RelDialogueGraph = DialogGroup[id];
     }
     
