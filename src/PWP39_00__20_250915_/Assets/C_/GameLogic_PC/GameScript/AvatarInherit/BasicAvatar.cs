@@ -191,7 +191,7 @@ public class BasicAvatar:BasicObj, IMidwaySaveable
     /// </summary>
     [HideInInspector][ReadOnly] public float CurDmgRateToShutDownObj = 1f;
     [HideInInspector] public float DmgRateToSDObjUpperLim = 10f;
-    [HideInInspector] public float DmgRateToSDObjLowerLim = 10f;
+    [HideInInspector] public float DmgRateToSDObjLowerLim = 1f;
     /// <summary>
     /// 击敌人时，针对受击角色是重载态时伤害倍率
     /// </summary>
@@ -2425,7 +2425,7 @@ public class BasicAvatar:BasicObj, IMidwaySaveable
     }
     public virtual void EffectOnFlameDotDmgRate()
     {
-        tempFlameDotDmgRate = OriFlameDotDmgRate + GlobalFalmeDotDmgRate;
+        tempFlameDotDmgRate = OriFlameDotDmgRate * GlobalFalmeDotDmgRate;
         if (tempFlameDotDmgRate > FlameDotDmgRateUpperLim)
         {
             CurFlameDotDmgRate = FlameDotDmgRateUpperLim;
@@ -2441,7 +2441,7 @@ public class BasicAvatar:BasicObj, IMidwaySaveable
     }
     public virtual void EffectOnDmgRateToDotObj()
     {
-        tempDmgRateToDotObj = OriDmgRateToDotObj + GlobalDmgRateToDotObj;
+        tempDmgRateToDotObj = OriDmgRateToDotObj * GlobalDmgRateToDotObj;
         if (tempDmgRateToDotObj > DmgRateToDotObjUpperLim)
         {
             CurDmgRateToDotObj = DmgRateToDotObjUpperLim;
