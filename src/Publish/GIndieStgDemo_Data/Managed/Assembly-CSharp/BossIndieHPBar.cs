@@ -47,8 +47,10 @@ public class BossIndieHPBar : BasicBattleInfoUI
         }
         ShieldBar.fillAmount = MaxShieldV == 0 ? 0 : (float)RelativeBoss.ShieldValue / (float)MaxShieldV;
         StructBar.fillAmount = MaxStructV == 0 ? 0 : (float)RelativeBoss.StructValue / (float)MaxStructV;
-        StructEffectBar.fillAmount = StructBar.fillAmount;
-        ShieldEffectBar.fillAmount = ShieldBar.fillAmount;
+        if (StructEffectBar)
+            StructEffectBar.fillAmount = StructBar.fillAmount;
+        if (ShieldEffectBar)
+            ShieldEffectBar.fillAmount = ShieldBar.fillAmount;
         BossHitDownBar.fillAmount = (float)RelativeBoss.CurHitDownV / RelativeBoss.HitDownMaxValue;
     }
     public void UpdateShieldBar(float targetRate)
