@@ -36,7 +36,6 @@ public class ContinueMenu : MonoBehaviour,IUIModuleSwitcher {
     }
     protected void OnConfirmContinue()
     {
-        UIManager.UIMInstance.LeaveCurModule();
         MainLevelScene.Instance.StartLevel();
         ClosePanel();
     }
