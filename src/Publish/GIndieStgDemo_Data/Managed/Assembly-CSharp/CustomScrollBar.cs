@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-public class CustomScrollBar : MonoBehaviour ,IPointerClickHandler
+public class CustomScrollBar : MonoBehaviour ,IPointerClickHandler, IPointerDownHandler
 {
     [Tooltip("")]public Camera UICamera;
     [Tooltip("")]public RectTransform HandlerImage;
@@ -34,6 +34,13 @@ public class CustomScrollBar : MonoBehaviour ,IPointerClickHandler
         ChangeHandlerPosByOffset(HandlerArea.rect.height * 0.5f);
         TargetRect.onValueChanged.AddListener(OnChange);
         m_changeBySelf = false;
+    }
+    public void OnPointerDown(PointerEventData eventData)
+    {
+        if(m_handlePosUpdateCoro == null)
+        {
+            m_handlePosUpdateCoro = StartCoroutine(UpdateHandlerPos());
+        }
     }
     public void OnPointerClick(PointerEventData eventData)
     {
@@ -82,7 +89,7 @@ public class CustomScrollBar : MonoBehaviour ,IPointerClickHandler
                 OnValueChange(m_valueRate);
             }
 
-        } while (!Input.GetButtonUp("Fire1"));
+        } while (Input.GetButton("Fire1"));
         m_handlePosUpdateCoro = null;
         m_changeBySelf = false;
     }
@@ -98,7 +105,7 @@ public class CustomScrollBar : MonoBehaviour ,IPointerClickHandler
     {
         HandlerImage.offsetMin = new Vector2(-HandlerImage.rect.width * 0.5f, nor * HandlerArea.rect.height * 0.5f - HandlerHeight * 0.5f);
         HandlerImage.offsetMax = new Vector2(HandlerImage.rect.width * 0.5f, nor * HandlerArea.rect.height * 0.5f + HandlerHeight * 0.5f);
-        m_valueRate = nor;
+        m_valueRate = (nor + 1) * 0.5f;
         if (OnValueChange != null)
         {
             OnValueChange(m_valueRate);
