@@ -22,7 +22,7 @@ public class PlayerWeaponBattleHUD : MonoBehaviour {
     {
         if (MyPlayer.CurrentWeapon)
         {
-            HeatHUD.fillAmount =0.8f+ MyPlayer.CurrentWeapon.CurHeatRate*(1f-HeatRateOffsetValue)*HeatRateFixRate;
+            HeatHUD.fillAmount =HeatRateOffsetValue+ MyPlayer.CurrentWeapon.CurHeatRate*(1f-HeatRateOffsetValue)*HeatRateFixRate;
             HeatPin.fillAmount = MyPlayer.CurrentWeapon.CurHeatRate ;
         }
         else
