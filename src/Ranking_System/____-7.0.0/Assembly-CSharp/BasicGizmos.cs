@@ -97,6 +97,7 @@ public class BasicGizmos : BasicObj
         MyEnemy = null;
         MyAutomata = null;
         AttachedAva = null;
+        OutsideForce = Vector3.zero;
     }
 
     protected virtual void InitialGizOnSpawned()
