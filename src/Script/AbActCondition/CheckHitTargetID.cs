@@ -23,7 +23,7 @@ namespace AbActCondt
             if (MyAbAct.AvaOwnerAtked)
             {
                 m_TempEnemy = MyAbAct.AvaOwnerAtked as Enemy;
-                if (m_TempEnemy && m_TempEnemy.EnermyID == TargetID)
+                if (m_TempEnemy && (m_TempEnemy.EnermyID == TargetID) == (MatchType == MATCH_TYPE.MATCH_ID))
                 {
                     IfPassCond = true;
                 }
