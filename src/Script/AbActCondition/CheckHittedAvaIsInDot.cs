@@ -12,6 +12,10 @@ namespace AbActCondt
             {
                 IfPassCond = true;
             }
+            else
+            {
+                IfPassCond = false;
+            }
         }
     }
 }
