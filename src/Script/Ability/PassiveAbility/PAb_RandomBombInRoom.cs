@@ -102,6 +102,7 @@ public class PAb_RandomBombInRoom : BasicPassiveAbility
         {
             StopCoroutine(BombCoro);
         }
+        InBombCoro = false;
     }
 
 
