@@ -1271,7 +1271,7 @@ public class LootInfoListMng : Selectable, IUIModuleSwitcher
             switch (m_curEquippedWpDetailBoxIndex)
             {
                 case 1:
-                    if(MainLevelScene.PlayerSc.Weapon02.EquipmentID != 0)
+                    if(MainLevelScene.PlayerSc.Weapon02 != null && MainLevelScene.PlayerSc.Weapon02.EquipmentID != 0)
                     {
                         m_curEquippedWpDetailBoxIndex = 2;
                         EquippedEDteailPanel.ShowEqDetailInfo(MainLevelScene.PlayerSc.Weapon02.EquipmentID, Equipment.EquipmentType.Weapon);
@@ -1279,7 +1279,7 @@ public class LootInfoListMng : Selectable, IUIModuleSwitcher
                     }
                     break;
                 case 2:
-                    if (MainLevelScene.PlayerSc.Weapon01.EquipmentID != 0)
+                    if (MainLevelScene.PlayerSc.Weapon01 != null && MainLevelScene.PlayerSc.Weapon01.EquipmentID != 0)
                     {
                         m_curEquippedWpDetailBoxIndex = 1;
                         EquippedEDteailPanel.ShowEqDetailInfo(MainLevelScene.PlayerSc.Weapon01.EquipmentID, Equipment.EquipmentType.Weapon);
