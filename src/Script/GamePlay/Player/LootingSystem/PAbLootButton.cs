@@ -73,12 +73,16 @@ public class PAbLootButton : CustomButton
 	public override void OnPointerClick(PointerEventData eventData) // 点击按钮
 	{
 		base.OnPointerClick(eventData);
+		if (!interactable)
+			return;
 		PointerFunc_ConfirmButtonClick();
 	}
 
 	public override void OnSubmit(BaseEventData eventData) // 按下确认键
     {
 		base.OnSubmit(eventData);
+		if (!interactable)
+			return;
 		PointerFunc_ConfirmButtonClick();
 	}
 
