@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class EnemyData : MonoBehaviour
@@ -235,19 +236,19 @@ public class EnemyData : MonoBehaviour
                 _data.Name = EnemyDataArray[i][(int)_Name];
                 _data.DungeonLv = int.Parse(EnemyDataArray[i][(int)_DungeonLv]);
                 _data.Strength = int.Parse(EnemyDataArray[i][(int)_Strength]);
-                _data.AlarmRange = float.Parse(EnemyDataArray[i][(int)_AlarmRange]);
-                _data.StartAtkRange = float.Parse(EnemyDataArray[i][(int)_StartAtkRange]);
-                _data.StopDistance = float.Parse(EnemyDataArray[i][(int)_StopDistance]);
-                _data.MoveSpd = float.Parse(EnemyDataArray[i][(int)_MoveSpd]);
-                _data.TowardSpd = float.Parse(EnemyDataArray[i][(int)_TowareSpd]);
-                _data.AimRotateSpd = float.Parse(EnemyDataArray[i][(int)_AimRotateSpd]);
+                _data.AlarmRange = float.Parse(EnemyDataArray[i][(int)_AlarmRange], CultureInfo.InvariantCulture);
+                _data.StartAtkRange = float.Parse(EnemyDataArray[i][(int)_StartAtkRange], CultureInfo.InvariantCulture);
+                _data.StopDistance = float.Parse(EnemyDataArray[i][(int)_StopDistance], CultureInfo.InvariantCulture);
+                _data.MoveSpd = float.Parse(EnemyDataArray[i][(int)_MoveSpd], CultureInfo.InvariantCulture);
+                _data.TowardSpd = float.Parse(EnemyDataArray[i][(int)_TowareSpd], CultureInfo.InvariantCulture);
+                _data.AimRotateSpd = float.Parse(EnemyDataArray[i][(int)_AimRotateSpd], CultureInfo.InvariantCulture);
                 _data.MaxShieldV = int.Parse(EnemyDataArray[i][(int)_MaxShieldV]);
                 _data.MaxStructV = int.Parse(EnemyDataArray[i][(int)_MaxStructV]);
-                _data.DmgVoidRate = float.Parse(EnemyDataArray[i][(int)_DmgVoidRate]);
-                _data.HitDownMaxValue = float.Parse(EnemyDataArray[i][(int)_HitDownMaxValue]);
-                _data.HitDownTime = float.Parse(EnemyDataArray[i][(int)_HitDownTime]);
-                _data.SearchRange = float.Parse(EnemyDataArray[i][(int)_SearchRange]);
-                _data.CautionRange = float.Parse(EnemyDataArray[i][(int)_CautionRange]);
+                _data.DmgVoidRate = float.Parse(EnemyDataArray[i][(int)_DmgVoidRate], CultureInfo.InvariantCulture);
+                _data.HitDownMaxValue = float.Parse(EnemyDataArray[i][(int)_HitDownMaxValue], CultureInfo.InvariantCulture);
+                _data.HitDownTime = float.Parse(EnemyDataArray[i][(int)_HitDownTime], CultureInfo.InvariantCulture);
+                _data.SearchRange = float.Parse(EnemyDataArray[i][(int)_SearchRange], CultureInfo.InvariantCulture);
+                _data.CautionRange = float.Parse(EnemyDataArray[i][(int)_CautionRange], CultureInfo.InvariantCulture);
 
                 EnemyDataDict.Add(key, _data);
             }
