@@ -87,6 +87,7 @@ public class Buff : MonoBehaviour,IMidwaySaveable
     public bool SelfIcon;
     [Tooltip("是否可被消除")]
     public bool CanBeEliminated = true;
+    private bool? m_defaultSelfIcon;
 
 
 
@@ -477,6 +478,9 @@ public class Buff : MonoBehaviour,IMidwaySaveable
         {
             TargetAvaWiw = TargetAvatar.GetComponent<AvaWithIndeWeapon>();
         }
+        if (m_defaultSelfIcon == null)
+            m_defaultSelfIcon = SelfIcon;
+        SelfIcon = m_defaultSelfIcon.Value;
         switch (TargetAvatar.ClassType)
         {
             case BasicAvatar.TypeOfClass.Player:
