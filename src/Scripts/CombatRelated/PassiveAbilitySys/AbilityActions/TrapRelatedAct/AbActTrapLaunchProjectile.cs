@@ -152,7 +152,7 @@ public class AbActTrapLaunchProjectile : BasicAbAction
     }
     public void SetPosThisTime(Vector3 newPos)
     {
-        SetPosAndOriThisTime(newPos,LaunchPos.up);
+        SetPosAndOriThisTime(newPos,LaunchPos.right);
     }
 
     protected override void ExecuteAction()
@@ -169,7 +169,7 @@ public class AbActTrapLaunchProjectile : BasicAbAction
                 LaunchOneGeneralPro(m_LaunchPos, m_ProOir);
                 break;
             case ProTypeOfLaunch.LaserRayPro:
-                LaunchLaserRayPro(LaunchPos.position,LaunchPos.right);
+                LaunchLaserRayPro(m_LaunchPos, m_ProOir);
                 break;
         }
         //指定数据使用完毕，下次执行时再重新指定
@@ -394,7 +394,7 @@ public class AbActTrapLaunchProjectile : BasicAbAction
     }
     public override void FailureAction()
     {
-        if(IfBreakToggleProAtkDuringWork)
+        if(IfBreakToggleProAtkDuringWork || IfProFollowLaunchPos)
         { AbActionState = StateOfAbAction.ReadyOrFinished; }
         if(IfDespawnProOnFailOrSusp)
         {
