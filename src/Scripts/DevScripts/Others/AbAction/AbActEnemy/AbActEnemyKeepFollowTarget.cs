@@ -173,7 +173,7 @@ public class AbActEnemyKeepFollowTarget : BasicAbAction
             return;
         }
 
-        if(m_LineDisBtwTarget > MaxDisBeforeFail)
+        if(WillFailForOutOfDis && m_LineDisBtwTarget > MaxDisBeforeFail)
         {
             FailureAction();
             return;
