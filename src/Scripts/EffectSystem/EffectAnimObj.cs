@@ -515,6 +515,24 @@ public class EffectAnimObj: MonoBehaviour
 	{
 		if(MainLevelScene.EffectPool.IsSpawned(transform))
 		{
+			if (LifeTimeSFX)
+			{
+				LifeTimeSFX.StopAndDespawnSFX();
+				LifeTimeSFX = null;
+			}
+			if (StretchAxisTw != null)
+			{
+				StretchAxisTw.Kill();
+				StretchAxisTw = null;
+			}
+			if (AlphaBounceTw_Down != null)
+			{
+				AlphaBounceTw_Down.Kill();
+			}
+			if (AlphaBounceTw_Up != null)
+			{
+				AlphaBounceTw_Up.Kill();
+			}
 			MainLevelScene.EffectPool.Despawn(transform);
 			if(IfSetParentWhenDespawn == true)
 			{
