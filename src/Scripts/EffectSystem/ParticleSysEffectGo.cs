@@ -61,6 +61,7 @@ public class ParticleEffectGo : MonoBehaviour
 	{
 		RenderSortType = TypeOfRenderSort.SyncWithAnObj;
 		if(theObj.BaseSprite == null) { return; }
+		TheSyncObj = theObj;
 
 		switch (RSortSyncType)
 		{
