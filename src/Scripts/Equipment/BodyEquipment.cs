@@ -453,7 +453,7 @@ public class BodyEquipment : Equipment
         }
         IsSkillKeyDown = true;
         SuspendedFlagInSkillKeyDown = false;
-        switch (ReleaseSkillActType)
+        switch (ExtraAbility.ReleaseSkillActType)
         {
             case BasicBEActiveAb.TypeOfReleaseSkillAct.OnceRelease:
                 ReadyToReleaseExSkill();
@@ -476,7 +476,7 @@ public class BodyEquipment : Equipment
         if (SuspendedFlagInSkillKeyDown) return;    //在流程中的流程中被暂停就不响应任何技能操作
         IsSkillKeyDown = true;
         
-        switch (ReleaseSkillActType)
+        switch (ExtraAbility.ReleaseSkillActType)
         {
             case BasicBEActiveAb.TypeOfReleaseSkillAct.ComfirmReleaseOnKeyUp:
             case BasicBEActiveAb.TypeOfReleaseSkillAct.EndSkillOnKeyUp:
@@ -490,7 +490,7 @@ public class BodyEquipment : Equipment
         if(!ExtraAbility) return;
         
         IsSkillKeyDown = false;
-        switch (ReleaseSkillActType)
+        switch (ExtraAbility.ReleaseSkillActType)
         {
             case BasicBEActiveAb.TypeOfReleaseSkillAct.ComfirmReleaseOnKeyUp:
                 ExtraAbility.CloseSkillHUD();
