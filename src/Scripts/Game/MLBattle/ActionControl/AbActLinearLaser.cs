@@ -239,8 +239,11 @@ public class AbActLinearLaser : AbActEnemyLaunchPro
         LaserHitPointOnGround.position = _newPos;
 
 
-        m_SpawnedLaser.transform.right = LaserHitPointOnGround.position - LaserEffectStartPos.position;
-        m_SpawnedLaser.SetMySpriteSize(Vector3.Distance(LaserEffectStartPos.position, LaserHitPointOnGround.position), LaserWidth);
+        if (m_SpawnedLaser)
+        {
+            m_SpawnedLaser.transform.right = LaserHitPointOnGround.position - LaserEffectStartPos.position;
+            m_SpawnedLaser.SetMySpriteSize(Vector3.Distance(LaserEffectStartPos.position, LaserHitPointOnGround.position), LaserWidth);
+        }
 
         if (_curSpawnedProDis <= _curDis)
         {
