@@ -39,7 +39,7 @@ public class TalentData
         Ins.OriLockedTalentIDList.Clear();
         Ins.OriLockedAdvTalentIDList.Clear();
 
-        for (int i = 1; i < Ins.TalentPDataArray.Length - 1; i++)
+        for (int i = 1; i < Ins.TalentPDataArray.Length; i++)
         {
             //筛选 原本不可用
             if (Ins.TalentPDataArray[i][0] != string.Format("\n{0}", string.Empty)
