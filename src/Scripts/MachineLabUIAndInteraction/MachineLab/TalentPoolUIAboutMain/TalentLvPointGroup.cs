@@ -19,6 +19,13 @@ public class TalentLvPointGroup : MonoBehaviour
     public void InitLvPointGroup(BasicTalentPAbBoxUI talentBox)
     {
         //  回收原来的所有物体
+        for (int i = 0; i < LitImgList.Count; i++)
+        {
+            if (MainLevelScene.Instance.UIPool.IsSpawned(LitImgList[i].transform))
+            {
+                MainLevelScene.Instance.UIPool.Despawn(LitImgList[i].transform);
+            }
+        }
         for (int i = 0; i < ButtomImgList.Count; i++)
         {
             if (MainLevelScene.Instance.UIPool.IsSpawned(ButtomImgList[i].transform))
