@@ -813,6 +813,7 @@ public class BasicWeaponFireAb : BasicAbility
                         }
                         break;
                     case TypeOfFinishFire.Suspend:
+                    case TypeOfFinishFire.CancelByNextCombo:
                         CompleteFireAb(stopType);
                         break;
                 }
@@ -906,7 +907,7 @@ public class BasicWeaponFireAb : BasicAbility
             return;
         }
 
-        if (CurrentComboIndex+1 > FireComboQueue.Count - 1)
+        if (CurrentComboIndex > FireComboQueue.Count - 1)
         {
             return;
         }
@@ -914,7 +915,7 @@ public class BasicWeaponFireAb : BasicAbility
         NextComboTriggerFlag = false;//默认还是重置下一个combo触发为假吧
         StopCurrentFire(TypeOfFinishFire.CancelByNextCombo);//不仅会结束动画还会结束相关流程
         
-        if (AutoEnterNextComboFlag)
+        if (AutoEnterNextComboFlag && CurrentComboIndex + 1 < FireComboQueue.Count)
         {//如果允许自动进入到下一个combo中，例如开火被中断时
             CurComboFireData = FireComboQueue[CurrentComboIndex + 1];
             CurrentComboIndex++;
