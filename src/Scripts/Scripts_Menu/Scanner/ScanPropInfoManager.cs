@@ -529,7 +529,7 @@ public class ScanPropInfoManager : MonoBehaviour, IUIModuleSwitcher
             {
                 ScrollMyPanel(1);
             }
-            else if (InputManager.GetAxis("Vertical") < -0.2f || InputManager.GetAxis("VerticalR") < -0.2f || InputManager.GetButton("DPadUp"))
+            else if (InputManager.GetAxis("Vertical") < -0.2f || InputManager.GetAxis("VerticalR") < -0.2f || InputManager.GetButton("DPadDown"))
             {
                 ScrollMyPanel(-1);
             }
