@@ -630,7 +630,7 @@ public class AbActEnemyLaunchPro : BasicAbAction
         DecidedScatterVecList.Clear();
 
         var offsetStartTempV = Quaternion.AngleAxis(-ScatterAngle / 2f, Vector3.forward) * baseVec;
-        var ScatterIntervalAng = ScatterAngle / ScatterProNum;
+        var ScatterIntervalAng = ScatterInBothSide ? ScatterAngle / ScatterProNum : ScatterAngle / (ScatterProNum - 1);
         Vector3 tempV, rotTempV;
 
         float tempSpawnAngle;
@@ -783,7 +783,7 @@ public class AbActEnemyLaunchPro : BasicAbAction
         BasicProjectile tempPro;
 
         //pro跟随期间，需要持续检查当前发射点位是否在障碍物中
-        if (CheckProSpawnPosObs(ProOriSpawnPos))
+        if (CheckProSpawnPosObs(new Vector3(AssignedLaunchPos.position.x, AssignedLaunchPos.position.y, 0)))
         {
             for (int i = 0; i < SpawnedProList.Count; i++)
             {
