@@ -1317,7 +1317,8 @@ public class BasicTalentPAbBoxUI : CustomButton, ICancelHandler
 							CWBuffValue_ToBeChanged = 0;
 							break;
 						}
-						CWBuffValue_ToBeChanged = LTWWhichEffectMaxCW.EffectValueList[i];
+						CWBuffValue_BeforeActingPAb = actionType == TypeOfAction.Uninstall ? LTWWhichEffectMaxCW.EffectValueList[i] : 0;
+						CWBuffValue_ToBeChanged = actionType == TypeOfAction.Uninstall ? 0 : LTWWhichEffectMaxCW.EffectValueList[i];
 					}
 					break;
 				}
@@ -1396,7 +1397,7 @@ public class BasicTalentPAbBoxUI : CustomButton, ICancelHandler
 		
 		WillOWAfterChangeCW = true;
 		var overWeightV = playerMass - playerMaxCW;
-		var needForShieldVToPerShieldMass = overWeightV/m_Player.PerShieldMass;
+		var needForShieldVToPerShieldMass = (overWeightV + m_Player.PerShieldMass - 1) / m_Player.PerShieldMass;
 
 		if (needForShieldVToPerShieldMass <= m_Player.ShieldValue)
 		{
