@@ -186,7 +186,7 @@ public class AvaWithIndeWeapon : BasicAvatar
             {
                 if (m_WChangeTime < ExchangeWeaponCD)
                 {
-                    m_WChangeTime += Time.fixedDeltaTime;
+                    m_WChangeTime += Time.deltaTime;
                 }
                 else
                 {
@@ -572,7 +572,7 @@ public class AvaWithIndeWeapon : BasicAvatar
         #region  Ava数值变化逻辑
         public override void EffectOnPerHitDamage()
         {
-            if (ClassType == TypeOfClass.Player)
+            if (ClassType == TypeOfClass.Player&& CurrentWeapon)
             {
                 CurrentWeapon.UpdatePerHitDamage();
             }
@@ -594,7 +594,7 @@ public class AvaWithIndeWeapon : BasicAvatar
         }
         public override void EffectOnProSpeed()
         {
-            if (ClassType == TypeOfClass.Player)
+            if (ClassType == TypeOfClass.Player&& CurrentWeapon)
             {
                 CurrentWeapon.UpdateProSpeed();
             }
@@ -632,7 +632,7 @@ public class AvaWithIndeWeapon : BasicAvatar
         
         public override void EffectOnHitForce()
         {
-            if (ClassType == TypeOfClass.Player)
+            if (ClassType == TypeOfClass.Player&& CurrentWeapon)
             {
                 CurrentWeapon.UpdateHitForce();
             }
@@ -644,7 +644,7 @@ public class AvaWithIndeWeapon : BasicAvatar
 
         public override void EffectOnHitTime()
         {
-            if (ClassType == TypeOfClass.Player)
+            if (ClassType == TypeOfClass.Player&& CurrentWeapon)
             {
                 CurrentWeapon.UpdateHitTime();
             }
