@@ -175,7 +175,7 @@ namespace BehaviorDesigner.Runtime.Tasks
                 }
                 return TaskStatus.Failure;
             }
-            if (CheckTargetLeave4Enemy && !MyEnemy.ForceToKnowPlayer  && Vector3.Distance(MyBehavAva.transform.position, MyTarget.transform.position) > MyEnemy.SearchRange)
+            if (CheckTargetLeave4Enemy && MyEnemy && MyTarget != null && !MyEnemy.ForceToKnowPlayer  && Vector3.Distance(MyBehavAva.transform.position, MyTarget.transform.position) > MyEnemy.SearchRange)
             {
                 // 追逐中丢失目标后移速减免
                 if (SlowWhenRayCheckFail && MyEnemy)
