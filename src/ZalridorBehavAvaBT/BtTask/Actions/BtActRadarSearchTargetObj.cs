@@ -122,7 +122,7 @@ namespace BehaviorDesigner.Runtime.Tasks
                 AssignedRadius = MyBehavAva.AlarmRange;
                 if (ChangeRadiusAfterCatch)
                 {
-                    if (TargetObjList.Count != 0)
+                    if (TargetObjList.Count != 0 && MyEnemy)
                     {
                         AssignedRadius = MyEnemy.SearchRange;
                     }
