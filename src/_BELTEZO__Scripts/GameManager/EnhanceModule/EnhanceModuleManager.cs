@@ -318,7 +318,8 @@ public class EnhanceModuleManager : MonoBehaviour, IMidwaySaveable
         switch (lifeType)
         {
             case ENHANCE_LIFE_TYPE.COUNT_BY_COMBAT:
-                m_CombatCountDownEnhances.Add(_enhance);
+                if (!m_CombatCountDownEnhances.Contains(_enhance))
+                    m_CombatCountDownEnhances.Add(_enhance);
                 break;
         }
         
