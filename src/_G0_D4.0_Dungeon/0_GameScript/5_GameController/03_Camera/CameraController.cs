@@ -623,6 +623,7 @@ public class CameraController : MonoBehaviour {
     public void RecoverOrthoCamSize()
     {
         MainCam.orthographicSize = m_OriCamSize;
+        MainLevelScene.BattleInforCamera.orthographicSize = m_OriCamSize;
     }
 
     public bool CheckWorldPosIfInCamera(Vector3 _worldPos)
@@ -708,6 +709,10 @@ public class CameraController : MonoBehaviour {
 
     public void OpenEnviCurtainWithColor(Color theColor)
     {
+        if (BlackCurtainTw != null)
+        {
+            BlackCurtainTw.Kill();
+        }
         EnvironmentCurtain.sortingOrder = EnviCurtainTopRenderSort;
         EnvironmentCurtain.gameObject.SetActive(true);
         EnvironmentCurtain.color = theColor;
@@ -750,7 +755,11 @@ public class CameraController : MonoBehaviour {
 
     public void CloseEnviCurtainWithFadeBlack(float fadeTime)
     {
-        EnvironmentCurtain.DOFade(0, fadeTime).OnComplete(()=> {
+        if (BlackCurtainTw != null)
+        {
+            BlackCurtainTw.Kill();
+        }
+        BlackCurtainTw = EnvironmentCurtain.DOFade(0, fadeTime).OnComplete(()=> {
             EnvironmentCurtain.gameObject.SetActive(false);
         });
     }
