@@ -34,6 +34,7 @@ public class FixedMeleeRange : NonSpritePro
         {
             if (m_BreakTimer >= DamageBreak)
             {
+                m_BreakTimer = 0;
                 for (int i = 0; i < TargetList.Count; i++)
                 {
                     TriggerActionByHitTargetLayer(TargetList[i],TargetList[i].transform.position);
@@ -58,6 +59,8 @@ public class FixedMeleeRange : NonSpritePro
             {
                 if (IfJudgeByBasePoint)
                 {
+                    targetFlag = false;
+                    basePAva = null;
                     //如果是根据基础判定点的规则进行判断碰撞
                     if (other.gameObject.layer == (int)PublicConstData.SearchLayerType.BasePoint)
                     {
