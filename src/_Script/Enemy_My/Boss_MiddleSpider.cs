@@ -75,7 +75,7 @@ public class Boss_MiddleSpider : Enemy
 
     public override bool CheckSpecificStateByIndex(int index)
     {
-        if (index == (int)AirState) return true;
+        if (index - 1 == (int)AirState) return true;
         return false;
     }
 
