@@ -33,6 +33,11 @@ public class PlayerSpecialStateEffect : MonoBehaviour
     /// </summary>
     public void EnterState()
     {
+        if (m_CoroDelyCheck != null)
+        {
+            StopCoroutine(m_CoroDelyCheck);
+            m_CoroDelyCheck = null;
+        }
         foreach (SpriteRenderer item in SpriteGroup)
         {
             item.gameObject.SetActive(true);
