@@ -470,6 +470,7 @@ public class AudioManager : MonoBehaviour
 			else
 			{
 				PlayAssignedBGM(TypeOfBGM.Combat_Normal, linkUpType);
+				return;
 			}
 			break;
 		case TypeOfBGM.Combat_Normal:
@@ -654,7 +655,10 @@ public class AudioManager : MonoBehaviour
 		}
 		if (AudioMngIns.m_OverrideSEDic.ContainsKey(SEPre))
 		{
-			AudioMngIns.m_OverrideSEDic[SEPre].DireStopAndDespawn();
+			if ((bool)AudioMngIns.m_OverrideSEDic[SEPre])
+			{
+				AudioMngIns.m_OverrideSEDic[SEPre].DireStopAndDespawn();
+			}
 			AudioMngIns.m_OverrideSEDic.Remove(SEPre);
 		}
 		SoundEffectObj component = AudioMngIns.CurSoundEffectPool.Spawn(SEPre).GetComponent<SoundEffectObj>();
@@ -912,7 +916,10 @@ public class AudioManager : MonoBehaviour
 			CurPlayingBGM.StopMusic(MusicObj.TypeOfMusicStop.Immediately);
 		}
 		PlayNextBGM(isSubBGM: false);
-		CurPlayingBGM.AddFlagToWaitLoopEnd();
+		if ((bool)CurPlayingBGM)
+		{
+			CurPlayingBGM.AddFlagToWaitLoopEnd();
+		}
 		NextBGMPreToPlay = BGM_Boss_Loop;
 	}
 
