@@ -1901,6 +1901,7 @@ public class MainLevelScene : MonoBehaviour
                     m_EndCGPlayer.gameObject.SetActive(true);
                     m_EndCGPlayer.SetDirectAudioVolume(0, AudioManager.BGMVolRate);
                     m_EndCGPlayer.Play();
+                    m_EndCGPlayer.loopPointReached -= M_EndCGPlayer_loopPointReached;
                     m_EndCGPlayer.loopPointReached += M_EndCGPlayer_loopPointReached;
 
                     if (CurSelectLv >= m_PassLv){
