@@ -114,7 +114,7 @@ public class EnhanceModEnhancement : LevelEnhancement
           _buffEffectValue = (_buffEffectValue > 0f ? 1f : -1f) * Mathf.Abs(this.m_CountModifierLimiter);
       }
       if (!this.m_AddBuffIfEffectValueZero && _buffEffectValue == 0f)
-        return;
+        continue;
       Buff buff = this.SpawnBuff(BuffPrefabBase.GetBuffPre(this.m_Buffs[index]));
       Player playerSc = MainLevelScene.PlayerSc;
       buff.ChangeBuffProperty<EnhanceModEnhancement>(this, _buffEffectValue);
