@@ -67,8 +67,11 @@ public class VirtualCursorInputModule :PointerInputModule
         if (Input.GetButton("Fire1"))
         {
             CheckLastActionAndExeButtonUp(ActionInLastProcess.ConfirmDown, curRaycastResult);
-            LastProcessAct = ActionInLastProcess.ConfirmDown;
-            ActionHandle(curRaycastResult, ExecuteEvents.pointerDownHandler, kMouseLeftId);
+            if (LastProcessAct != ActionInLastProcess.ConfirmDown)
+            {
+                LastProcessAct = ActionInLastProcess.ConfirmDown;
+                ActionHandle(curRaycastResult, ExecuteEvents.pointerDownHandler, kMouseLeftId);
+            }
             return;
         }
 
