@@ -554,7 +554,10 @@ public class VirtualCursorManager : MonoBehaviour
         switch (InputManager.Ins.InputEquipmentType)
         {
             case InputManager.TypeOfInputEquipment.KeyboardAndMouse:
-                worldPos = Camera.main.ScreenToWorldPoint(VirtualCursorObj.transform.localPosition -
+                Rect canvasRect = UICanvas.GetComponent<RectTransform>().rect;
+                Vector3 localPos = VirtualCursorObj.transform.localPosition;
+                worldPos = Camera.main.ScreenToWorldPoint(new Vector3(localPos.x / canvasRect.width * m_ScreenW,
+                                                               localPos.y / canvasRect.height * m_ScreenH, localPos.z) -
                                                            new Vector3(-m_ScreenW / 2, -m_ScreenH / 2, 0));
                 break;
             case InputManager.TypeOfInputEquipment.Controller:
