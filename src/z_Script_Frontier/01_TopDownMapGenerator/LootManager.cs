@@ -1602,7 +1602,7 @@ public class LootManager : MonoBehaviour, IMidwaySaveable {
         List<int> otherTypeEList = new List<int>();
         if (HasnotDropedEIDList.Count > 0) {
             for (int i = 0; i < HasnotDropedEIDList.Count; i++) {
-                if (qualityLv.Contains(GearData.GetGearType(HasnotDropedEIDList[i]))) {
+                if (limI == 0 || GearData.GetGearType(HasnotDropedEIDList[i]) == limI) {
                     otherTypeEList.Add(HasnotDropedEIDList[i]);
                 }
             }
