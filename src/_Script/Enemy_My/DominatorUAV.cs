@@ -259,7 +259,8 @@ public class DominatorUAV : BossBodyPartEnemy, IIndexAnimPlayer
         }
 
         for (var index = 0; index < MyAbilityList.Count; index++)
-            MyAbilityList[index].OnMyEnemyDie();
+            if (MyAbilityList[index])
+                MyAbilityList[index].OnMyEnemyDie();
         ToggleSelfLogicCollider(false);
         ToggleRenderSort(false);
         StartCoroutine(DelyRecycle());
@@ -287,7 +288,8 @@ public class DominatorUAV : BossBodyPartEnemy, IIndexAnimPlayer
         }
 
         for (var index = 0; index < MyAbilityList.Count; index++)
-            MyAbilityList[index].OnMyEnemyDie();
+            if (MyAbilityList[index])
+                MyAbilityList[index].OnMyEnemyDie();
     }
 
     public override void Death()
