@@ -194,6 +194,7 @@ public class BtnStyleUpgrade : CustomButton_TMPText, ICancelHandler
                 }
             }
             _passedHoldTime += Time.unscaledDeltaTime;
+            yield return null;
         }
         do
         {
@@ -226,7 +227,8 @@ public class BtnStyleUpgrade : CustomButton_TMPText, ICancelHandler
                     break;
                 }
             }
-            _passedHoldTime += Time.deltaTime;
+            _passedHoldTime += Time.unscaledDeltaTime;
+            yield return null;
         }
         do
         {
