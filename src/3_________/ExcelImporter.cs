@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using System.Data;
 using System.IO;
@@ -94,7 +95,7 @@ public class ExcelImporter
                     }
                     else
                     {
-                        o = Convert.ChangeType(values[i], eleType);
+                        o = Convert.ChangeType(values[i], eleType, CultureInfo.InvariantCulture);
                     }
                     arr.SetValue(o, i);
                 }
@@ -111,7 +112,7 @@ public class ExcelImporter
                 {
                     if (fieldinfo.FieldType == typeof(int) || fieldinfo.FieldType == typeof(long) || fieldinfo.FieldType == typeof(short))
                     {
-                        var floatValue = (float)Convert.ChangeType(value, typeof(float));
+                        var floatValue = (float)Convert.ChangeType(value, typeof(float), CultureInfo.InvariantCulture);
                         fieldinfo.SetValue(v, Convert.ChangeType(floatValue, fieldinfo.FieldType));
                         return;
                     }
@@ -136,7 +137,7 @@ public class ExcelImporter
                 else if (fieldinfo.FieldType == typeof(string))
                     fieldinfo.SetValue(v, value ?? String.Empty);
                 else
-                    fieldinfo.SetValue(v, Convert.ChangeType(value, fieldinfo.FieldType));
+                    fieldinfo.SetValue(v, Convert.ChangeType(value, fieldinfo.FieldType, CultureInfo.InvariantCulture));
             }
         }
     }
@@ -144,7 +145,12 @@ public class ExcelImporter
     //读取表单
     public static System.Object[] ReadExcelFrom(Type type, string path)
     {
-        return (System.Object[])CreateArray(type, ReadExcelFrom(path, true));
+        Array arr = (Array)CreateArray(type, ReadExcelFrom(path, true));
+        if (arr is object[] objs)
+            return objs;
+        object[] result = new object[arr.Length];
+        Array.Copy(arr, result, arr.Length);
+        return result;
     }
 
     //读取表单格式
