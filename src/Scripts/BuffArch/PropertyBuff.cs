@@ -129,7 +129,7 @@ public class PropertyBuff : Buff
             EffectValue = sourcePre.EffectValue;
             DurationTime = sourcePre.DurationTime;
         }
-        if (durationTime <= 0) DurationTime = 0.5f;
+        if (DurationTime <= 0) DurationTime = 0.5f;
     }
 
     public override void ChangeBuffProperty<T>(T sourceObj, float effectV, float durationTime, int superposMaxLayers)
@@ -148,7 +148,7 @@ public class PropertyBuff : Buff
             m_EachLayerEffectValue = EffectValue;
             DurationTime = sourcePre.DurationTime;
         }
-        if (durationTime <= 0) DurationTime = 0.5f;
+        if (DurationTime <= 0) DurationTime = 0.5f;
     }
 
     /// <summary>
