@@ -206,7 +206,7 @@ public class BehavAvaHPBar : BasicBattleInfoUI
 
     public virtual void UpdateShieldBarWithoutAnim(float targetRate) {
         ShieldBar.fillAmount = targetRate;
-        ShieldEffectBar.fillAmount = targetRate;
+        if (ShieldEffectBar) ShieldEffectBar.fillAmount = targetRate;
     }
 
     public virtual void UpdateStructBar(float targetRate) {
@@ -222,7 +222,7 @@ public class BehavAvaHPBar : BasicBattleInfoUI
 
     public virtual void UpdateStructBarWithoutAnim(float targetRate) {
         StructBar.fillAmount = targetRate;
-        StructEffectBar.fillAmount = targetRate;
+        if (StructEffectBar) StructEffectBar.fillAmount = targetRate;
     }
 
     protected void TotalUpdateHPBar() {

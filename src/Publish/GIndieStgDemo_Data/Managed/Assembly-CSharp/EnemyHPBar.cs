@@ -47,8 +47,8 @@ public class EnemyHPBar : BehavAvaHPBar{
         }
         ShieldBar.fillAmount = MaxShieldV == 0 ? 0 : (float)MyBehavAva.ShieldValue / (float)MaxShieldV;
         StructBar.fillAmount = MaxStructV == 0 ? 0 : (float)MyBehavAva.StructValue / (float)MaxStructV;
-        StructEffectBar.fillAmount = StructBar.fillAmount;
-        ShieldEffectBar.fillAmount = ShieldBar.fillAmount;
+        if (StructEffectBar) StructEffectBar.fillAmount = StructBar.fillAmount;
+        if (ShieldEffectBar) ShieldEffectBar.fillAmount = ShieldBar.fillAmount;
         switch (TotalMMManager.TotalMMMng.EnemyHPBarDisplayType)
         {
             case TotalMMManager.ENEMY_HP_BAR_DISPLAY_TYPE.FAD:
