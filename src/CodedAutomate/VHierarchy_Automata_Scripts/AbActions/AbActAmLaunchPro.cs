@@ -775,7 +775,7 @@ public class AbActAmLaunchPro : BasicAbAction
     protected void CheckFirePosIfInObsDuringProFollow()
     {
         Projectile.BasicProjectile tempPro;
-        if (CommonProjectileCheck.CheckProSpawnPosObs(ProOriSpawnPos, m_ObsCheckBoxHalfSize, Vector3.forward, (RelativeWeapon) ? RelativeWeapon.transform.rotation : Quaternion.identity, ObsLayer))
+        if (CommonProjectileCheck.CheckProSpawnPosObs(new Vector3(AssignedLaunchPos.position.x, AssignedLaunchPos.position.y, 0), m_ObsCheckBoxHalfSize, Vector3.forward, (RelativeWeapon) ? RelativeWeapon.transform.rotation : Quaternion.identity, ObsLayer))
         {
             for (int i = 0; i < SpawnedProList.Count; i++)
             {
