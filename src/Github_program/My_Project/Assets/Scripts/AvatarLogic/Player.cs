@@ -2635,7 +2635,7 @@ public class Player : AvaWithIndeWeapon, IMidwaySaveable
         {
             // 此时超载
             // 需要脱掉的护盾数量情况
-            int needUnloadNum = (temp_tmass - temp_mcweight) / PerShieldMass;
+            int needUnloadNum = (temp_tmass - temp_mcweight + PerShieldMass - 1) / PerShieldMass;
             // 在可以脱掉的盾之内
             if (needUnloadNum <= ShieldValue)
             {
@@ -2826,7 +2826,7 @@ public class Player : AvaWithIndeWeapon, IMidwaySaveable
         int _tmpTotalMass = CalcuTempTotalMass(_shieldDif);
         if (_tmpTotalMass > CurMaxCarryWeight)
         {
-            int _changedCutNum = (_tmpTotalMass - CurMaxCarryWeight) / PerShieldMass;
+            int _changedCutNum = (_tmpTotalMass - CurMaxCarryWeight + PerShieldMass - 1) / PerShieldMass;
             _shieldDif -= _changedCutNum;
         }
         return _shieldDif;
