@@ -85,8 +85,11 @@ public class VirtualCursorInputModule :PointerInputModule
         if (Input.GetButton("Fire2"))
         {
             CheckLastActionAndExeButtonUp(ActionInLastProcess.CancelDown, curRaycastResult);
-            LastProcessAct = ActionInLastProcess.CancelDown;
-            ActionHandle(curRaycastResult, ExecuteEvents.pointerDownHandler, kMouseRightId);
+            if (LastProcessAct != ActionInLastProcess.CancelDown)
+            {
+                LastProcessAct = ActionInLastProcess.CancelDown;
+                ActionHandle(curRaycastResult, ExecuteEvents.pointerDownHandler, kMouseRightId);
+            }
             return;
         }
 
