@@ -2,6 +2,7 @@ using Pixeye.Unity;
 using Sirenix.OdinInspector;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.AI;
 
@@ -194,16 +195,16 @@ public class Automata : BehavAvatar
         m_tableData = AmManager.GetAmDataByID(AutomataID);
         if (m_tableData != null)
         {
-            AlarmRange = float.Parse(m_tableData[5]);
-            StartAttackingRange = float.Parse(m_tableData[6]);
-            StopDistance = float.Parse(m_tableData[7]);
-            OriMoveSpeed = float.Parse(m_tableData[8]);
-            TowardSpeed = float.Parse(m_tableData[9]);
-            OriAimRotateSpd = float.Parse(m_tableData[10]);
+            AlarmRange = float.Parse(m_tableData[5], CultureInfo.InvariantCulture);
+            StartAttackingRange = float.Parse(m_tableData[6], CultureInfo.InvariantCulture);
+            StopDistance = float.Parse(m_tableData[7], CultureInfo.InvariantCulture);
+            OriMoveSpeed = float.Parse(m_tableData[8], CultureInfo.InvariantCulture);
+            TowardSpeed = float.Parse(m_tableData[9], CultureInfo.InvariantCulture);
+            OriAimRotateSpd = float.Parse(m_tableData[10], CultureInfo.InvariantCulture);
             MaxShieldValue = int.Parse(m_tableData[11]);
             MaxStructValue = int.Parse(m_tableData[12]);
-            ShieldDmgVoidRate = float.Parse(m_tableData[13]);
-            AutomataLastTime = float.Parse(m_tableData[14]);
+            ShieldDmgVoidRate = float.Parse(m_tableData[13], CultureInfo.InvariantCulture);
+            AutomataLastTime = float.Parse(m_tableData[14], CultureInfo.InvariantCulture);
         }
         InitDetectData();
 
