@@ -11,12 +11,14 @@ namespace Game.Tests
 {
     public class PauseAndMidSaveTests : DungeonTest
     {
-        const int Talent = 10001;
+        const int Talent = 10001, RandomTalent = 20001;
         BasicTalentPAbBoxUI m_Talent;
         HardLevelSelect m_Select;
+        (int Armor, int Engine)? m_StyleGear;
 
         // The dungeon with what a run reaches besides: the rocket's difficulty panel, the midway save, the pause menu's
-        // confirm box and help book, a fixed talent.
+        // confirm box and help book, a fixed talent, a random talent's box and the talent loot panel's button; the working
+        // style's origin armour and engine among the gear, if it has its own.
         void LoadRun(Action more = null)
         {
             LoadDungeon(() =>
@@ -37,10 +39,16 @@ namespace Game.Tests
                     book.DetailScrollRectList.Add(Part<UnityEngine.UI.ScrollRect>(book));
                 }
 
-                TalentPoolContent(Talent);
+                TalentPoolContent(Talent, RandomTalent);
                 m_Talent = FixedTalent(Talent);
+                var random = Resources.Load<GameObject>("UI/TalentPool/RandomPool/General/RanPAbBox_" + RandomTalent).GetComponent<BasicTalentPAbBoxUI>();
+                Fill(random, 0);
+                random.RelativePAbID = RandomTalent; // a random talent's box, as the talent pool loads it
+                var lootButton = EngineLoop.CreatePrefab("LootPAbButton", typeof(RectTransform), typeof(PAbLootButton)).GetComponent<PAbLootButton>();
+                Fill(lootButton, 0);
+                Object.FindObjectOfType<LootManager>().LootInfoMng.LootPAbButtonPre = lootButton.gameObject; // the talent loot panel's button
                 more?.Invoke();
-            });
+            }, m_StyleGear is { } style ? new[] { Gear<BasicArmor>(style.Armor), Gear<BasicEngine>(style.Engine) } : new GameObject[0]);
         }
 
         // The game started again and continued from the title: the loading scene, then StartByContinue on the TotalMMManager the
@@ -103,6 +111,21 @@ namespace Game.Tests
             Assert.True(menu.PrimaryMenuRoot.activeSelf);
             Assert.Equal(0, Time.timeScale);
 
+            // Both confirm boxes rejected with the mouse: a later Submit press answers neither, in the menu or in the run resumed.
+            Click(menu.Btn_SaveAndQuit);
+            Click(menu.ConfirmBox.RightButton);
+            Click(menu.Btn_Giveup);
+            Click(menu.ConfirmBox.RightButton);
+            Frames(10);
+            Press("Submit");
+            Assert.False(EngineLoop.QuitRequested);
+            Assert.False(Level.PlayerDeadThisTime);
+            Click(menu.Btn_Resume);
+            Frames(10);
+            Press("Submit");
+            Assert.False(EngineLoop.QuitRequested);
+            Press("Start");
+
             Click(menu.Btn_SaveAndQuit);
             Assert.Equal(Vector3.one, menu.ConfirmBox.transform.localScale);
             Click(menu.ConfirmBox.LeftButton);
@@ -124,6 +147,11 @@ namespace Game.Tests
             WalkThroughDoor(Gen.OriginDungRoom, cleared);
             ClearWaves(cleared);
             Assert.True(cleared.IsCleared);
+            var info = LootManager.LootMngIns.LootInfoMng;
+            LootManager.LootMngIns.OpenPAbLootListUI(new List<int> { RandomTalent }, null); // a talent box opened: the random talent picked up
+            info.TotalPAbLootUIAnim.OpenComplete();
+            Click(info.LootPAbListTrans.GetComponentInChildren<PAbLootButton>());
+            info.TotalPAbLootUIAnim.CloseBox();
             UIManager.UIMInstance.OpenMachineLabByBackpack();
             Frames(30);
             Lab.EquipGearPanle.EquippedWpBox02.OnPointerEnter(new PointerEventData(EventSystem.current));
@@ -153,12 +181,31 @@ namespace Game.Tests
             Assert.Equal((345, data), (CurrencyMng.CurrencyMngIns.SynMetalNum, CurrencyMng.CurrencyMngIns.SecDataNum));
             Assert.Equal(1, m_Talent.CurPAbLevel);
             Assert.Contains(Talent, Lab.TalentPoolManager.ActivedPAbIDList);
+            Assert.Contains(RandomTalent, Lab.TalentPoolManager.RemainRandomPAbBoxList.Select(b => b.RelativePAbID));
 
             // A save of another version is not continued: the run starts afresh.
             Continue("2");
             Assert.Equal(0, Level.CurSelectLv);
             Assert.Equal(GearData.OriginWeapon02, Robot.Weapon02.EquipmentID);
             Assert.Equal(0, m_Talent.CurPAbLevel);
+        }
+
+        [Fact]
+        public void ARunOfAnotherWorkingStyleContinuedWearsItsOriginArmourAndEngineWithNoFurtherCopy()
+        {
+            SaveArchive(new MMArchiveData { WorkingStyle = "1007", UnlockedStyleList = { "1000", "1007" } }); // the ninja style
+            m_StyleGear = (GearData.OriginArmor_Ninja, GearData.OriginEngine_Ninja);
+            LoadRun();
+            HideBattleInfo();
+            Click(m_Select.Btn_Hard);
+            LandCabin();
+            MidwaySaveManager.Instance.Save();
+
+            Continue();
+            Assert.Equal((GearData.OriginArmor_Ninja, GearData.OriginEngine_Ninja), (Robot.ArmorMode.EquipmentID, Robot.EngineMode.EquipmentID));
+            // Besides the parts worn, only the origin ones the save restores for the lab.
+            Assert.Single(Object.FindObjectsOfType<BasicArmor>(), a => a.EquipmentID == GearData.OriginArmor_Ninja && a != Robot.ArmorMode);
+            Assert.Single(Object.FindObjectsOfType<BasicEngine>(), e => e.EquipmentID == GearData.OriginEngine_Ninja && e != Robot.EngineMode);
         }
     }
 }

@@ -55,7 +55,8 @@ namespace Game.Tests
             Frames(2);
         }
 
-        // An engine prefab with its skill (a turbo burst costing electricity); its sound effect prefabs left out.
+        // An engine prefab with its skill (a turbo burst costing electricity, switching the engine to a form that holds the robot in place);
+        // its sound effect prefabs left out.
         static GameObject SkillEngine(int id)
         {
             var engine = Gear<BasicEngine>(id).GetComponent<BasicEngine>();
@@ -63,7 +64,9 @@ namespace Game.Tests
             skill.IfCostElec = true;
             skill.ElecFixedCost = 10f;
             skill.OriCDTime = 2f;
-            skill.SkillBodyAnimStateName = "Skill";
+            skill.SkillBodyAnimStateName = skill.PosSwitchAnimStateName = "SkillSwitch";
+            skill.NegSwitchAnimStateName = "SkillBack";
+            skill.CanWalkAfterSwitch = false;
             skill.BodySFXPre = skill.IndiePartSFXPre = skill.SwitchAnimSFXPre = null;
             engine.MyActiveAbility = skill;
             return engine.gameObject;
@@ -162,7 +165,11 @@ namespace Game.Tests
         public void RobotMovesAimsFiresUntilOverheatAndSwitchesWeapon()
         {
             var bullet = Bullet();
-            LoadHall(Gun(GearData.OriginWeapon01, bullet), Gun(GearData.OriginWeapon02, bullet));
+            var scatterGun = Gun(GearData.OriginWeapon02, bullet); // the rifle scatters three shots over 30 degrees, at no random
+            var scatter = (AbActWeaponLaunchPro)scatterGun.GetComponent<TutorialWeapon>().MyFireAb.AllAbActList[0];
+            scatter.ProSpreadStyle = AbActWeaponLaunchPro.StyleOfProSpread.Scatter;
+            (scatter.ScatterProNum, scatter.ScatterAngle, scatter.ScatterAngleRandomIntensity) = (3, 30f, 0f);
+            LoadHall(Gun(GearData.OriginWeapon01, bullet), scatterGun);
             Launch();
             BasicWeapon blade = Robot.Weapon01, rifle = Robot.Weapon02;
             Assert.Same(blade, Robot.CurrentWeapon);
@@ -234,6 +241,20 @@ namespace Game.Tests
             rifle.MySprite.GetComponent<WeaponAnimEvent>().ExitWeaponOpenAnim();
             Assert.Equal(BasicWeapon.StateOfWeaponWork.Working, rifle.WeaponWorkState);
             Assert.Same(blade, Robot.UnuseWeapon);
+
+            // a rifle shot: three bullets spread evenly about the aim, 10 degrees apart
+            var inFlight = Object.FindObjectsOfType<Projectile.BasicProjectile>();
+            Rewired.ReInput.SetButton("Fire", true);
+            Frames(1);
+            rifle.MySprite.GetComponent<WeaponAnimEvent>().ExecuteFireAct();
+            var spread = System.Array.ConvertAll(
+                System.Array.FindAll(Object.FindObjectsOfType<Projectile.BasicProjectile>(), p => System.Array.IndexOf(inFlight, p) < 0),
+                p => Vector3.SignedAngle(Robot.WeaponAimDir, p.transform.right, Vector3.forward));
+            System.Array.Sort(spread);
+            Assert.Equal(3, spread.Length);
+            Assert.Equal(-10f, spread[0], 1);
+            Assert.Equal(0f, spread[1], 1);
+            Assert.Equal(10f, spread[2], 1);
         }
 
         [Fact]
@@ -261,9 +282,12 @@ namespace Game.Tests
             elec = Robot.ElectricityValue;
             Press("EngineSkill");
             Assert.Equal(elec, Robot.ElectricityValue, 0);
-            engine.MySprite.GetComponent<BodyEquipAnimEvent>().OnEndSkillAnim();
+            var switchClip = engine.MySprite.GetComponent<BodyEquipAnimEvent>();
+            switchClip.OnEnterPositiveSwitch();
+            switchClip.OnExitPositiveSwitch();
             Assert.Equal(BasicBEActiveAb.StateOfSkillRelease.NotWorking, skill.SkillReleaseState);
             Assert.True(skill.IsInCD);
+            Assert.False(Robot.CanMove); // the switched form holds the robot
 
             // unloaded in the machine lab (the origin engine back in its place), it no longer answers the key
             Press("Armory");
@@ -279,6 +303,14 @@ namespace Game.Tests
             Press("EngineSkill");
             Assert.Equal(BasicBEActiveAb.StateOfSkillRelease.NotWorking, skill.SkillReleaseState);
             Assert.Equal(elec, Robot.ElectricityValue, 0);
+
+            // the unloaded form no longer holds the robot: it walks again
+            float x = Robot.transform.position.x;
+            Rewired.ReInput.SetAxis("Horizontal", 1f);
+            Frames(11);
+            Rewired.ReInput.SetAxis("Horizontal", 0f);
+            Frames(1);
+            Assert.InRange(Robot.transform.position.x - x, 0.1f, 100f);
         }
 
         // An engine that now and then slows its robot down for a while (the Dish: a slow buff at a fixed break here).

@@ -1,6 +1,9 @@
 // The dungeon's rooms on level 1 entered by the installed robot: waves and clearing, loot boxes, the merchant, traps and crates.
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -112,11 +115,21 @@ namespace Game.Tests
             Assert.False(Lab.EquipGearPanle.InventoryEBoxDict.ContainsKey(recycled));
         }
 
-        // The goods panel's three goods buttons.
+        // The goods panel's three goods buttons; the boxes (weapon, armour, engine, core) of the goods' and the equipped gear's
+        // detail panels, the goods' weapon box the merchant's; the loot box panel hidden until a box opens.
         void GoodsPanel()
         {
             Info = Object.FindObjectOfType<LootManager>().LootInfoMng;
             for (int i = 0; i < 3; i++) Info.GoodsButtonList.Add(Part<EGoodsButton>(Info.GoodsListNode));
+            foreach (var panel in new[] { Info.MerDetailBoxRootNode, Info.EquippedEDteailPanel })
+            {
+                panel.DetailBoxList = Enumerable.Range(0, 4).Select(_ => Part<EquipmentDetailTextBox>(panel)).ToList();
+                panel.DetailBoxList.ForEach(box => (box.TextList, box.PropCompareTextList) = (new List<Text>(), new List<Text>()));
+                foreach (var text in new[] { panel.ElecCostTxt, panel.PerPointAbTile }) // each in its own row
+                    text.transform.SetParent(Part<RectTransform>(panel), false);
+            }
+            Info.MerWLootDetailBox = Info.MerDetailBoxRootNode.DetailBoxList[0];
+            Info.TotalELootPanel.SetActive(false);
         }
 
         [Fact]
@@ -161,7 +174,7 @@ namespace Game.Tests
 
             var panel = Info.GoodsSellPanelScript;
             Click(panel.WeaponRefreshButton);
-            Assert.Equal(1000 - cost - CurrencyMng.CurrencyMngIns.GetGearRefreshPrice(Equipment.EquipmentType.Weapon), CurrencyMng.CurrencyMngIns.SynMetalNum);
+            Assert.Equal(1000 - cost - 40, CurrencyMng.CurrencyMngIns.SynMetalNum); // the base price 40 times the weapons' factor 1
             panel.RefreshEvent.OpenComplete(); // the refresh clip's events
             panel.RefreshEvent.Recycle();
             Frames(2);
@@ -171,6 +184,40 @@ namespace Game.Tests
             Assert.Equal(refreshed, Info.GoodsButtonList.Where(b => b.interactable).Select(b => b.MyEquipmentID));
             Assert.All(refreshed, id => Assert.Equal(1, GearData.GetGearType(id)));
             Assert.NotEqual(goods.Skip(1), refreshed);
+        }
+
+        [Fact]
+        public void MerchantsCompareKeyWithASecondWeaponUnloadedKeepsTheFirstShown()
+        {
+            LoadDungeon(GoodsPanel, DropTableGear());
+            EnterLevel1();
+            UIManager.UIMInstance.OpenMachineLabByBackpack(); // in the origin room
+            Frames(30);
+            Lab.EquipGearPanle.EquippedWpBox02.OnPointerEnter(new PointerEventData(EventSystem.current));
+            Press("Unload");
+            Frames(70);
+            Press("Start");
+            Frames(30);
+            Assert.Null(Robot.Weapon02);
+            var shop = Gen.TheMerchantRoom;
+            WalkThroughDoor(shop.LinkedDungRoomArray.First(r => r && r.ActivedNewAreaList.Any(a => a.LinkedRoom == shop)), shop);
+            Robot.AssignNewPosition(shop.MyMerchantNPC.transform.position);
+            Frames(5);
+            Press("Interact");
+            Frames(2);
+            Press("Submit");
+            Info.MerchantUIEvent.OpenComplete();
+            Info.GoodsButtonList.First(b => b.EType == Equipment.EquipmentType.Weapon).OnPointerEnter(new PointerEventData(EventSystem.current));
+            var shown = Info.EquippedEDteailPanel.DetailBoxList[0];
+            Assert.True(Info.MerWLootDetailBox.gameObject.activeInHierarchy && shown.gameObject.activeInHierarchy);
+
+            var errors = new List<string>();
+            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text + "\n" + trace); };
+            Application.logMessageReceived += log;
+            Press("SwitchWeaponInfor"); // no second weapon to compare with
+            Application.logMessageReceived -= log;
+            Assert.Empty(errors);
+            Assert.True(shown.gameObject.activeInHierarchy);
         }
 
         // A hammer on the floor of each fight room, struck by what steps on it (its ability plays the strike, whose clip

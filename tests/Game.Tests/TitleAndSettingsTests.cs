@@ -107,7 +107,17 @@ namespace Game.Tests
                 Frames(2);
             }
 
+            // The page is left while it waits for a key, then opened again: the field listens anew.
+            ExecuteEvents.Execute(fireField.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Frames(10);
+            Assert.True(m_KeyBind.WaitInputTip.activeSelf);
+            m_KeyBind.gameObject.SetActive(false);
+            Frames(1);
+            m_KeyBind.gameObject.SetActive(true);
+            Frames(1);
+
             Bind(KeyCode.G);
+            Assert.False(m_KeyBind.WaitInputTip.activeSelf);
             Assert.Equal("G", InputManager.Ins.ActionMap["Fire"]);
             Assert.Equal("G", fireField.RelText.text);
             Assert.Equal("F", InputManager.Ins.ActionMap["Armory"]);
