@@ -144,8 +144,8 @@ public class BehavAvaHPBar : BasicBattleInfoUI
 
         ShieldBar.fillAmount = MaxShieldV == 0 ? 0 : (float)MyBehavAva.ShieldValue / (float)MaxShieldV;
         StructBar.fillAmount = MaxStructV == 0 ? 0 : (float)MyBehavAva.StructValue / (float)MaxStructV;
-        StructEffectBar.fillAmount = StructBar.fillAmount;
-        ShieldEffectBar.fillAmount = ShieldBar.fillAmount;
+        if (StructEffectBar) StructEffectBar.fillAmount = StructBar.fillAmount;
+        if (ShieldEffectBar) ShieldEffectBar.fillAmount = ShieldBar.fillAmount;
     }
 
     public void SetHPBarInvisible() {
@@ -206,7 +206,7 @@ public class BehavAvaHPBar : BasicBattleInfoUI
 
     public virtual void UpdateShieldBarWithoutAnim(float targetRate) {
         ShieldBar.fillAmount = targetRate;
-        ShieldEffectBar.fillAmount = targetRate;
+        if (ShieldEffectBar) ShieldEffectBar.fillAmount = targetRate;
     }
 
     public virtual void UpdateStructBar(float targetRate) {
@@ -222,7 +222,7 @@ public class BehavAvaHPBar : BasicBattleInfoUI
 
     public virtual void UpdateStructBarWithoutAnim(float targetRate) {
         StructBar.fillAmount = targetRate;
-        StructEffectBar.fillAmount = targetRate;
+        if (StructEffectBar) StructEffectBar.fillAmount = targetRate;
     }
 
     protected void TotalUpdateHPBar() {

@@ -683,7 +683,7 @@ public class AbActAmLaunchPro : BasicAbAction
             tempOriToward = Quaternion.AngleAxis(ProSpreadAngle * i, Vector3.forward) * dirMin;
 
             //每次随机至少保证每个射线在自己应该的区域内
-            float tempAngleToEdge = ProSpreadAngle * i / 2.0f;
+            float tempAngleToEdge = ProSpreadAngle / 2.0f;
             float randomOffsetRate = Random.Range(1f - maxOffset, 1f + maxOffset);
             tempSpreadVec = Quaternion.AngleAxis(tempAngleToEdge * randomOffsetRate, Vector3.forward) * tempOriToward;
 
@@ -775,7 +775,7 @@ public class AbActAmLaunchPro : BasicAbAction
     protected void CheckFirePosIfInObsDuringProFollow()
     {
         Projectile.BasicProjectile tempPro;
-        if (CommonProjectileCheck.CheckProSpawnPosObs(ProOriSpawnPos, m_ObsCheckBoxHalfSize, Vector3.forward, (RelativeWeapon) ? RelativeWeapon.transform.rotation : Quaternion.identity, ObsLayer))
+        if (CommonProjectileCheck.CheckProSpawnPosObs(new Vector3(AssignedLaunchPos.position.x, AssignedLaunchPos.position.y, 0), m_ObsCheckBoxHalfSize, Vector3.forward, (RelativeWeapon) ? RelativeWeapon.transform.rotation : Quaternion.identity, ObsLayer))
         {
             for (int i = 0; i < SpawnedProList.Count; i++)
             {
