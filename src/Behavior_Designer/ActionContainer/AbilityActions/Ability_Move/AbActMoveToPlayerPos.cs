@@ -114,17 +114,12 @@ public class AbActMoveToPlayerPos : BasicAbAction
 
                 float playerAngel = Vector3.SignedAngle(m_MoveDirection, MainLevelScene.PlayerSc.transform.position - tempV3, Vector3.forward);
 
-                Vector3 posi7on = Quaternion.Euler(0, 0, angelAddon) * m_MoveDirection;
 
 
                 if (playerAngel < 0)//在右侧，Angel增加应该为负
                 {
                     angelAddon = -angelAddon;
                 }
-
-
-
-                float shouldBe = Mathf.Abs(Vector3.SignedAngle(posi7on, MainLevelScene.PlayerSc.transform.position - tempV3, Vector3.forward));
 
 
 
