@@ -174,7 +174,7 @@ namespace Game.Tests
 
             var panel = Info.GoodsSellPanelScript;
             Click(panel.WeaponRefreshButton);
-            Assert.Equal(1000 - cost - 40, CurrencyMng.CurrencyMngIns.SynMetalNum); // the base price 40 times the weapons' factor 1
+            Assert.Equal(1000 - cost - CurrencyMng.CurrencyMngIns.RefreshGearBasePrice, CurrencyMng.CurrencyMngIns.SynMetalNum); // the base price times the weapons' factor 1
             panel.RefreshEvent.OpenComplete(); // the refresh clip's events
             panel.RefreshEvent.Recycle();
             Frames(2);
