@@ -513,33 +513,8 @@ public class EffectAnimObj: MonoBehaviour
 	//从所附avatar上分离并回收
 	public virtual void DetachFromTargetAva()
 	{
-		if(MainLevelScene.EffectPool.IsSpawned(transform))
-		{
-			if (LifeTimeSFX)
-			{
-				LifeTimeSFX.StopAndDespawnSFX();
-				LifeTimeSFX = null;
-			}
-			if (StretchAxisTw != null)
-			{
-				StretchAxisTw.Kill();
-				StretchAxisTw = null;
-			}
-			if (AlphaBounceTw_Down != null)
-			{
-				AlphaBounceTw_Down.Kill();
-			}
-			if (AlphaBounceTw_Up != null)
-			{
-				AlphaBounceTw_Up.Kill();
-			}
-			MainLevelScene.EffectPool.Despawn(transform);
-			if(IfSetParentWhenDespawn == true)
-			{
-				transform.SetParent(MainLevelScene.EffectPool.transform);
-				transform.localPosition = Vector3.zero;
-			}
-		}
+		AttachedAva = null; //所附avatar自行清空其列表
+		DespawnSelfFunc();
 	}
 
 	//透明度上下过渡
