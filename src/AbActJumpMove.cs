@@ -153,6 +153,18 @@ public class AbActJumpMove : BasicAbAction
 
         m_MoveCoro = null;
 
+        RecoverFromJump();
+        MyAvaOwner.transform.position = m_FinalPos;
+
+        if (ActTriggerOnMoveEnd != null)
+        {
+            ActTriggerOnMoveEnd.ReadyToExeAction();
+        }
+    }
+
+    //跳跃中关闭的碰撞与寻路复原，偏移部件与影子归位
+    protected void RecoverFromJump()
+    {
         if (MyEnemy)
         {
             MyEnemy.ToggleSelfLogicCollider(true);
@@ -161,17 +173,11 @@ public class AbActJumpMove : BasicAbAction
             MyEnemy.MyAgent.enabled = true;
         }
 
-        MyAvaOwner.transform.position = m_FinalPos;
         for (int i = 0; i < NeedYOffsetList.Count; i++)
         {
             NeedYOffsetList[i].transform.localPosition = m_OriPosForYOffset[i];
         }
         ShadowPart.localPosition = m_OriShadownPos;
-
-        if (ActTriggerOnMoveEnd != null)
-        {
-            ActTriggerOnMoveEnd.ReadyToExeAction();
-        }
     }
 
     public override void FailureAction()
@@ -194,20 +200,7 @@ public class AbActJumpMove : BasicAbAction
         {
             StopCoroutine(m_MoveCoro);
             m_MoveCoro = null;
-
-            if (MyEnemy)
-            {
-                MyEnemy.ToggleSelfLogicCollider(true);
-                MyEnemy.ToggleSelfRigiCollider(true);
-                MyEnemy.ToggleSelfBasePointCollider(true);
-                MyEnemy.MyAgent.enabled = true;
-            }
-
-            for (int i = 0; i < NeedYOffsetList.Count; i++)
-            {
-                NeedYOffsetList[i].transform.localPosition = m_OriPosForYOffset[i];
-            }
-            ShadowPart.localPosition = m_OriShadownPos;
+            RecoverFromJump();
         }
 
         if (m_SpawnedInviBuff && MyEnemy && MyEnemy.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Alive)
