@@ -336,27 +336,7 @@ public class AbActDespawnEnemy : BasicAbAction
 
         if(EnemyListSource)
         {
-            if(IsRecycleByEnemyEffect || !ByRecycleActionWithDely)
-            {
-                while(EnemyListSource.HasSummonedAliveEnemyList.Count != 0)
-                {
-                    if(IsRecycleByEnemyEffect)
-                    {
-                        EnemyListSource.HasSummonedAliveEnemyList[0].DespawnByTransportEffect();
-                    }
-                    else
-                    {
-                        EnemyListSource.HasSummonedAliveEnemyList[0].RecycleByRecycleAction(m_DirectDespawn);
-                    }
-                }
-            }
-            else
-            {
-                for (int i = 0; i < EnemyListSource.HasSummonedAliveEnemyList.Count; i++)
-                {
-                    EnemyListSource.HasSummonedAliveEnemyList[i].RecycleByRecycleAction(m_DirectDespawn);
-                }
-            }
+            RecycleList(EnemyListSource.HasSummonedAliveEnemyList);
         }
 
         if(TargetEnemy)
@@ -373,30 +353,34 @@ public class AbActDespawnEnemy : BasicAbAction
 
         if(RecycleSource == RECYCLE_SOURCE.BEHAVIOUR_TREE)
         {
-            var BTspawnList = MyEnemy.MyBT.GetVariable(BTreeListName).GetValue() as List<Enemy>;
+            RecycleList(MyEnemy.MyBT.GetVariable(BTreeListName).GetValue() as List<Enemy>);
+        }
+
+        m_RecycleCoro = null;
+
+        void RecycleList(List<Enemy> enemyList)
+        {
             if(IsRecycleByEnemyEffect || !ByRecycleActionWithDely)
             {
-                while(BTspawnList.Count != 0)
+                while(enemyList.Count != 0)
                 {
                     if(IsRecycleByEnemyEffect)
                     {
-                        BTspawnList[0].DespawnByTransportEffect();
+                        enemyList[0].DespawnByTransportEffect();
                     }
                     else
                     {
-                        BTspawnList[0].RecycleByRecycleAction(m_DirectDespawn);
+                        enemyList[0].RecycleByRecycleAction(m_DirectDespawn);
                     }
                 }
             }
             else
             {
-                for (int i = 0; i < BTspawnList.Count; i++)
+                for (int i = 0; i < enemyList.Count; i++)
                 {
-                    BTspawnList[i].RecycleByRecycleAction(m_DirectDespawn);
+                    enemyList[i].RecycleByRecycleAction(m_DirectDespawn);
                 }
             }
         }
-
-        m_RecycleCoro = null;
     }
 }
