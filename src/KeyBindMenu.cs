@@ -171,11 +171,7 @@ public class KeyBindMenu : BasicSettingPage
         _inputMapperMouse.Stop();
         StopAllCoroutines();
         _passedTime = 0f;
-        _CoroListening = null;
-        _coroDelyHide = null;
-        WaitInputTip.SetActive(false);
-        _ableToQuit = true;
-        foreach (Row r in _rows) { r.CButton.interactable = true; }
+        HideWaitTip();
         _inputMapperKeyboard.RemoveAllEventListeners();
         _inputMapperMouse.RemoveAllEventListeners();
 
@@ -537,6 +533,11 @@ public class KeyBindMenu : BasicSettingPage
     private IEnumerator DelyHideTip()
     {
         yield return null;
+        HideWaitTip();
+    }
+
+    private void HideWaitTip()
+    {
         WaitInputTip.SetActive(false);
         _ableToQuit = true;
         _CoroListening = null;
