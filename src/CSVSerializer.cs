@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -9,12 +10,7 @@ public class CSVSerializer : MonoBehaviour
 {
     public static object[] Deserialize(string text, Type _type, char separator = ',')
     {
-        Array arr = (Array)CreateArray(_type, ParseCSV(text, separator));
-        if (arr is object[] objs)
-            return objs;
-        object[] result = new object[arr.Length];
-        Array.Copy(arr, result, arr.Length);
-        return result;
+        return ((Array)CreateArray(_type, ParseCSV(text, separator))).Cast<object>().ToArray();
     }
 
     private static object CreateArray(Type type, List<string[]> rows)

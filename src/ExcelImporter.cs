@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using System.Data;
 using System.IO;
@@ -145,12 +146,7 @@ public class ExcelImporter
     //读取表单
     public static System.Object[] ReadExcelFrom(Type type, string path)
     {
-        Array arr = (Array)CreateArray(type, ReadExcelFrom(path, true));
-        if (arr is object[] objs)
-            return objs;
-        object[] result = new object[arr.Length];
-        Array.Copy(arr, result, arr.Length);
-        return result;
+        return ((Array)CreateArray(type, ReadExcelFrom(path, true))).Cast<object>().ToArray();
     }
 
     //读取表单格式
