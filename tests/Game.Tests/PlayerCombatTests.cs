@@ -3,6 +3,7 @@
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using EnemyAbility;
+using System.Linq;
 using UnityEngine;
 using Weapon;
 using Xunit;
@@ -247,10 +248,8 @@ namespace Game.Tests
             Rewired.ReInput.SetButton("Fire", true);
             Frames(1);
             rifle.MySprite.GetComponent<WeaponAnimEvent>().ExecuteFireAct();
-            var spread = System.Array.ConvertAll(
-                System.Array.FindAll(Object.FindObjectsOfType<Projectile.BasicProjectile>(), p => System.Array.IndexOf(inFlight, p) < 0),
-                p => Vector3.SignedAngle(Robot.WeaponAimDir, p.transform.right, Vector3.forward));
-            System.Array.Sort(spread);
+            var spread = Object.FindObjectsOfType<Projectile.BasicProjectile>().Except(inFlight)
+                .Select(p => Vector3.SignedAngle(Robot.WeaponAimDir, p.transform.right, Vector3.forward)).OrderBy(a => a).ToArray();
             Assert.Equal(3, spread.Length);
             Assert.Equal(-10f, spread[0], 1);
             Assert.Equal(0f, spread[1], 1);
