@@ -50,9 +50,9 @@ public class EquipmentDetailTextBox : BasicPureInfoBoxUI
     {
         for (var i = 0; i < FrontBarList.Count; i++)
         {
+            FrontBarList[i].fillAmount = rateList[i];
             if (i >= BarTextList.Count || BoxInfoType != InfoType.MachineLabDetailBox) continue;
             BarTextList[i].text = (rateList[i] * 100).ToString("F0") + "%";
-            FrontBarList[i].fillAmount = rateList[i];
         }
     }
 
