@@ -37,7 +37,7 @@ public class Act_BodyEqPlayTargetAnim : BodyEqAbAction
 
         if(IndiePAnimStateName != "")
         {
-            RelativeBodyEq.PlayBodyTargetStateAnim(IndiePAnimStateName, IndiePAnimStateProcess);
+            RelativeBodyEq.IndiePartObj.PlayTargetStateAnim(IndiePAnimStateName, IndiePAnimStateProcess);
         }
 
     }
