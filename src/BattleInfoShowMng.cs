@@ -408,12 +408,12 @@ public class BattleInfoShowMng : MonoBehaviour
             return;
         }
 
+        TotalMMManager.TotalMMMng.LastHPDisplayType = TotalMMManager.TotalMMMng.EnemyHPBarDisplayType;
+        TotalMMManager.TotalMMMng.EnemyHPBarDisplayType = newType;
         if (TotalMMManager.TotalMMMng.LastHPDisplayType == TotalMMManager.ENEMY_HP_BAR_DISPLAY_TYPE.ALWAYS_TURN_OFF)
         {
             RespawnEnemyHPBar();
         }
-        TotalMMManager.TotalMMMng.LastHPDisplayType = TotalMMManager.TotalMMMng.EnemyHPBarDisplayType;
-        TotalMMManager.TotalMMMng.EnemyHPBarDisplayType = newType;
 
         switch (newType)
         {
