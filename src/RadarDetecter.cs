@@ -275,12 +275,12 @@ public class RadarDetecter : MonoBehaviour
             {
                 FinalTargetObjList.Clear();
                 FinalTargetDistanceList.Clear();
+            }
 
-                //发布搜索结果事件
-                if (UpdateTargetEvent != null)
-                {
-                    UpdateTargetEvent(FinalTargetObjList, FinalTargetDistanceList);
-                }
+            //发布搜索结果事件
+            if (UpdateTargetEvent != null)
+            {
+                UpdateTargetEvent(FinalTargetObjList, FinalTargetDistanceList);
             }
         }
     }
