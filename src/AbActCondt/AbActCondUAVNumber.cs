@@ -26,10 +26,10 @@ namespace AbActCondt
                     IfPassCond = MainLevelScene.PlayerSc.MyAutomataList.Count == TargetNum;
                     break;
                 case PASS_CONDITION.GREAT:
-                    IfPassCond = MainLevelScene.PlayerSc.MyAutomataList.Count < TargetNum;
+                    IfPassCond = MainLevelScene.PlayerSc.MyAutomataList.Count > TargetNum;
                     break;
                 case PASS_CONDITION.SMALL:
-                    IfPassCond = MainLevelScene.PlayerSc.MyAutomataList.Count > TargetNum;
+                    IfPassCond = MainLevelScene.PlayerSc.MyAutomataList.Count < TargetNum;
                     break;
             }
         }
