@@ -491,14 +491,14 @@ public class PropertyBuff : Buff
                 else
                 {
                     if (1 - EffectValue > 0) ActualEffectValue = 1 - EffectValue;
-                    else ActualEffectValue = 0;
+                    else ActualEffectValue = 0.0001f;
                 }
                 break;
             case TotalTypeOfBuff.PropertyDebuff:
                 if (ValueType == TypeOfValue.Positive)
                 {
                     if (1 - EffectValue > 0) ActualEffectValue = 1 - EffectValue;
-                    else ActualEffectValue = 0;
+                    else ActualEffectValue = 0.0001f;
                 }
                 else
                 {
@@ -730,10 +730,10 @@ public class PropertyBuff : Buff
         }
         RefreshBuff();      //叠加增加持续时间
 
+        RecoverTargetAvaProperty();
         //属性强行置为当前效果
         this.EffectValue = CurSuperposTimes * m_EachLayerEffectValue;
 
-        RecoverTargetAvaProperty();
         UpdateTargetAvaProperty();
         if (TargetAvatar.ClassType == BasicAvatar.TypeOfClass.Player)
         {
