@@ -263,7 +263,7 @@ namespace BehaviorDesigner.Runtime.Tasks
             // 对检测结果的分类
             if (EnemyCheckRes != null)
                 EnemyCheckRes.Value = false;
-            for (int i = 0; i < TargetObjList.Count; i++)
+            for (int i = 0; i < TargetObjList.Count && EnemyCheckRes != null; i++)
             {
                 if (TargetObjList[i].GetComponent<Enemy>())
                 {
