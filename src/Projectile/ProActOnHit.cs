@@ -23,6 +23,10 @@ namespace Projectile
                 throw new System.Exception("忘记给事件绑关联发射物了 ： " + name);
             if (targetAva.AvatarTotalState == BasicAvatar.TotalStateOfAvatar.Dead)
                 return;
+            if (m_OnlyForRoomEnemy && targetAva.ClassType == BasicAvatar.TypeOfClass.Enemy && ((Enemy)targetAva).EnemyTotalClass == Enemy.TotalClassOfEnemy.Boss)
+                return;
+            if (m_OnlyForBoss && targetAva.ClassType == BasicAvatar.TypeOfClass.Enemy && ((Enemy)targetAva).EnemyTotalClass != Enemy.TotalClassOfEnemy.Boss)
+                return;
 
             var curHitType = BasicAvatar.TypeOfDmgOrHeal.Normal;
 
