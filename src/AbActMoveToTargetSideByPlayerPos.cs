@@ -129,6 +129,7 @@ public class AbActMoveToTargetSideByPlayerPos : BasicAbAction
         }
 
         m_TargetPosThisTime = DefaultPos;
+        m_CoroMoveAndCheck = null;
 
         if(m_OneTurnEnd == false)
         {
@@ -148,8 +149,6 @@ public class AbActMoveToTargetSideByPlayerPos : BasicAbAction
 
         
         m_OneTurnEnd = true;
-
-        m_CoroMoveAndCheck = null;
 
     }
 
