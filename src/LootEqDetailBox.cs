@@ -47,14 +47,14 @@ public class LootEqDetailBox : EquipmentDetailTextBox {
 		}
 		float num3 = Mathf.Abs(this.MyWeaponData.AtkSpd - data.AtkSpd);
 		if (this.MyWeaponData.AtkSpd - data.AtkSpd < 0f) {
-			this.CompareTextList[1].color = Color.green;
-			this.CompareTextList[1].text = "+" + num3.ToString("F1");
+			this.CompareTextList[6].color = Color.green;
+			this.CompareTextList[6].text = "+" + num3.ToString("F1");
 		} else if (this.MyWeaponData.AtkSpd - data.AtkSpd > 0f) {
-			this.CompareTextList[1].color = Color.red;
-			this.CompareTextList[1].text = "-" + num3.ToString();
+			this.CompareTextList[6].color = Color.red;
+			this.CompareTextList[6].text = "-" + num3.ToString();
 		} else if (this.MyWeaponData.AtkSpd - data.AtkSpd == 0f) {
-			this.CompareTextList[1].color = Color.yellow;
-			this.CompareTextList[1].text = "--";
+			this.CompareTextList[6].color = Color.yellow;
+			this.CompareTextList[6].text = "--";
 		}
 		float num4 = Mathf.Abs(this.MyWeaponData.CritChance - data.CritChance);
 		if (this.MyWeaponData.CritChance - data.CritChance > 0f) {
