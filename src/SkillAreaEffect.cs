@@ -140,9 +140,9 @@ public class SkillAreaEffect : EffectAnimObj
 	protected void InitCircleData()
 	{
 		FillBaseCond = true;
+		TargetRadiusRate = CircleTargetRadius / CircleDefaultRadius;
 		if (CircleBaseSprite)
 		{
-			TargetRadiusRate = CircleTargetRadius / CircleDefaultRadius;
 			CircleBaseSprite.transform.localScale = Vector3.one * TargetRadiusRate;
 		}
 		if (CircleFillSprite)
