@@ -76,6 +76,8 @@ public class LootManager : MonoBehaviour, IMidwaySaveable {
                 (_spawnedBox.RelativeDungRoom as UnderRoom).AfterLinkBox(_spawnedBox);
             } else if(_spawnedBox.LootBoxClass == ClassOfLoot.Equipment) {
                 _spawnedBox.LootAction = this.AdditGearLootAct;
+            } else if(_spawnedBox.LootBoxClass == ClassOfLoot.PAb || _spawnedBox.LootBoxClass == ClassOfLoot.RandomChip) {
+                _spawnedBox.LootAction = this.m_GenericRandomChipLootAction;
             }
             
         }

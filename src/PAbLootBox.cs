@@ -7,6 +7,18 @@ public class PAbLootBox : RoomLootBox
     [Header("被动loot箱子")]
     protected List<int> PAbIDList = new List<int>();
 
+    public override int[] PackExtraData()
+    {
+        return PAbIDList.ToArray();
+    }
+    public override void EffectExtrData(int[] extrInfor, RoomLootBox.RoomLootBoxSaveData boxData)
+    {
+        PAbIDList.Clear();
+        foreach (var item in extrInfor)
+        {
+            PAbIDList.Add(item);
+        }
+    }
 
     public override void InitLootBox(RActSpawnLoot lootAct)
     {
