@@ -356,6 +356,16 @@ public class AbActDespawnEnemy : BasicAbAction
             RecycleList(MyEnemy.MyBT.GetVariable(BTreeListName).GetValue() as List<Enemy>);
         }
 
+        if (OnReadyToRecycleEnemey != null)
+        {
+            OnReadyToRecycleEnemey.Invoke();
+
+            if (ClearEventAfterExe)
+            {
+                OnReadyToRecycleEnemey = null;
+            }
+        }
+
         m_RecycleCoro = null;
 
         void RecycleList(List<Enemy> enemyList)
