@@ -40,6 +40,42 @@ namespace Game.Tests
             Assert.DoesNotContain(buff, enemy.PropertyBuffList);
             Assert.Equal(1f, enemy.GlobalMoveSpeedRate, 4);
             Assert.Equal(speed, enemy.CurMoveSpeed, 4);
+
+            // a full slow all but stops the enemy, and gives its speed back when it runs out
+            var full = enemy.SpawnAndAssignBuff(pre.gameObject, enemy, 1f, 1f);
+            enemy.CheckBuffAndAdd(full);
+            Assert.InRange(enemy.GlobalMoveSpeedRate, 0f, 0.001f);
+            Frames(65);
+            Assert.DoesNotContain(full, enemy.PropertyBuffList);
+            Assert.Equal(1f, enemy.GlobalMoveSpeedRate, 4);
+            Assert.Equal(speed, enemy.CurMoveSpeed, 4);
+        }
+
+        [Fact]
+        public void StackingBuffAddsItsLayersThenTakesThemAllOffWhenItRunsOut()
+        {
+            LoadMainLevel();
+            var enemy = SpawnBreaker();
+            float start = enemy.GlobalExDmgRate2Shield;
+            var pre = EngineLoop.CreatePrefab("ShieldBreakBuff", typeof(PropertyBuff)).GetComponent<PropertyBuff>();
+            pre.PropertyType = PropertyBuff.TypeOfProperty.ExDmgRate2Shield;
+            pre.ValueType = PropertyBuff.TypeOfValue.Positive;
+            pre.BuffTotalType = Buff.TotalTypeOfBuff.PropertyBuff;
+            pre.DurationType = Buff.TypeOfDuration.ByTime;
+
+            // an ability's add-buff action with stacking puts the same prefab's buff on twice: the second stacks on the first
+            var act = new GameObject("AddBuff").AddComponent<AbActAddOneBuff>();
+            var buff = enemy.SpawnAndAssignBuff(pre.gameObject, act, 0.2f, 1f, 3);
+            enemy.CheckBuffAndAdd(buff);
+            Assert.Equal(start + 0.2f, enemy.GlobalExDmgRate2Shield, 4);
+            enemy.CheckBuffAndAdd(enemy.SpawnAndAssignBuff(pre.gameObject, act, 0.2f, 1f, 3));
+            Assert.Single(enemy.PropertyBuffList);
+            Assert.Equal(2, buff.CurSuperposTimes);
+            Assert.Equal(start + 0.4f, enemy.GlobalExDmgRate2Shield, 4);
+
+            Frames(65);
+            Assert.Empty(enemy.PropertyBuffList);
+            Assert.Equal(start, enemy.GlobalExDmgRate2Shield, 4);
         }
     }
 }
