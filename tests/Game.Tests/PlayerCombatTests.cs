@@ -392,6 +392,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABossOnlyBulletFliesOverARoomEnemyUnhurt()
+        {
+            var bullet = EnemyBullet(20); // a bullet that hurts what it meets, but only a boss
+            var hit = bullet.GetComponent<Projectile.BasicProjectile>().TriggerByHitTargetLayerList[0].GetComponent<Projectile.ProActOnHit>();
+            hit.m_OnlyForBoss = true;
+            LoadHall(Gun(GearData.OriginWeapon01, bullet), Gun(GearData.OriginWeapon02, bullet));
+            Launch();
+            BattleInfoShowMng.BIMInstance.IfShowBattleInforBySetting = false;
+            var prefab = BreakerPrefab();
+            var breaker = prefab.GetComponent<Enemy>();
+            prefab.layer = breaker.LogicCollider.layer = 12; // the enemies' layer
+            breaker.LogicCollider.AddComponent<BoxCollider>();
+            Object.DestroyImmediate(breaker.MyAgent.gameObject);
+            breaker.MyAgent = prefab.AddComponent<UnityEngine.AI.NavMeshAgent>(); // on its root
+            var enemy = Level.GenerateEnemyByPrefab(prefab, Robot.transform.position + Robot.WeaponAimDir.normalized * 3f); // in the line of fire
+            enemy.ActiveAndGetReady();
+            int shield = enemy.ShieldValue;
+
+            // the robot fires at the breaker: the bullet goes on past it, the breaker's shield whole
+            Rewired.ReInput.SetButton("Fire", true);
+            Frames(1);
+            Robot.CurrentWeapon.MySprite.GetComponent<WeaponAnimEvent>().ExecuteFireAct();
+            Rewired.ReInput.SetButton("Fire", false);
+            var shot = Object.FindObjectsOfType<Projectile.BasicProjectile>().Single();
+            Frames(30);
+            Assert.Equal(shield, enemy.ShieldValue);
+            Assert.True(shot.IsWorking);
+            Assert.InRange(Vector3.Distance(shot.transform.position, Robot.transform.position), Vector3.Distance(enemy.transform.position, Robot.transform.position) + 1f, 1000f);
+        }
+
+        [Fact]
         public void SummonSpawnsTheTablesAutomatonListedWithTheRobotAndAnUnknownIDIsRefused()
         {
             var drone = Drone(101);
