@@ -147,7 +147,7 @@ namespace Game.Tests
             return prefab;
         }
 
-        // A weapon whose shot summons the automaton.
+        // A weapon whose shot summons the automaton while the robot has fewer than one out.
         static GameObject DroneLauncher(int id, GameObject drone)
         {
             var gun = Gun(id, null).GetComponent<TutorialWeapon>();
@@ -155,6 +155,9 @@ namespace Game.Tests
             var summon = Part<AbActSummonAm>(gun.MyFireAb);
             summon.TheAmPrefab = drone;
             summon.SummonEffectPre = summon.SummonSFXPre = null;
+            var fewer = Part<AbActCondt.AbActCondUAVNumber>(summon);
+            (fewer.PassCondition, fewer.TargetNum) = (AbActCondt.AbActCondUAVNumber.PASS_CONDITION.SMALL, 1);
+            summon.ConditionsList.Add(fewer);
             gun.MyFireAb.AllAbActList[0] = summon;
             return gun.gameObject;
         }
@@ -434,12 +437,18 @@ namespace Game.Tests
             // the launcher's shot summons the drone with the table's shield and structure
             Rewired.ReInput.SetButton("Fire", true);
             Frames(1);
-            Robot.CurrentWeapon.MySprite.GetComponent<WeaponAnimEvent>().ExecuteFireAct();
+            var clip = Robot.CurrentWeapon.MySprite.GetComponent<WeaponAnimEvent>();
+            clip.ExecuteFireAct();
             var am = Assert.Single(Robot.MyAutomataList);
             Assert.Equal(101, am.AutomataID);
             Assert.Equal(int.Parse(table.GetAmDataByID(101)[11]), am.ShieldValue);
             Assert.Equal(int.Parse(table.GetAmDataByID(101)[12]), am.StructValue);
             Assert.Contains(am, Robot.EntityAmList);
+            clip.EndFire(); // with one drone out, the next shot summons none
+            Frames(1);
+            Assert.Equal(BasicWeaponFireAb.WorkStateOfFire.Working, Robot.CurrentWeapon.MyFireAb.FireWorkState);
+            clip.ExecuteFireAct();
+            Assert.Single(Robot.MyAutomataList);
 
             // set down away from the robot, the drone's tree walks it to the robot, stops inside its stopping distance and attacks
             Rewired.ReInput.SetButton("Fire", false);
