@@ -57,7 +57,7 @@ namespace Game.Tests
         }
 
         // An engine prefab with its skill (a turbo burst costing electricity, switching the engine to a form that holds the robot in place);
-        // its sound effect prefabs left out.
+        // its sound effect prefabs left out. Its independent part (a turret with its animator), whose opening the skill's clip plays.
         static GameObject SkillEngine(int id)
         {
             var engine = Gear<BasicEngine>(id).GetComponent<BasicEngine>();
@@ -70,6 +70,13 @@ namespace Game.Tests
             skill.CanWalkAfterSwitch = false;
             skill.BodySFXPre = skill.IndiePartSFXPre = skill.SwitchAnimSFXPre = null;
             engine.MyActiveAbility = skill;
+            engine.IndiePartObj = Part<IndependentPartComp>(engine, name: "Turret");
+            engine.IndiePartObj.MySpriteRenderer.gameObject.AddComponent<SpriteCustomRender>();
+            engine.IndiePartObj.MySpriteRenderer.gameObject.AddComponent<EquipIndePartAnimEvent>();
+            var open = Part<Act_BodyEqPlayTargetAnim>(skill);
+            open.IndiePAnimStateName = "TurretOpen";
+            skill.AllAbActList.Add(open);
+            engine.MySprite.GetComponent<BodyEquipAnimEvent>().ToExeAbActList.Add(open);
             return engine.gameObject;
         }
 
@@ -285,6 +292,9 @@ namespace Game.Tests
             Press("EngineSkill");
             Assert.Equal(elec, Robot.ElectricityValue, 0);
             var switchClip = engine.MySprite.GetComponent<BodyEquipAnimEvent>();
+            switchClip.ExeAbActByIndex(0); // the clip opens the turret; the body plays on
+            Assert.True(engine.IndiePartObj.MyAnimator.GetCurrentAnimatorStateInfo(0).IsName("TurretOpen"));
+            Assert.True(engine.EquipmentAnim.GetCurrentAnimatorStateInfo(0).IsName("SkillSwitch"));
             switchClip.OnEnterPositiveSwitch();
             switchClip.OnExitPositiveSwitch();
             Assert.Equal(BasicBEActiveAb.StateOfSkillRelease.NotWorking, skill.SkillReleaseState);
