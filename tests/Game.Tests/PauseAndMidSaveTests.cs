@@ -190,6 +190,37 @@ namespace Game.Tests
             Assert.Equal(0, m_Talent.CurPAbLevel);
         }
 
+        // The loot manager's random chip drop, a random talent's box, as the inspector sets it.
+        static RActSpawnLoot ChipDrop(LootManager loot) => loot.transform.Find("m_GenericRandomChipLootAction").GetComponent<RActSpawnLoot>();
+
+        [Fact]
+        public void ATalentBoxLeftInARunSavedIsContinuedWithItsTalentsAndOpens()
+        {
+            LoadRun(() => ChipDrop(Object.FindObjectOfType<LootManager>()).OriginLootClass = LootManager.ClassOfLoot.RandomChip);
+            HideBattleInfo();
+            Click(m_Select.Btn_Hard);
+            LandCabin();
+            var loot = LootManager.LootMngIns;
+            loot.CurrentRandomChipDropRate = 1; // the chip drop is due: the box drops in the origin room
+            Assert.True(loot.RequsetDropRandomChipLoot(Gen.OriginDungRoom));
+            var talents = ChipDrop(loot).LootPAbIDList.ToList();
+            Assert.NotEmpty(talents);
+            MidwaySaveManager.Instance.Save();
+
+            // Continued, the box stands again in its room, holding its talents; the robot opens it and they are listed.
+            Continue();
+            LandCabin();
+            var box = Assert.IsType<PAbLootBox>(LootManager.LootMngIns.CurLootBoxThisGame.Single());
+            var clip = box.MainSpAnimator.GetComponent<LootBoxAnimEvent>();
+            clip.OnAppearEnd();
+            Robot.AssignNewPosition(box.transform.position);
+            Frames(5);
+            Press("Interact");
+            Assert.Equal(1f, box.MainSpAnimator.GetFloat("OpenBox"));
+            clip.OnExactlyOpened();
+            Assert.Equal(talents, LootManager.LootMngIns.LootInfoMng.LootPAbListTrans.GetComponentsInChildren<PAbLootButton>(true).Select(b => b.RelativePAbID));
+        }
+
         [Fact]
         public void ARunOfAnotherWorkingStyleContinuedWearsItsOriginArmourAndEngineWithNoFurtherCopy()
         {
