@@ -1,5 +1,5 @@
 // Combat with the robot installed at the born place and launched to the dungeon: move, aim, fire and weapon switch; a body gear skill;
-// hits, a slow and death; an enemy's tree, shot and cooldown; summoned automata.
+// hits, a slow and death; an enemy's tree, shot and cooldown; an enemy's side move suspended, its circle warning area filled; summoned automata.
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using EnemyAbility;
@@ -402,6 +402,81 @@ namespace Game.Tests
             Assert.Equal(BasicEnemyAbility.StateOfEnAb.InCD, ability.EnemyAbState);
             for (int i = 0; i < 60 && ability.EnemyAbState != BasicEnemyAbility.StateOfEnAb.Working; i++) Frames(1);
             Assert.Equal(BasicEnemyAbility.StateOfEnAb.Working, ability.EnemyAbState);
+        }
+
+        // A breaker prefab with an ability holding the action, which the ability's clip runs.
+        static GameObject BreakerWithAbility<T>(out T act) where T : BasicAbAction
+        {
+            var prefab = BreakerPrefab();
+            var breaker = prefab.GetComponent<Enemy>();
+            var ability = Part<BasicEnemyAbility>(breaker, name: "EnemyAb");
+            act = Part<T>(ability);
+            ability.EnemyAbActionList.Add(act);
+            breaker.MyAbilityList.Add(ability);
+            breaker.BaseSprite.GetComponent<EnemyAnimEvent>().AbActListRelatedWithAnimEvent.Add(act);
+            return prefab;
+        }
+
+        // The enemy spawned and readied.
+        Enemy Spawn(GameObject prefab, Vector3 pos)
+        {
+            BattleInfoShowMng.BIMInstance.IfShowBattleInforBySetting = false;
+            var enemy = Level.GenerateEnemyByPrefab(prefab, pos);
+            enemy.ActiveAndGetReady();
+            return enemy;
+        }
+
+        // The enemy's ability runs, and its clip's event executes the action.
+        static void Execute(Enemy enemy)
+        {
+            enemy.MyAbilityList[0].ReadyToExeAbility();
+            enemy.BaseSprite.GetComponent<EnemyAnimEvent>().ExeAbActByIndex(0);
+        }
+
+        static Transform Point(float x) => new GameObject("Point") { transform = { position = new Vector3(x, 0f, 0f) } }.transform;
+
+        [Fact]
+        public void SideMoveWithNoWaitSuspendedOnItsWayBackStopsTheEnemy()
+        {
+            // A breaker whose ability moves it to its side points: to the one beyond the robot, then back to its place at once.
+            var prefab = BreakerWithAbility<AbActMoveToTargetSideByPlayerPos>(out var move);
+            move.WaitTime = 0;
+            move.OnMoveEndAct = Part<BasicAbAction>(move.transform.parent);
+            var bullet = Bullet();
+            LoadHall(Gun(GearData.OriginWeapon01, bullet), Gun(GearData.OriginWeapon02, bullet));
+            Launch();
+            float robot = Robot.transform.position.x;
+            var enemy = Spawn(prefab, Robot.transform.position + new Vector3(-1f, 0f, 0f));
+            var act = (AbActMoveToTargetSideByPlayerPos)enemy.MyAbilityList[0].EnemyAbActionList[0];
+            (act.LeftsidePos, act.RightsidePos, act.DefaultPos) = (Point(robot - 4f), Point(robot + 3f), Point(robot - 1f)); // as the boss's room sets them
+            Execute(enemy);
+            for (int i = 0; i < 60 && act.RightsidePos.position.x - enemy.transform.position.x >= 0.5f; i++) Frames(1);
+            Assert.InRange(enemy.transform.position.x, robot + 2.5f, robot + 3f); // at the side point: the way back begun at once
+
+            enemy.SuspendAllBehaviour(); // its abilities suspended (a shutdown or a stun)
+            float x = enemy.transform.position.x;
+            Frames(30);
+            Assert.Equal(x, enemy.transform.position.x); // the way back stopped with them
+        }
+
+        [Fact]
+        public void CircleWarnAreaWithoutABaseFillsToItsRadius()
+        {
+            // A breaker whose ability shows a circle warning area of radius 2 filling in half a second; the area's prefab has its fill only.
+            var prefab = BreakerWithAbility<AbActShowWarnAreaEffect>(out var warn);
+            var area = EngineLoop.CreatePrefab("WarnArea", typeof(SkillAreaEffect)).GetComponent<SkillAreaEffect>();
+            area.CircleFillSprite = Part<SpriteRenderer>(area, name: "Fill");
+            (warn.EffectObjPre, warn.SpawnPosType) = (area.gameObject, AbActSpawnEffectObj.TypeOfSpawnPos.DefaultAtOwnerPos);
+            (warn.WarnAreaType, warn.CircleTargetRadius, warn.TimeForFill) = (SkillAreaEffect.TypeOfSkillArea.Circle, 2f, 0.5f);
+            var bullet = Bullet();
+            LoadHall(() => Make<EffectLoader>(depth: 0), Gun(GearData.OriginWeapon01, bullet), Gun(GearData.OriginWeapon02, bullet)); // the title scene's effect loader, kept over the scene loads
+
+            Launch();
+            Execute(Spawn(prefab, Vector3.zero));
+            var shown = MainLevelScene.EffectPool.GetComponentsInChildren<SkillAreaEffect>().Single();
+            Frames(60);
+            Assert.False(shown.gameObject.activeInHierarchy); // filled, gone
+            Assert.Equal(2f / area.CircleDefaultRadius, shown.CircleFillSprite.transform.localScale.x, 2);
         }
 
         [Fact]
