@@ -1,5 +1,6 @@
 // Combat with the robot installed at the born place and launched to the dungeon: move, aim, fire and weapon switch; a body gear skill;
-// hits, a slow and death; an enemy's tree, shot and cooldown; an enemy's side move suspended, its circle warning area filled; summoned automata.
+// hits, a slow and death; an enemy's tree, shot and cooldown; an enemy's side move suspended, its circle warning area filled;
+// a boss-only bullet passing a room enemy; summoned automata.
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using EnemyAbility;
@@ -487,15 +488,13 @@ namespace Game.Tests
             hit.m_OnlyForBoss = true;
             LoadHall(Gun(GearData.OriginWeapon01, bullet), Gun(GearData.OriginWeapon02, bullet));
             Launch();
-            BattleInfoShowMng.BIMInstance.IfShowBattleInforBySetting = false;
             var prefab = BreakerPrefab();
             var breaker = prefab.GetComponent<Enemy>();
             prefab.layer = breaker.LogicCollider.layer = 12; // the enemies' layer
             breaker.LogicCollider.AddComponent<BoxCollider>();
             Object.DestroyImmediate(breaker.MyAgent.gameObject);
             breaker.MyAgent = prefab.AddComponent<UnityEngine.AI.NavMeshAgent>(); // on its root
-            var enemy = Level.GenerateEnemyByPrefab(prefab, Robot.transform.position + Robot.WeaponAimDir.normalized * 3f); // in the line of fire
-            enemy.ActiveAndGetReady();
+            var enemy = Spawn(prefab, Robot.transform.position + Robot.WeaponAimDir.normalized * 3f); // in the line of fire
             int shield = enemy.ShieldValue;
 
             // the robot fires at the breaker: the bullet goes on past it, the breaker's shield whole
