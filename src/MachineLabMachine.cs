@@ -57,8 +57,8 @@ public class MachineLabMachine : InteractiveObj {
 
     public override void ActualInteractFunc() {
         base.ActualInteractFunc();
+        InputManager.AbleToChangeInputGearType = false;
         if (RelativePlayer.PlayerMoveState == Player.StateOfPlayerMove.Idle || RelativePlayer.PlayerMoveState == Player.StateOfPlayerMove.Walk) {
-            InputManager.AbleToChangeInputGearType = false;
             MainLevelScene.PlayerSc.StopMovingSE();
             StartCoroutine(ForcePlayerEnterFacility());
             AudioManager.PlaySoundEffectWithOverride(AudioManager.AudioData.InterWithMachineLab);
