@@ -218,6 +218,18 @@ namespace Game.Tests
             Application.logMessageReceived -= log;
             Assert.Empty(errors);
             Assert.True(shown.gameObject.activeInHierarchy);
+
+            // An armour on sale compared with the worn one: the worn armour's box (a loot-side box) fills its structure bar.
+            var bar = Part<Image>(Info.EquippedEDteailPanel.DetailBoxList[1]);
+            Info.EquippedEDteailPanel.DetailBoxList[1].FrontBarList.Add(bar);
+            Robot.GetHittedJudgement(Robot, BasicAvatar.TypeOfDmgOrHeal.OnlyStruct, 40, Vector3.zero, false);
+            CurrencyMng.CurrencyMngIns.SynMetalNum = 1000;
+            Click(Info.GoodsSellPanelScript.ArmorRefreshButton);
+            Info.GoodsSellPanelScript.RefreshEvent.OpenComplete(); // the refresh clip's events
+            Info.GoodsSellPanelScript.RefreshEvent.Recycle();
+            Info.GoodsButtonList.First(b => b.interactable && b.EType == Equipment.EquipmentType.Armor).OnPointerEnter(new PointerEventData(EventSystem.current));
+            Assert.Equal((float)Robot.StructValue / Robot.MaxStructValue, bar.fillAmount);
+            Assert.True(bar.fillAmount < 1);
         }
 
         // A hammer on the floor of each fight room, struck by what steps on it (its ability plays the strike, whose clip
