@@ -1,4 +1,4 @@
-// A run in the first level: the pause menu (MainPauseMenu, UIManager, TutorialBookMng) and the mid-run save continued from the title (MidwaySaveManager, MainLevelScene).
+// A run in the first level: the pause menu (MainPauseMenu, UIManager, TutorialBookMng, its settings' enemy HP bar option) and the mid-run save continued from the title (MidwaySaveManager, MainLevelScene).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -131,6 +131,41 @@ namespace Game.Tests
             Click(menu.ConfirmBox.LeftButton);
             Assert.True(MidwaySaveManager.PreMidSave()); // a readable save of this version, as the title's Continue asks
             Assert.True(EngineLoop.QuitRequested);
+        }
+
+        [Fact]
+        public void EnemyHPBarsTurnedOffAndBackOnInTheSettingsComeBackOverTheRoomsEnemy()
+        {
+            GamePlaySetting page = null;
+            LoadRun(() => // the enemy HP bar's prefab (the bars shown always, the setting's default)
+            {
+                var bar = EngineLoop.CreatePrefab("EnemyHPBar", typeof(RectTransform), typeof(EnemyHPBar)).GetComponent<EnemyHPBar>();
+                Fill(bar, 0);
+                bar.FadGroup = new UnityEngine.UI.Image[0];
+                Object.FindObjectOfType<BattleInfoShowMng>().EnemyHPBarPre = bar.gameObject;
+                page = Object.FindObjectOfType<GamePlaySetting>(true); // the settings' game page and its four HP display options
+                page.HPDisplaySelector.options = Enumerable.Range(0, 4).Select(_ => new UnityEngine.UI.Dropdown.OptionData()).ToList();
+            });
+            Click(m_Select.Btn_Hard);
+            LandCabin();
+            var menu = MainPauseMenu.InsMenu;
+            void PickHPDisplay(int option) // in the pause menu's settings, on the game page
+            {
+                Press("Start");
+                Click(menu.Btn_Setting);
+                Click(menu.Second_SettingPage.Btn_GameSetting);
+                Frames(1); // the page shown
+                page.HPDisplaySelector.value = option;
+            }
+
+            PickHPDisplay(1); // always off
+            for (int i = 0; i < 3; i++) Press("Start"); // out of the page, the settings and the menu
+            var room = Gen.MainPath1RoomList[0];
+            WalkThroughDoor(Gen.OriginDungRoom, room);
+            var enemy = SpawnFromEffect(room);
+            Assert.Null(enemy.MyHPBar);
+            PickHPDisplay(0); // always on
+            Assert.NotNull(enemy.MyHPBar);
         }
 
         // The dungeon's rooms: their IDs, coordinates and whether they are cleared.
