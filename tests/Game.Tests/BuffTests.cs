@@ -16,17 +16,24 @@ namespace Game.Tests
             return enemy;
         }
 
+        // A property buff's prefab, its time running by the clock.
+        static PropertyBuff BuffPrefab(string name, PropertyBuff.TypeOfProperty type, PropertyBuff.TypeOfValue value)
+        {
+            var pre = EngineLoop.CreatePrefab(name, typeof(PropertyBuff)).GetComponent<PropertyBuff>();
+            pre.PropertyType = type;
+            pre.ValueType = value;
+            pre.BuffTotalType = Buff.TotalTypeOfBuff.PropertyBuff;
+            pre.DurationType = Buff.TypeOfDuration.ByTime;
+            return pre;
+        }
+
         [Fact]
         public void SlowBuffCutsMoveSpeedForItsDurationThenIsRemoved()
         {
             LoadMainLevel();
             var enemy = SpawnBreaker();
             float speed = enemy.CurMoveSpeed;
-            var pre = EngineLoop.CreatePrefab("SlowBuff", typeof(PropertyBuff)).GetComponent<PropertyBuff>();
-            pre.PropertyType = PropertyBuff.TypeOfProperty.MoveSpeed;
-            pre.ValueType = PropertyBuff.TypeOfValue.Negative;
-            pre.BuffTotalType = Buff.TotalTypeOfBuff.PropertyBuff;
-            pre.DurationType = Buff.TypeOfDuration.ByTime;
+            var pre = BuffPrefab("SlowBuff", PropertyBuff.TypeOfProperty.MoveSpeed, PropertyBuff.TypeOfValue.Negative);
 
             var buff = enemy.SpawnAndAssignBuff(pre.gameObject, enemy, 0.4f, 1f);
             enemy.CheckBuffAndAdd(buff);
@@ -57,11 +64,7 @@ namespace Game.Tests
             LoadMainLevel();
             var enemy = SpawnBreaker();
             float start = enemy.GlobalExDmgRate2Shield;
-            var pre = EngineLoop.CreatePrefab("ShieldBreakBuff", typeof(PropertyBuff)).GetComponent<PropertyBuff>();
-            pre.PropertyType = PropertyBuff.TypeOfProperty.ExDmgRate2Shield;
-            pre.ValueType = PropertyBuff.TypeOfValue.Positive;
-            pre.BuffTotalType = Buff.TotalTypeOfBuff.PropertyBuff;
-            pre.DurationType = Buff.TypeOfDuration.ByTime;
+            var pre = BuffPrefab("ShieldBreakBuff", PropertyBuff.TypeOfProperty.ExDmgRate2Shield, PropertyBuff.TypeOfValue.Positive);
 
             // an ability's add-buff action with stacking puts the same prefab's buff on twice: the second stacks on the first
             var act = new GameObject("AddBuff").AddComponent<AbActAddOneBuff>();
