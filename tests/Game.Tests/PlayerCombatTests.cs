@@ -96,15 +96,23 @@ namespace Game.Tests
             Frames(70);
         }
 
-        // The breaker with its alarm radar and a shooting ability: its clip launches a bullet at its aim and ends the ability;
-        // its tree searches with the radar, aims at what it found, then runs the ability (the tree's variables as the asset declares them).
-        static GameObject ShootingBreaker(GameObject bullet)
+        // The breaker on the enemies' layer, its agent on its root.
+        static GameObject BreakerOnEnemyLayer()
         {
             var prefab = BreakerPrefab();
             var breaker = prefab.GetComponent<Enemy>();
             prefab.layer = breaker.LogicCollider.layer = 12; // the enemies' layer
             Object.DestroyImmediate(breaker.MyAgent.gameObject);
             breaker.MyAgent = prefab.AddComponent<UnityEngine.AI.NavMeshAgent>(); // on its root
+            return prefab;
+        }
+
+        // The breaker with its alarm radar and a shooting ability: its clip launches a bullet at its aim and ends the ability;
+        // its tree searches with the radar, aims at what it found, then runs the ability (the tree's variables as the asset declares them).
+        static GameObject ShootingBreaker(GameObject bullet)
+        {
+            var prefab = BreakerOnEnemyLayer();
+            var breaker = prefab.GetComponent<Enemy>();
             breaker.MyRadar = Part<RadarDetecter>(breaker);
             breaker.MyRadar.SearchCollider = breaker.MyRadar.gameObject.AddComponent<SphereCollider>();
             breaker.MyRadar.SearchCollider.isTrigger = true;
@@ -488,12 +496,8 @@ namespace Game.Tests
             hit.m_OnlyForBoss = true;
             LoadHall(Gun(GearData.OriginWeapon01, bullet), Gun(GearData.OriginWeapon02, bullet));
             Launch();
-            var prefab = BreakerPrefab();
-            var breaker = prefab.GetComponent<Enemy>();
-            prefab.layer = breaker.LogicCollider.layer = 12; // the enemies' layer
-            breaker.LogicCollider.AddComponent<BoxCollider>();
-            Object.DestroyImmediate(breaker.MyAgent.gameObject);
-            breaker.MyAgent = prefab.AddComponent<UnityEngine.AI.NavMeshAgent>(); // on its root
+            var prefab = BreakerOnEnemyLayer();
+            prefab.GetComponent<Enemy>().LogicCollider.AddComponent<BoxCollider>();
             var enemy = Spawn(prefab, Robot.transform.position + Robot.WeaponAimDir.normalized * 3f); // in the line of fire
             int shield = enemy.ShieldValue;
 
